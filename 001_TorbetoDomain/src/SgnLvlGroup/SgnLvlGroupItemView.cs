@@ -1,0 +1,26 @@
+using Torbeto.Domain.Common;
+
+namespace Torbeto.Domain.SgnLvlGroup
+{
+    /// <summary>
+    /// Row shape for listing groups, with FllNo as the hierarchy number.
+    /// </summary>
+    public class SgnLvlGroupItemView : IShiftableNumber
+    {
+        public int? Id { get; set; }
+        public int? ParentId { get; set; } 
+        public bool Group { get; set; }
+        public int No { get; set; }
+        public string FllNo { get; set; }
+        public string Description { get; set; }
+        public decimal? MinRate { get; set; }
+        public decimal? MaxRate { get; set; }
+        public decimal? RtIncrement { get; set; }
+        public decimal? IntAmount { get; set; }
+        public decimal? IntSgnLvlRate { get; set; }
+        public decimal? IntSgnLvlAmount { get; set; }
+        public decimal? FnlSgnLvlRate { get; set; }
+        public decimal? IntPrmErrRatePrc { get; set; }
+
+    }
+}

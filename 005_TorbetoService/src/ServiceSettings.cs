@@ -1,0 +1,8 @@
+namespace Torbeto.Service
+{
+    public class ServiceSettings
+    {
+        public const string Namespace = "Torbeto";
+    }
+
+}

@@ -1,0 +1,7 @@
+using System.Web;
+using System.Web.UI;
+
+/// <summary>
+/// Kind of message shown to the user.
+/// </summary>
+public enum MessageType { ErrorMessage, InfoMessage };

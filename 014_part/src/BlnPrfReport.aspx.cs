@@ -1,0 +1,14 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+using LantaVio;
+
+public partial class BlnPrfReport : AddPage
+{
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        ((Master_MasterPage)Master).HideOldStuff();
+    }
+}

@@ -1,0 +1,10 @@
+namespace Optimum.Library
+{
+    /// <summary>
+    /// Editor that can open a picker for its value.
+    /// </summary>
+    public interface IChoosable
+    {
+        void ShowChoice();
+    }
+}

@@ -1,0 +1,10 @@
+namespace Optimum.Library
+{
+    /// <summary>
+    /// Editor that can fill in its default value.
+    /// </summary>
+    public interface IDefault
+    {
+        void SetDefault();
+    }
+}

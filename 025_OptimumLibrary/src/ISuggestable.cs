@@ -1,0 +1,10 @@
+namespace Optimum.Library
+{
+    /// <summary>
+    /// Editor that can propose a value.
+    /// </summary>
+    public interface ISuggestable
+    {
+        void SuggestValue();
+    }
+}
