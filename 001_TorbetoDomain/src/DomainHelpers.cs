@@ -246,7 +246,7 @@ namespace Torbeto.Domain
             if (value == null) return result;
             result = value.Remainder;
             if (value.IsRemainderDebit) result = -result;
-            if (type == Types.BlnPrfType.Passive)
+            if (type == Types.BlnPrfType.Property)
             {
                 result = -result;
             }

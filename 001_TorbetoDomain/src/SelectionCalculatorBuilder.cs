@@ -7,11 +7,6 @@ using Torbeto.Domain.Questionaries;
 
 namespace Torbeto.Domain
 {
-    public interface ISelectionCalculatorBuilder
-    {
-        SelectionCalculator Create(Account account, List<SgnDstEvaluationView> lst, ISgnLvlGroupRepository sgnLvlGroupRepository, IQstQuestionRepository iQuestionRepository, IQstDocumentRepository documentRepository);
-    }
-
     public class SelectionCalculatorBuilder : ISelectionCalculatorBuilder
     {
 

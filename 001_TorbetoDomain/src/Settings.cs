@@ -7,9 +7,4 @@ namespace Torbeto.Domain
         /// </summary>
         public decimal SgnLvlIntPrmErrRate;
     }
-
-    public interface ISettingsRepository
-    {
-        Settings Load();
-    }
 }

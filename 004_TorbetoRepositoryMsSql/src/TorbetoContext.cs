@@ -10,6 +10,7 @@ using Torbeto.Domain.SgnLvlGroup;
 using Torbeto.Domain.User;
 using System.Data.Entity;
 using System.Web;
+using Account = Torbeto.Domain.Accounts.Account;
 using Torbeto.Domain;
 using Torbeto.Domain.Comments;
 

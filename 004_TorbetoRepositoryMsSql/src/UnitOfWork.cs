@@ -63,7 +63,7 @@ namespace Torbeto.Repository.MsSql
             AssertionTypes = new AssertionTypeRepository(_context);
             QstDocuments = new QstDocumentRepository(_context);
             QstQuestions = new QstQuestionRepository(_context);
-            SgnDstEvaluations = new SgnDstEvaluationRepository(_context);
+            SgnDstEvaluations = new Repositories.SgnDstEvaluationRepository(_context);
             SgnLvlGroups = new SgnLvlGroupRepository(_context);
             BlnProfits = new BlnProfitRepository(_context);
             Comments = new CommentRepository(_context);

@@ -2,10 +2,7 @@ using System;
 using System.Linq.Expressions;
 using Reinforced.Typings;
 using Reinforced.Typings.Ast;
-using Reinforced.Typings.Ast.Dependency;
-using Reinforced.Typings.Ast.TypeNames;
 using Reinforced.Typings.Generators;
-using Reinforced.Typings.Generators.TypeScript;
 
 namespace EvvaLia
 {

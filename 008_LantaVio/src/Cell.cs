@@ -1,7 +1,6 @@
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Collections.Generic;
-using Domain.Repository;
 using System.Linq;
 using System.Web;
 using System.Web.UI.HtmlControls;

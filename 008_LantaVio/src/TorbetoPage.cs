@@ -5,8 +5,6 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Linq;
-using Domain.Repository;
-using Domain.Entities;
 using Torbeto.Domain;
 using Torbeto.Repository.MsSql;
 

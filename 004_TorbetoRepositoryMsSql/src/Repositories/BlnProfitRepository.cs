@@ -8,6 +8,7 @@ using System.Data.Entity;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Web;
+using Account = Torbeto.Domain.Accounts.Account;
 
 namespace Torbeto.Repository.MsSql.Repositories
 {

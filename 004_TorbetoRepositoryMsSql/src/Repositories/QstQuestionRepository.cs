@@ -35,7 +35,7 @@ namespace Torbeto.Repository.MsSql.Repositories
                              Id = s.Id.Value,
                              ParentId = s.ParentId,
                              Group = s.Group,
-                             Estimation = (s.Group.HasValue == false ? s.Estimation : null)
+                             Estimation = (s.Group == false ? s.Estimation : null)
                          };
 
             var questions = result.ToList();
@@ -87,6 +87,48 @@ namespace Torbeto.Repository.MsSql.Repositories
 
             return toSaveEstimation;
         }
+        /// <summary>
+        /// Questions of one document visible for the given expanded parent ids, numbered and
+        /// sorted by their place in the tree; the assertion of a risk question is shown by its
+        /// description.
+        /// </summary>
+        public List<QstQuestionView> GetQstQuestions(int documentId, int[] parentIds, bool expandAll)
+        {
+            var list = (from s in TorbetoContext.Questionary
+                        join qt in TorbetoContext.QuestionTree on s.Id equals qt.Id
+                        where qt.DocumentId == documentId
+                        select s).ToList();
+
+            var toggleFilterIds = new HashSet<int>();
+            DomainHelpers.CollectToggleFilter(toggleFilterIds, expandAll, parentIds.ToList(), list);
+
+            var dicQuestionary = list.ToDictionary(s => s.Id.Value, s => (IReqursiveNo)s);
+            var assertions = TorbetoContext.Assertions.ToList().ToDictionary(s => s.Id.Value, s => s.Description);
+
+            return list.Where(s => toggleFilterIds.Contains(s.Id.Value)).Select(a => new QstQuestionView
+            {
+                Id = a.Id,
+                ParentId = a.ParentId,
+                DocumentId = documentId,
+                No = a.No,
+                Question = a.Question,
+                MtdReference = a.MtdReference,
+                Group = a.Group,
+                Answer = a.Answer,
+                Comment = a.Comment,
+                Memorandum = a.Memorandum,
+                Estimation = a.Estimation,
+                RskIsFctEstimated = a.RskIsFctEstimated,
+                RskAssertionDescr = a.RskAssertionId.HasValue && assertions.ContainsKey(a.RskAssertionId.Value) ? assertions[a.RskAssertionId.Value] : null,
+                RskIsSpread = a.RskIsSpread,
+                RskProbability = (int?)a.RskProbability,
+                RskInfluence = (int?)a.RskInfluence,
+                RelatedDocumentId = a.RelatedDocumentId,
+                FllNo = DomainHelpers.GetFlNo(dicQuestionary[a.Id.Value], dicQuestionary, 0),
+                Sort = DomainHelpers.GetSort(dicQuestionary[a.Id.Value], dicQuestionary, 0)
+            }).OrderBy(s => s.Sort).ToList();
+        }
+
         public List<QstQuestionItemView> GetQstQuestions(int? documentId, int? parentId)
         {
             // Both filters compare nullable values, so null documentId with null parentId lists

@@ -12,7 +12,7 @@ namespace Torbeto.Repository.MsSql.Repositories
     /// hierarchical numbers and sort keys for display, and handles single-row load, save and
     /// delete.
     /// </summary>
-    public class SgnDstEvaluationRepository : Repository<SgnDstEvaluations>, ISgnDstEvaluationRepository
+    public class SgnDstEvaluationRepository : Repository<SgnDstEvaluations>, Torbeto.Domain.SgnDstValuation.ISgnDstEvaluationRepository
     {
         #region Constructors
         public SgnDstEvaluationRepository(TorbetoContext context) : base(context) { }

@@ -28,7 +28,7 @@ namespace Torbeto.Repository.MsSql.Repositories
             DomainHelpers.CollectToggleFilter(toggleFilterIds, expandAll, parentIds.ToList(), dicAccFolders);
 
             var roots = TorbetoContext.SgnLvlGroups.Where(q => toggleFilterIds.Contains(q.Id.Value))
-                                                    .Select(q => new t<SgnLvlGroup>(q))
+                                                    .Select(q => new { Root = q })
                                                     .ToList();
 
             var dicQuestionary = roots.ToDictionary(s => s.Root.Id.Value, s => (IReqursiveNo)s.Root);
@@ -138,7 +138,7 @@ namespace Torbeto.Repository.MsSql.Repositories
             DomainHelpers.CollectToggleFilter(toggleFilterIds, expandAll, parentIds.ToList(), dicAccFolders);
 
             var roots = TorbetoContext.SgnLvlGroups.Where(q => toggleFilterIds.Contains(q.Id.Value))
-                                                    .Select(q => new t<SgnLvlGroup>(q))
+                                                    .Select(q => new { Root = q })
                                                     .ToList();
 
             var dicQuestionary = roots.ToDictionary(s => s.Root.Id.Value, s => (IReqursiveNo)s.Root);
