@@ -11,6 +11,8 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using static Optimum.Library.ExtensionMethods;
+using static Optimum.Library.Formatting;
+using Domain = Torbeto.Domain;
 
 namespace VelreRo
 {

@@ -5,6 +5,10 @@ using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
 using static Optimum.Library.ExtensionMethods;
+using static Optimum.Library.Formatting;
+using Button = Optimum.Library.Button;
+using GroupBox = Optimum.Library.GroupBox;
+using Panel = Optimum.Library.Panel;
 
 namespace VelreRo
 {

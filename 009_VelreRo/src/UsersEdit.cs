@@ -23,7 +23,7 @@ namespace VelreRo
 		class RoleComboBox: ComboBox<int?>
 		{
 			string dbName;
-			public RoleComboBox(string dbName): base(new int[] { 0, 50 }, Main.Server)
+			public RoleComboBox(string dbName): base(new int[] { 0, 50 }, Main.Server, null)
 			{
 				this.dbName = dbName;
 			}

@@ -248,7 +248,7 @@ namespace Optimum.Library
         // Private methods
         //==========================================================================================
 
-        class DropDownForm : Form
+        class DropDownForm : System.Windows.Forms.Form
         {
             ComboBox<T> comboBox;
             DropDownGrid grid;

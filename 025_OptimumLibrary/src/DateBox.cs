@@ -243,7 +243,7 @@ namespace Optimum.Library
     /// Borderless pop-up holding the calendar; it shows itself when created and hides when it loses
     /// focus.
     /// </summary>
-    private class DropDownForm : Form
+    private class DropDownForm : System.Windows.Forms.Form
     {
       private DateTime? Date
       {

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
 using static Optimum.Library.ExtensionMethods;
+using static Optimum.Library.Formatting;
 using static Resx.Optimum.Library.SaveFileBox;
 
 namespace Optimum.Library {

@@ -9,6 +9,7 @@ using System.ServiceProcess;
 using System.Threading;
 using System.Windows.Forms;
 using static Optimum.Library.ExtensionMethods;
+using static Optimum.Library.Formatting;
 using static Resx.Optimum.Library.Server;
 
 namespace Optimum.Library {
