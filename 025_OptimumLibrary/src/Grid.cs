@@ -274,7 +274,7 @@ namespace Optimum.Library
 					return;
 				var columnOffset = 0;
 				var index = e.ColumnIndex;
-				while (!this.Columns[index].Displayed)
+				while (index > 0 && !this.Columns[index].Displayed)
 					columnOffset += this.Columns[index--].Width;
 				// Worked example: target column 5 (width 120) and column 4 (width 80) are not
 				// displayed, and column 3 shows 40 of its 100 pixels. The scroll is then 120 + 80

@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using Optimum.Library;
+
 using Xunit;
 
 namespace VelreRo.Tests
@@ -49,14 +50,69 @@ namespace VelreRo.Tests
             }
         }
 
-        [Fact]
-        public void ConnectShowsWhyItCouldNotConnect()
+        static Server MainServer()
         {
-            var server = (Server)VelreRo.GetType("VelreRo.Main").GetProperty("Server", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var main = VelreRo.GetType("VelreRo.Main");
+            main.GetField("SqlServerInstanceName").SetValue(null, Torbeto.Tests.StandIn.Instance);
+            return (Server)main.GetProperty("Server", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        }
 
-            Assert.Equal("Nenurodytas slaptažodis.", PressConnect("").Message);
-            Assert.NotNull(PressConnect("no server listens"));
-            Assert.False(server.Connected);
+        [Fact]
+        public void ConnectSignsInAsSaAndTheMainWindowListsTheAuditFiles()
+        {
+            var server = MainServer();
+            lock (server)
+            {
+                Assert.Equal("Nenurodytas slaptažodis.", PressConnect("").Message);
+                Assert.StartsWith("Neteisingas vartotojo vardas arba slaptažodis.", PressConnect("wrong password").Message);
+                Assert.False(server.Connected);
+
+                Assert.Null(PressConnect(Torbeto.Tests.StandIn.SaPassword));
+                Assert.True(server.Connected);
+                var files = server.GetDataTable("select name from sys.databases where name not in ('master', 'model', 'msdb', 'tempdb')");
+                using (var main = (System.Windows.Forms.Form)Activator.CreateInstance(VelreRo.GetType("VelreRo.Main"), true))
+                {
+                    var list = (System.Collections.IList)main.GetType().GetField("dbList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
+                    Assert.Equal(files.Rows.Count, list.Count);
+                }
+            }
+        }
+    }
+
+    /// <summary>Optimum.Library.Server, VelreRo's connection, against the SQL Server stand-in.</summary>
+    public class ServerTests
+    {
+        [Fact]
+        public void BatchWithVariablesCursorTryCatchAndTwoResults()
+        {
+            var server = new Server();
+            server.Connect(@".\" + Torbeto.Tests.StandIn.Instance, "master", "sa", Torbeto.Tests.StandIn.SaPassword);
+            var data = server.GetDataSet(@"
+                declare @name sysname, @names nvarchar(max) = '', @failed int = 0
+                declare C cursor local static for select name from sys.databases where name = 'master'
+                open C
+                fetch next from C into @name
+                while @@fetch_status = 0
+                begin
+                    set @names = @names + @name + ';'
+                    fetch next from C into @name
+                end
+                close C
+                deallocate C
+                begin try
+                    execute ('select * from NoSuchTable')
+                end try
+                begin catch
+                    set @failed = error_number()
+                end catch
+                select @names Names, @failed Failed
+                select db_name() DatabaseName, suser_sname() UserName");
+
+            Assert.Equal("master;", data.Tables[0].Rows[0]["Names"]);
+            Assert.Equal(208, data.Tables[0].Rows[0]["Failed"]);
+            Assert.Equal("sa", data.Tables[1].Rows[0]["UserName"]);
+            Assert.EndsWith("Backup", server.BackupFolder);
+            server.Disconnect();
         }
     }
 }
