@@ -14,9 +14,13 @@ public class Catalog
     readonly ConcurrentDictionary<string, ProcedureStatementBody> parsed = new();
     public Catalog(Server server) { this.server = server; }
 
-    public void RememberName(string name)
+    /// <summary>Result columns get back the case their names were written in; a definition's
+    /// spelling wins over a query's.</summary>
+    public void RememberName(string name, bool definition = false)
     {
-        if (!string.IsNullOrEmpty(name)) names.TryAdd(name.ToLowerInvariant(), name);
+        if (string.IsNullOrEmpty(name)) return;
+        if (definition) names[name.ToLowerInvariant()] = name;
+        else names.TryAdd(name.ToLowerInvariant(), name);
     }
 
     public string NameCase(string pgName) => names.TryGetValue(pgName, out var n) ? n : pgName;
@@ -226,11 +230,9 @@ public class Catalog
             cmd.Parameters.AddWithValue(server.Settings.SaPassword);
             cmd.ExecuteNonQuery();
         }
-        foreach (var name in new[] { "master", "dbo", "sys", "name", "database_id", "create_date", "physical_name", "file_id", "principal_id", "type", "sid", "system_type_id", "object_id" })
-            RememberName(name);
         using (var cmd = new NpgsqlCommand("SELECT name FROM tsql.columns UNION SELECT tab FROM tsql.columns UNION SELECT name FROM tsql.modules", pg))
         using (var reader = cmd.ExecuteReader())
-            while (reader.Read()) RememberName(reader.GetString(0));
+            while (reader.Read()) RememberName(reader.GetString(0), true);
     }
 
     const string Setup = """

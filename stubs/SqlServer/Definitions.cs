@@ -135,7 +135,7 @@ public partial class Session
         var columns = new List<(string name, string type, bool nullable, bool identity, bool computed)>();
         foreach (var col in c.Definition.ColumnDefinitions)
         {
-            Server.Catalog.RememberName(col.ColumnIdentifier.Value);
+            Server.Catalog.RememberName(col.ColumnIdentifier.Value, true);
             if (col.ComputedColumnExpression != null) { computed.Add(col); continue; }
             string type = t.Type(col.DataType);
             var sb = new System.Text.StringBuilder(Translator.Id(col.ColumnIdentifier.Value) + " " + type);
@@ -228,7 +228,7 @@ public partial class Session
             if (col.DefaultConstraint != null) sql += " DEFAULT " + Default(t, col.DefaultConstraint.Expression, type);
             if (col.Constraints.OfType<NullableConstraintDefinition>().Any(n => !n.Nullable)) sql += " NOT NULL";
             NonQuery(sql, t.Parameters);
-            Server.Catalog.RememberName(col.ColumnIdentifier.Value);
+            Server.Catalog.RememberName(col.ColumnIdentifier.Value, true);
             Server.Catalog.AddColumn(this, a.SchemaObjectName.DatabaseIdentifier?.Value ?? Database, a.SchemaObjectName.BaseIdentifier.Value, col.ColumnIdentifier.Value, TypeText(col.DataType));
         }
         LogDefinition(a, a.SchemaObjectName);
@@ -242,7 +242,7 @@ public partial class Session
         if (t.Parameters.Count > 0) throw new TsqlException(4513, 16, "A view cannot refer to variables.");
         if (replace) NonQuery($"DROP VIEW IF EXISTS {view} CASCADE");
         NonQuery($"CREATE VIEW {view}{ColumnList(columns)} AS {body}");
-        foreach (var c in columns) Server.Catalog.RememberName(c.Value);
+        foreach (var c in columns) Server.Catalog.RememberName(c.Value, true);
         Server.Catalog.SaveModule(this, name.DatabaseIdentifier?.Value ?? Database, name.BaseIdentifier.Value, "V", Text(statement));
         LogDefinition(statement, name);
     }

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Text.RegularExpressions;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Torbeto.Tests
 {
     /// <summary>The SQL Server stand-in the tests run against (stubs/SqlServer, started by its start.sh).</summary>
