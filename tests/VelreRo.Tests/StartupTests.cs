@@ -50,7 +50,7 @@ namespace VelreRo.Tests
             }
         }
 
-        static Server MainServer()
+        internal static Server MainServer()
         {
             var main = VelreRo.GetType("VelreRo.Main");
             main.GetField("SqlServerInstanceName").SetValue(null, Torbeto.Tests.StandIn.Instance);
