@@ -243,7 +243,7 @@ namespace VelreRo
 
 				refresh = true;
 
-				Arguments ("restore database {0} from disk = '{1}' with move 'Data' to '{2}\\{0}.mdf', move 'Log' to '{2}\\{0}.ldf, replace'",
+				Arguments ("restore database {0} from disk = '{1}' with move 'Data' to '{2}\\{0}.mdf', move 'Log' to '{2}\\{0}.ldf', replace",
 					dbInfo.Name, importDb.fileName.Text.Replace ("'", "''"), Server.DataFolder).Execute (Server);
 				Arguments (" use [{0}]", dbInfo.Name).Execute (Server);
 
@@ -630,7 +630,7 @@ namespace VelreRo
 				s = Arguments ("backup database X to disk = '{0}\\X.bck'", Server.BackupFolder);
 				commands.Add (s);
 
-				s = Arguments ("restore database {0} from disk = '{2}\\X.bck' with move 'Data' to '{1}\\{0}.mdf', move 'Log' to '{1}\\{0}.ldf, replace'",
+				s = Arguments ("restore database {0} from disk = '{2}\\X.bck' with move 'Data' to '{1}\\{0}.mdf', move 'Log' to '{1}\\{0}.ldf', replace",
 					 destination.Name, Server.DataFolder, Server.BackupFolder);
 				commands.Add (s);
 
@@ -820,7 +820,7 @@ namespace VelreRo
 				s = Arguments ("backup database X to disk = '{0}\\X.bck'", Server.BackupFolder);
 				commands.Add (s);
 
-				s = Arguments ("restore database {0} from disk = '{2}\\X.bck' with move 'Data' to '{1}\\{0}.mdf', move 'Log' to '{1}\\{0}.ldf, replace'",
+				s = Arguments ("restore database {0} from disk = '{2}\\X.bck' with move 'Data' to '{1}\\{0}.mdf', move 'Log' to '{1}\\{0}.ldf', replace",
 					srcDatabase, Server.DataFolder, Server.BackupFolder);
 				commands.Add (s);
 

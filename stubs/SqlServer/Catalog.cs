@@ -209,6 +209,21 @@ public class Catalog
         Execute(s, "INSERT INTO tsql.linked_logins (server, local_login, remote_user, remote_password) VALUES ($1, $2, $3, $4)", serverName, local, user, password);
     }
 
+    /// <summary>A linked server is reached with the login mapped to the caller's, which must sign in.</summary>
+    public void CheckLinkedLogin(Session s, string serverName)
+    {
+        if (!IsLinkedServer(s, serverName)) return;
+        using var cmd = new NpgsqlCommand(@"SELECT remote_user, remote_password FROM tsql.linked_logins WHERE lower(server) = lower($1)
+            AND (local_login IS NULL OR lower(local_login) = lower($2)) ORDER BY local_login NULLS LAST LIMIT 1", s.Pg);
+        cmd.Parameters.AddWithValue(serverName);
+        cmd.Parameters.AddWithValue(s.Login);
+        using var r = cmd.ExecuteReader();
+        if (!r.Read()) return;
+        string user = r.IsDBNull(0) ? s.Login : r.GetString(0), password = r.IsDBNull(1) ? "" : r.GetString(1);
+        r.Close();
+        if (!CheckLogin(user, password)) throw new TsqlException(18456, 14, $"Login failed for user '{user}'.");
+    }
+
     public void DropLinkedServer(Session s, string name)
     {
         if (Execute(s, "DELETE FROM tsql.servers WHERE lower(name) = lower($1)", name) == 0)

@@ -158,6 +158,11 @@ public partial class Session : IDisposable
             ErrorValue = t.Number;
             throw t;
         }
+        catch (Exception e) when (e is not (BreakSignal or ContinueSignal or ReturnSignal or NpgsqlException))
+        {
+            ErrorValue = 50000;
+            throw new TsqlException(50000, 16, "The SQL Server stand-in failed: " + e.Message) { Line = statement.StartLine, Procedure = procedure };
+        }
     }
 
     void ExecuteStatement(TSqlStatement statement)

@@ -232,7 +232,10 @@ public partial class Session
         {
             var parameter = body.Parameters[i];
             string pname = parameter.VariableName.Value;
+            string callerDb = Database;
+            Database = Server.Catalog.DatabaseName(this, dbName) ?? Database;
             string type = TypeText(parameter.DataType);
+            Database = callerDb;
             ExecuteParameter arg = args.FirstOrDefault(a => a.Variable != null && a.Variable.Name.Equals(pname, StringComparison.OrdinalIgnoreCase))
                 ?? (i < args.Count && args[i].Variable == null ? args[i] : null);
             object value;

@@ -39,6 +39,7 @@ public class Translator
         string server = name.ServerIdentifier?.Value;
         if (server != null && !session.Server.IsThisServer(server))
             throw new TsqlException(7202, 11, $"Could not find server '{server}' in sys.servers. Verify that the correct server name was specified.");
+        if (server != null) session.Server.Catalog.CheckLinkedLogin(session, server);
         if (schema != null && schema.Equals("sys", StringComparison.OrdinalIgnoreCase))
             return SystemView(db ?? session.Database, baseName);
         if (schema != null && schema.Equals("INFORMATION_SCHEMA", StringComparison.OrdinalIgnoreCase))
@@ -546,7 +547,7 @@ public class Translator
         return Schema(null) + "." + Id(f.FunctionName) + "(" + All() + ")";
     }
 
-    static string DatePart(ScalarExpression e) => e is ColumnReferenceExpression c ? c.MultiPartIdentifier.Identifiers.Last().Value.ToLowerInvariant() : ((StringLiteral)e).Value.ToLowerInvariant();
+    static string DatePart(ScalarExpression e) => e is ColumnReferenceExpression c ? c.MultiPartIdentifier.Identifiers.Last().Value.ToLowerInvariant() : ((Literal)e).Value.ToLowerInvariant();
 
     // ------------------------------------------------------------------ predicates
     public string Bool(BooleanExpression b)
