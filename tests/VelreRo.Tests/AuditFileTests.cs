@@ -11,23 +11,9 @@ namespace VelreRo.Tests
     /// <summary>VelreRo's jobs on audit files, run through its main window's own methods.</summary>
     public class AuditFileTests
     {
-        static readonly Assembly VelreRo = Assembly.Load("VelreRo");
-
-        internal static Server Connected()
-        {
-            var server = StartupTests.MainServer();
-            if (!server.Connected) server.Connect(@".\" + StandIn.Instance, "master", "sa", StandIn.SaPassword);
-            server.Execute("use master");
-            return server;
-        }
-
-        internal static System.Windows.Forms.Form MainWindow() => (System.Windows.Forms.Form)Activator.CreateInstance(VelreRo.GetType("VelreRo.Main"), true);
-
-        internal static object Call(object main, string method, params object[] args)
-        {
-            try { return main.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).Invoke(main, args); }
-            catch (TargetInvocationException e) { throw e.InnerException; }
-        }
+        internal static Server Connected() => AuditFile.Connected();
+        internal static System.Windows.Forms.Form MainWindow() => AuditFile.MainWindow();
+        internal static void Create(Server server, string db) => AuditFile.Create(server, db);
 
         internal static DataRow ListRow(string db)
         {
@@ -36,12 +22,6 @@ namespace VelreRo.Tests
                 var grid = (Grid)main.GetType().GetField("databases", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
                 return ((DataTable)grid.DataSource).AsEnumerable().SingleOrDefault(r => (string)r["DbName"] == db);
             }
-        }
-
-        internal static void Create(Server server, string db)
-        {
-            server.Execute($"if exists (select * from sys.databases where name = '{db}') drop database {db}");
-            using (var main = MainWindow()) Call(main, "CreateDb", db);
         }
 
         [Fact]
