@@ -1,4 +1,3 @@
-using Torbeto.Domain.Data;
 using Torbeto.Domain;
 
 public class AdtPlanData

@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using System.Data;
 using LantaVio;
-using LantaVio.Extensions;
-using LantaVio.Mvc.WidgetHelper;
 using log4net;
 using System.Collections.Generic;
 

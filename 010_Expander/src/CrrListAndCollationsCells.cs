@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Torbeto.Domain;
 using System.Data;
-using Torbeto.CompanyManager;
 using LantaVio;
 
 public class CrrListAndCollationsCells : IFieldRefresh

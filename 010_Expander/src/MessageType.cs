@@ -4,4 +4,4 @@ using System.Web.UI;
 /// <summary>
 /// Kind of message shown to the user.
 /// </summary>
-public enum MessageType { ErrorMessage, InfoMessage };
+public enum MessageType { Error, Info, Issue, Valid };

@@ -4,7 +4,6 @@ using Torbeto.Domain;
 using Torbeto.Repository.MsSql;
 using LantaVio;
 using Torbeto.Domain.SgnDstValuation;
-using Torbeto.Domain.Repositories;
 
 
 /// <summary>
@@ -32,7 +31,7 @@ public class SlcCalculationCells : IFieldRefresh
     /// </summary>
     public string CalculateSelectionSize(CellAttributes cellAttributes)
     {
-        Account account = AccountRepository.Find(cellAttributes.RowId);
+        Account account = Repositories.AccountRepository.Find(cellAttributes.RowId);
         if (account.Accumulative)
         {
             return "-";

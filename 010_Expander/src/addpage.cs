@@ -1,6 +1,4 @@
 using LantaVio;
-using LantaVio.Extensions;
-using LantaVio.Mvc.WidgetHelper;
 
 public class AddPage : TorbetoPage
 {

@@ -2,10 +2,10 @@ using System;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
-using System.Web.UI.SessionState;
 using System.Web.UI.WebControls;
 using System.Data;
 using Expander;
+using LantaVio;
 
 public partial class Content : AddPage, IExpandablePage
 {

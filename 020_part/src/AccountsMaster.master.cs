@@ -404,6 +404,15 @@ public partial class Master_AccountsMaster : System.Web.UI.MasterPage, IExpandab
         ";
     }
 
+    /// <summary>
+    /// Titles the page with the code and name of the working paper it was opened for.
+    /// </summary>
+    void bindDocumentTitle()
+    {
+        var row = DbServer.Main.GetDataRow(SQLDocumentDescription(Page.Request.QueryString["docCode"]));
+        if (row != null) Page.Title = "TORBETO - " + row["Description"];
+    }
+
     string SQLDocumentDescription(string docCode)
     {
         return string.Format(@"

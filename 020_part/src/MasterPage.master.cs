@@ -134,6 +134,15 @@ public partial class Master_MasterPage : System.Web.UI.MasterPage
 			", DbServer.Main.DatabaseName);
     }
 
+    /// <summary>
+    /// Shows the code and name of the working paper the page was opened for.
+    /// </summary>
+    void bindDocumentTitle()
+    {
+        var row = DbServer.Main.GetDataRow(SQLDocumentDescription(Page.Request.QueryString["docCode"]));
+        if (row != null) lblDocTitle.Text = row["Description"].ToString();
+    }
+
     string SQLDocumentDescription(string docCode)
     {
         return string.Format(@"

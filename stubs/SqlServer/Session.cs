@@ -161,6 +161,7 @@ public partial class Session : IDisposable
         catch (Exception e) when (e is not (BreakSignal or ContinueSignal or ReturnSignal or NpgsqlException))
         {
             ErrorValue = 50000;
+            Console.Error.WriteLine(e);
             throw new TsqlException(50000, 16, "The SQL Server stand-in failed: " + e.Message) { Line = statement.StartLine, Procedure = procedure };
         }
     }

@@ -205,6 +205,7 @@ public class Translator
         if (s.UniqueRowFilter == UniqueRowFilter.Distinct) sb.Append("DISTINCT ");
         var names = new List<string>();
         var items = new List<string>();
+        bool hasStar = false;
         foreach (var e in s.SelectElements)
         {
             switch (e)
@@ -219,15 +220,14 @@ public class Translator
                     break;
                 }
                 case SelectStarExpression star:
-                    names = null;
+                    hasStar = true;
                     items.Add(star.Qualifier == null ? "*" : string.Join(".", star.Qualifier.Identifiers.Select(Id)) + ".*");
                     break;
                 case SelectSetVariable:
                     throw new TsqlException(141, 15, "A SELECT statement that assigns a value to a variable must not be combined with data-retrieval operations.");
             }
-            if (names == null && top) { }
         }
-        if (top) OutputNames = names;
+        if (top) OutputNames = hasStar ? null : names;
         sb.Append(string.Join(", ", items));
         if (s.FromClause != null) sb.Append(" FROM ").Append(From(s.FromClause.TableReferences));
         if (s.WhereClause != null) sb.Append(" WHERE ").Append(Bool(s.WhereClause.SearchCondition));

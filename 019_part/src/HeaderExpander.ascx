@@ -1,0 +1,3 @@
+<%@ Control Language="C#" AutoEventWireup="true" CodeFile="HeaderExpander.ascx.cs" Inherits="HeaderExpander" %>
+<asp:ImageButton ID="ibPlus" runat="server" ImageUrl="~/Images/plus.png" ToolTip="Išskleisti viską" OnClick="ibPlus_Click" />
+<asp:ImageButton ID="ibMinus" runat="server" ImageUrl="~/Images/minus.png" ToolTip="Suskleisti viską" OnClick="ibMinus_Click" />
