@@ -1,0 +1,59 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using System.Web;
+
+namespace Torbeto.Tests
+{
+    /// <summary>A browser of the started site (Web/start.sh): it keeps cookies and posts forms back with their state.</summary>
+    public class Browser
+    {
+        public static string Site => Environment.GetEnvironmentVariable("WEB_URL") ?? "http://127.0.0.1:8080";
+        readonly HttpClient client;
+        public string Url, Html;
+        public HttpStatusCode Status;
+
+        public Browser()
+        {
+            client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = true }) { Timeout = TimeSpan.FromMinutes(3) };
+        }
+
+        void Read(HttpResponseMessage response)
+        {
+            Status = response.StatusCode;
+            Url = response.RequestMessage.RequestUri.PathAndQuery;
+            Html = response.Content.ReadAsStringAsync().Result;
+        }
+
+        public Browser Get(string path)
+        {
+            Read(client.GetAsync(Site + path).Result);
+            return this;
+        }
+
+        /// <summary>Posts the page's form with its hidden fields, the given fields and the pressed button.</summary>
+        public Browser Post(IDictionary<string, string> fields)
+        {
+            var form = Regex.Matches(Html, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\"")
+                .Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => HttpUtility.HtmlDecode(m.Groups[2].Value));
+            foreach (var f in fields) form[f.Key] = f.Value;
+            string action = HttpUtility.HtmlDecode(Regex.Match(Html, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value);
+            var target = new Uri(new Uri(Site + Url), action);
+            Read(client.PostAsync(target, new FormUrlEncodedContent(form)).Result);
+            return this;
+        }
+
+        /// <summary>The text of the element with this id, tags stripped.</summary>
+        public string Text(string id)
+        {
+            var m = Regex.Match(Html, "id=\"[^\"]*" + id + "\"[^>]*>(.*?)</", RegexOptions.Singleline);
+            return m.Success ? HttpUtility.HtmlDecode(Regex.Replace(m.Groups[1].Value, "<[^>]+>", "")).Trim() : null;
+        }
+
+        public Browser LogIn(string db, string user, string password) =>
+            Get("/Login/Login.aspx").Post(new Dictionary<string, string> { { "txtDBName", db }, { "txtUserId", user }, { "txtPassword", password }, { "txtLogin", "Prisijungti" } });
+    }
+}
