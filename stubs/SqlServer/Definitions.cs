@@ -77,6 +77,9 @@ public partial class Session
             case AlterDatabaseSetStatement a:
                 if (catalog.DatabaseName(this, a.DatabaseName.Value) == null)
                     throw new TsqlException(5011, 14, $"User does not have permission to alter database '{a.DatabaseName.Value}', the database does not exist, or the database is not in a state that allows access checks.");
+                // SINGLE_USER or RESTRICTED_USER WITH ROLLBACK IMMEDIATE ends the other connections to it.
+                if (a.Termination != null && a.Termination.ImmediateRollback)
+                    Server.EndSessions(a.DatabaseName.Value, this);
                 break;
             case AlterDatabaseStatement: break;
             case BackupDatabaseStatement b: Backups.Backup(this, b); break;

@@ -116,6 +116,15 @@ public class Server
         }
     }
 
+    public void EndSessions(string db, Session except)
+    {
+        foreach (var s in sessions.Keys.Where(s => s != except && s.Database.Equals(db, StringComparison.OrdinalIgnoreCase)).ToList())
+        {
+            Remove(s);
+            s.End?.Invoke();
+        }
+    }
+
     public void Add(Session s) => sessions[s] = 0;
     public void Remove(Session s) => sessions.TryRemove(s, out _);
 
@@ -219,7 +228,7 @@ class Connection
             writer.Flush(0x04);
             return false;
         }
-        session = new Session(server, login, db);
+        session = new Session(server, login, db) { End = () => client.Dispose() };
         server.Add(session);
         writer.EnvChange(1, db, "master");
         writer.Message(false, 5701, 2, 0, $"Changed database context to '{db}'.", server.ServerName, "", 1);

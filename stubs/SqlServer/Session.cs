@@ -58,6 +58,8 @@ public partial class Session : IDisposable
     public NpgsqlConnection Pg;
     public string Login;
     public string Database;
+    /// <summary>Closes the client's connection (ALTER DATABASE ... WITH ROLLBACK IMMEDIATE).</summary>
+    public Action End;
     public Scope Scope = new();
     public TsqlException CurrentError;
     public object LastIdentity;

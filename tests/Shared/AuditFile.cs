@@ -24,7 +24,7 @@ namespace Torbeto.Tests
 
         public static void Create(Server server, string db)
         {
-            server.Execute($"if exists (select * from sys.databases where name = '{db}') drop database {db}");
+            server.Execute($"if exists (select * from sys.databases where name = '{db}') begin alter database {db} set single_user with rollback immediate drop database {db} end");
             using (var main = MainWindow())
             {
                 try { main.GetType().GetMethod("CreateDb", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(main, new object[] { db }); }
