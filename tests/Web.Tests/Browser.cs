@@ -53,6 +53,14 @@ namespace Torbeto.Tests
             return m.Success ? HttpUtility.HtmlDecode(Regex.Replace(m.Groups[1].Value, "<[^>]+>", "")).Trim() : null;
         }
 
+        /// <summary>Calls a web method as the pages' script proxies do: JSON in, JSON out.</summary>
+        public string Call(string service, string method, string json)
+        {
+            var response = client.PostAsync(Site + "/Services/" + service + ".asmx/" + method, new StringContent(json, System.Text.Encoding.UTF8, "application/json")).Result;
+            Status = response.StatusCode;
+            return response.Content.ReadAsStringAsync().Result;
+        }
+
         public Browser LogIn(string db, string user, string password) =>
             Get("/Login/Login.aspx").Post(new Dictionary<string, string> { { "txtDBName", db }, { "txtUserId", user }, { "txtPassword", password }, { "txtLogin", "Prisijungti" } });
     }

@@ -38,7 +38,7 @@ with DocGroupsTree (Id, ParentId, ReqursiveNo, Sort) as
 	from DocGroups T1
 		join DocGroupsTree T2 on T2.Id = T1.ParentId
 )
-select 0 Id, T1.Id DocGroupId, T1.ParentId DocGroupParentId, T1.ReqursiveNo DocCode, T2.Description, convert(nvarchar (300), '') CntDescription,
+select convert(int, null) Id, T1.Id DocGroupId, T1.ParentId DocGroupParentId, T1.ReqursiveNo DocCode, T2.Description, convert(nvarchar (300), '') CntDescription,
 	0 IsExternal, convert(nvarchar (200), null) WebFrmFlName, 0 HasRsrRmr, convert(nvarchar (500), null) RsrRmrAdtConclusion,
 	convert(nvarchar (500), null) RsrRmrAdtReport, convert(nvarchar (500), null) RsrRmrLtrDirection, convert(nvarchar (500), null) Comment,
 	convert(nvarchar (500), null) Conclusion, T1.Sort, 1 [Group]

@@ -1,0 +1,92 @@
+using System;
+using Optimum.Library;
+using Xunit;
+
+namespace Torbeto.Tests
+{
+    /// <summary>The web methods a working paper's cells call, as the browser calls them after login.</summary>
+    public class ServiceTests
+    {
+        static readonly Server server = Build();
+
+        static Server Build()
+        {
+            var server = AuditFile.Connected();
+            AuditFile.Create(server, "AuditCells");
+            server.Execute("execute AuditCells..spUserIns 'vadovas', 'Vida', 'Vadovė', 1\r\ninsert into AuditCells..CshAudit (Description) values (N'Kasa')");
+            return server;
+        }
+
+        static Browser LoggedIn() => new Browser().LogIn("AuditCells", "vadovas", "vadovas");
+
+        static string Edit(Browser browser, string table, string column, int type, string value, string format, string writeNegative = "false") =>
+            browser.Call("Update", "UpdateValue", "{tableId:'" + table + "',columnId:'" + column + "',rowId:1,type:" + type + ",value:'" + value +
+                "',formatExpression:'" + format + "',oldValue:'',docCode:'1.1',writeNegative:'" + writeNegative + "',documentId:null}");
+
+        [Fact]
+        public void EditingACellSavesTheValueAndLogsIt()
+        {
+            var browser = LoggedIn();
+            Assert.Equal("{\"d\":\"Patikrinta\"}", Edit(browser, "Documents", "Comment", 0, " Patikrinta ", "{0}"));
+            Assert.Equal("Patikrinta", server.GetDataCell("select Comment from AuditCells..Documents where Id = 1"));
+            Assert.Equal(1, Convert.ToInt32(server.GetDataCell("select count(*) from AuditCells..Log where TableId = 'Documents' and ColumnId = 'Comment' and RowId = 1 and DocumentId = 1")));
+
+            Assert.Equal("{\"d\":\"150,50\"}", Edit(browser, "CshAudit", "IncAmount", 1, "150,5", "{0:0.00}", "true"));
+            Assert.Equal(-150.5m, server.GetDataCell("select IncAmount from AuditCells..CshAudit where Id = 1"));
+            Assert.Equal("{\"d\":\"\"}", Edit(browser, "CshAudit", "IncAmount", 1, "daug", "{0:0.00}"));
+            Assert.Equal(DBNull.Value, server.GetDataCell("select IncAmount from AuditCells..CshAudit where Id = 1"));
+        }
+
+        [Fact]
+        public void TheChangeLogListsEachSavedValueWithItsAuthor()
+        {
+            var browser = LoggedIn();
+            Edit(browser, "CshAudit", "Notes", 0, "Pirma", "{0}");
+            Edit(browser, "CshAudit", "Notes", 0, "Antra", "{0}");
+            var log = browser.Call("LogService", "getLog", "{tableId:'CshAudit',columnId:'Notes',rowId:1}");
+            Assert.Contains("\"userName\":\"Vida Vadovė\",\"value\":\"Pirma\"", log);
+            Assert.Contains("\"value\":\"Antra\"", log);
+        }
+
+        [Fact]
+        public void ACommentIsAddedListedAndDeleted()
+        {
+            var browser = LoggedIn();
+            Assert.Equal("{\"d\":1}", browser.Call("CommentService", "addComment", "{tableId:'CshAudit',columnId:'Description',rowId:1,comment:'Patikrinti',docCode:'1.1'}"));
+            Assert.Equal("{\"d\":1}", browser.Call("CommentService", "addComment", "{tableId:'CshAudit',columnId:'Date',rowId:1,comment:'Grupei',docCode:'1'}"));
+            var comments = browser.Call("CommentService", "getComments", "{tableId:'CshAudit',columnId:'Description',rowId:1}");
+            Assert.Contains("\"comment\":\"Patikrinti\"", comments);
+            Assert.Contains("\"documentId\":1,", comments);
+            Assert.Contains("\"documentId\":null,", browser.Call("CommentService", "getComments", "{tableId:'CshAudit',columnId:'Date',rowId:1}"));
+
+            string dateTime = System.Text.RegularExpressions.Regex.Match(comments, "\"DateTime\":\"([^\"]*)\"").Groups[1].Value.Replace("\\u0027", "'");
+            browser.Call("CommentService", "delComment", "{tableId:'CshAudit',columnId:'Description',rowId:1,dateTime:\"" + dateTime + "\",documentId:1}");
+            Assert.Equal("{\"d\":[]}", browser.Call("CommentService", "getComments", "{tableId:'CshAudit',columnId:'Description',rowId:1}"));
+        }
+
+        [Fact]
+        public void TheSelectListHoldsTheUsers()
+        {
+            Assert.Contains("{\"Text\":\"Vida Vadovė\",\"Value\":\"vadovas\"}", LoggedIn().Call("SelectService", "getList", "{tableName:'Users'}"));
+        }
+
+        [Fact]
+        public void ValuesAreFormattedByTheirType()
+        {
+            var browser = LoggedIn();
+            Assert.Equal("{\"d\":\"1\u00a0234,57\"}", browser.Call("Format", "FormatValue", "{type:1,formatExpression:'{0:#,##0.00}',value:'1234,567'}"));
+            Assert.Equal("{\"d\":\"\"}", browser.Call("Format", "FormatValue", "{type:1,formatExpression:'{0:0.00}',value:'daug'}"));
+            Assert.Equal("{\"d\":\"12,50 %\"}", browser.Call("Format", "FormatValue", "{type:3,formatExpression:'{0}',value:'12,5%'}"));
+            Assert.Equal("{\"d\":\"2026-03-05\"}", browser.Call("Format", "FormatValue", "{type:2,formatExpression:'{0:yyyy}',value:'2026-03-05'}"));
+            Assert.Equal("{\"d\":\"x\"}", browser.Call("Format", "FormatValue", "{type:0,formatExpression:'{0} ',value:' x '}"));
+        }
+
+        [Fact]
+        public void TheHeaderNamesTheFileAndShowsDemoWithoutALicence()
+        {
+            var header = LoggedIn().Get("/Services/HeaderService.asmx/GetHeader").Html;
+            Assert.Contains("\"AuditFileName\":\"AuditCells\"", header);
+            Assert.Contains("\"AuditCompany\":\"DEMO\"", header);
+        }
+    }
+}
