@@ -1,11 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using Optimum.Library;
 using Xunit;
 
 namespace Torbeto.Tests
 {
-    /// <summary>The web methods a working paper's cells call, as the browser calls them after login.</summary>
-    public class ServiceTests
+    /// <summary>A working paper's cells and the web methods they call, as the browser calls them after login.</summary>
+    public class CellTests
     {
         static readonly Server server = Build();
 
@@ -59,9 +61,33 @@ namespace Torbeto.Tests
             Assert.Contains("\"documentId\":1,", comments);
             Assert.Contains("\"documentId\":null,", browser.Call("CommentService", "getComments", "{tableId:'CshAudit',columnId:'Date',rowId:1}"));
 
-            string dateTime = System.Text.RegularExpressions.Regex.Match(comments, "\"DateTime\":\"([^\"]*)\"").Groups[1].Value.Replace("\\u0027", "'");
+            string dateTime = Regex.Match(comments, "\"DateTime\":\"([^\"]*)\"").Groups[1].Value.Replace("\\u0027", "'");
             browser.Call("CommentService", "delComment", "{tableId:'CshAudit',columnId:'Description',rowId:1,dateTime:\"" + dateTime + "\",documentId:1}");
             Assert.Equal("{\"d\":[]}", browser.Call("CommentService", "getComments", "{tableId:'CshAudit',columnId:'Description',rowId:1}"));
+        }
+
+        [Fact]
+        public void ConsolidationLinesAreAddedAndDeletedAndTheirCellsOpenForEditing()
+        {
+            var browser = LoggedIn().Get("/Add/CnsData.aspx?CnsDtTypeId=2");
+            browser.Post(new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$newLine", "Nauja eilutė" } });
+            int id = Convert.ToInt32(server.GetDataCell("select max(Id) from AuditCells..CnsDtLines where CnsDtTypeId = 2"));
+            browser.Call("CommentService", "addComment", "{tableId:'CnsDtLines',columnId:'Note',rowId:" + id + ",comment:'Patikslinti',docCode:'4.9'}");
+            browser.Get("/Add/CnsData.aspx?CnsDtTypeId=2");
+
+            string key = Regex.Match(browser.Html, "id=\"pageName\"[^>]*value=\"([^\"]*)\"|value=\"([^\"]*)\"[^>]*id=\"pageName\"").Value;
+            key = Regex.Match(key, "value=\"([^\"]*)\"").Groups[1].Value;
+            var cells = Regex.Matches(browser.Html, "<td[^>]*data-cell=\"(\\d+)\"[^>]*>");
+            Assert.Equal(4, cells.Count);
+            Assert.Contains("commentedCss", cells[3].Value);
+            Assert.DoesNotContain("commentedCss", cells[2].Value);
+            var attributes = browser.Call("CellService", "getCellAttributes", "{PageCellsKey:'" + key + "',index:" + cells[1].Groups[1].Value + "}");
+            Assert.Contains("\"TableId\":\"CnsDtLines\",\"ColumnId\":\"NoTitle\",\"RowId\":" + id, attributes);
+
+            string delete = Regex.Match(browser.Html, "__doPostBack\\(&#39;([^&]*grdCnsDtLines[^&]+)&#39;").Groups[1].Value;
+            browser.Post(new Dictionary<string, string> { { "__EVENTTARGET", delete }, { "__EVENTARGUMENT", "" } });
+            Assert.Equal(0, Convert.ToInt32(server.GetDataCell("select count(*) from AuditCells..CnsDtLines where CnsDtTypeId = 2")));
+            Assert.DoesNotContain("data-cell", browser.Html);
         }
 
         [Fact]
