@@ -267,7 +267,8 @@ INSERT INTO tsql.databases (name) SELECT 'master' WHERE NOT EXISTS (SELECT 1 FRO
 CREATE SCHEMA IF NOT EXISTS master;
 CREATE SCHEMA IF NOT EXISTS sys;
 
-CREATE OR REPLACE FUNCTION sys.getdate() RETURNS timestamp(3) LANGUAGE sql STABLE AS $$ SELECT localtimestamp(3) $$;
+-- getdate() steps by 1/300 s like datetime, so a value read back over TDS compares equal to the stored one.
+CREATE OR REPLACE FUNCTION sys.getdate() RETURNS timestamp(3) LANGUAGE sql STABLE AS $$ SELECT (to_timestamp(round(extract(epoch FROM localtimestamp) * 300) / 300) AT TIME ZONE 'UTC')::timestamp(3) $$;
 CREATE OR REPLACE FUNCTION sys.suser_sname() RETURNS text LANGUAGE sql STABLE AS $$ SELECT current_setting('tsql.login', true) $$;
 CREATE OR REPLACE FUNCTION sys.db_name() RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT current_setting('tsql.db', true) $$;
 CREATE OR REPLACE FUNCTION sys.serverproperty(p text) RETURNS text LANGUAGE sql IMMUTABLE AS $$
