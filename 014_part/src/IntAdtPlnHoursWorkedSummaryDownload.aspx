@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeFile="IntAdtPlnHoursWorkedSummaryDownload.aspx.cs" Inherits="IntAdtPlnHoursWorkedSummaryDownload" %><%-- The page writes only the CSV: its form, which TorbetoPage needs, renders nothing. --%><form id="form1" runat="server" visible="false"></form>

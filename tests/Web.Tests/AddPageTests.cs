@@ -1,0 +1,30 @@
+using Optimum.Library;
+using Xunit;
+
+namespace Torbeto.Tests
+{
+    /// <summary>The working papers under ~/Add, opened after login.</summary>
+    public class AddPageTests
+    {
+        static readonly Server server = Build();
+
+        static Server Build()
+        {
+            var server = AuditFile.Connected();
+            AuditFile.Create(server, "AuditPages");
+            server.Execute("execute AuditPages..spUserIns 'vadovas', 'Vida', 'Vadovė', 1");
+            return server;
+        }
+
+        static Browser LoggedIn() => new Browser().LogIn("AuditPages", "vadovas", "vadovas");
+
+        [Fact]
+        public void TheHoursWorkedSummaryAddsUpEachWorkersDay()
+        {
+            server.Execute("update AuditPages..AdtProcedures set ExcUserId = 'vadovas', ExcDate = '2026-03-02', ExcDuration = 1.5 where Id in (2, 3)\r\n" +
+                "update AuditPages..AdtProcedures set ExcUserId = 'vadovas', VrfUserId = 'vadovas', VrfDate = '2026-03-03', VrfDuration = 0.5 where Id = 5");
+            var browser = LoggedIn().Get("/Add/IntAdtPlnHoursWorkedSummaryDownload.aspx");
+            Assert.Equal("Darbuotojas;Data;Bendras darbo laikas;Pareigos;\r\nVida Vadovė;2026-03-02;3,00;Vykdytojas;\r\nVida Vadovė;2026-03-03;0,50;Tikrintojas;", browser.Html.TrimEnd());
+        }
+    }
+}
