@@ -1,9 +1,11 @@
 <%@ Page Language="C#" MasterPageFile="~/Master/MasterPage.master" AutoEventWireup="true" CodeFile="Content.aspx.cs" Inherits="Content" %>
 <script runat="server">
     // A row's user lists are bound with the row, before its SQL is set: until then they stay empty.
+    // Mono keeps the connection a data source first opened with, so the lists take the page's.
     protected void sdsUsers_Selecting(object sender, SqlDataSourceSelectingEventArgs e)
     {
         if (string.IsNullOrEmpty(e.Command.CommandText)) e.Cancel = true;
+        else e.Command.Connection.ConnectionString = sdsContent.ConnectionString;
     }
 </script>
 <asp:Content ContentPlaceHolderID="ContentPlaceHolder1" runat="server">

@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Optimum.Library;
 using Xunit;
 
@@ -25,6 +26,18 @@ namespace Torbeto.Tests
                 "update AuditPages..AdtProcedures set ExcUserId = 'vadovas', VrfUserId = 'vadovas', VrfDate = '2026-03-03', VrfDuration = 0.5 where Id = 5");
             var browser = LoggedIn().Get("/Add/IntAdtPlnHoursWorkedSummaryDownload.aspx");
             Assert.Equal("Darbuotojas;Data;Bendras darbo laikas;Pareigos;\r\nVida Vadovė;2026-03-02;3,00;Vykdytojas;\r\nVida Vadovė;2026-03-03;0,50;Tikrintojas;", browser.Html.TrimEnd());
+        }
+
+        [Fact]
+        public void TheRemarksSummaryShowsEachDocumentsRemarksAndTheConclusions()
+        {
+            server.Execute("update AuditPages..Documents set RsrRmrAdtReport = N'Atsargų likutis nepatvirtintas' where Id = 33\r\n" +
+                "update AuditPages..AdtConclusions set Comment = N'Pasirinkta' where No = 2");
+            var html = LoggedIn().Get("/Add/DocRsrRmrSummary.aspx").Html;
+            var text = Regex.Replace(Regex.Replace(html, "<[^>]+>", " "), "\\s+", " ");
+            Assert.Contains("7.1 - Išlygos ir pastabos Auditoriaus išvadoje Išvados nėra Audito ataskaitoje Atsargų likutis nepatvirtintas", text);
+            Assert.Contains("2 Sąlyginė nuomonė Pasirinkta", text);
+            Assert.Contains("1 Besąlyginė nuomonė Išvados nėra", text);
         }
     }
 }
