@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Optimum.Library;
 using Xunit;
@@ -38,6 +40,22 @@ namespace Torbeto.Tests
             Assert.Contains("7.1 - Išlygos ir pastabos Auditoriaus išvadoje Išvados nėra Audito ataskaitoje Atsargų likutis nepatvirtintas", text);
             Assert.Contains("2 Sąlyginė nuomonė Pasirinkta", text);
             Assert.Contains("1 Besąlyginė nuomonė Išvados nėra", text);
+        }
+
+        [Fact]
+        public void TheChangeLogSummaryListsTodaysChangesAndFiltersByDate()
+        {
+            var browser = LoggedIn();
+            browser.Call("Update", "UpdateValue", "{tableId:'Documents',columnId:'Comment',rowId:1,type:0,value:'Suderinta',formatExpression:'{0}',oldValue:'',docCode:'1.1',writeNegative:'false',documentId:null}");
+            var text = Regex.Replace(Regex.Replace(browser.Get("/Add/LogSummary.aspx").Html, "<[^>]+>", " "), "\\s+", " ");
+            Assert.Contains("1.1 - Vidinis audito planas Documents.Comment " + DateTime.Today.ToString("yyyy-MM-dd"), text);
+            Assert.Contains("Vida Vadovė Suderinta", text);
+            Assert.DoesNotContain("Pakeitimų nėra.", text);
+
+            browser.Post(new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$filter$ctl02$dtFrom", DateTime.Today.AddDays(1).ToString("yyyy-MM-dd") },
+                { "ctl00$ContentPlaceHolder1$filter$btnFilter", "Filtruoti" } });
+            Assert.Contains("Pakeitimų nėra.", browser.Html);
+            Assert.DoesNotContain("Suderinta", browser.Html);
         }
     }
 }
