@@ -5,7 +5,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using Torbeto.Domain;
 
-using Torbeto.Domain.Exceptions;
 using LantaVio;
 
 public partial class Add_CommentsSummary : AddPage

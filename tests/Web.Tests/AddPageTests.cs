@@ -57,5 +57,20 @@ namespace Torbeto.Tests
             Assert.Contains("Pakeitimų nėra.", browser.Html);
             Assert.DoesNotContain("Suderinta", browser.Html);
         }
+
+        [Fact]
+        public void TheCommentsSummaryListsCommentsAndDeletesOne()
+        {
+            var browser = LoggedIn();
+            browser.Call("CommentService", "addComment", "{tableId:'Documents',columnId:'Conclusion',rowId:2,comment:'Trūksta parašo',docCode:'1.2'}");
+            var text = Regex.Replace(Regex.Replace(browser.Get("/Add/CommentsSummary.aspx").Html, "<[^>]+>", " "), "\\s+", " ");
+            Assert.Contains("1.2 - Darbo laiko planas [Documents].[Conclusion] " + DateTime.Today.ToString("yyyy-MM-dd"), text);
+            Assert.Contains("Vida Vadovė Trūksta parašo", text);
+
+            string delete = Regex.Match(browser.Html, "<input type=\"image\" name=\"([^\"]*rDocuments[^\"]*)\"").Groups[1].Value;
+            browser.Post(new Dictionary<string, string> { { delete + ".x", "1" }, { delete + ".y", "1" } });
+            Assert.Contains("Komentarų nėra.", browser.Html);
+            Assert.Equal(0, Convert.ToInt32(server.GetDataCell("select count(*) from AuditPages..Comments where ColumnId = '[Conclusion]'")));
+        }
     }
 }
