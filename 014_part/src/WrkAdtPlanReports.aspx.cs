@@ -114,21 +114,4 @@ public partial class WrkAdtPlan : AddPage
         }
     }
     #endregion
-
-
-    protected global::System.Web.Profile.DefaultProfile Profile
-    {
-        get
-        {
-            return ((global::System.Web.Profile.DefaultProfile)(this.Context.Profile));
-        }
-    }
-
-    protected global::ASP.global_asax ApplicationInstance
-    {
-        get
-        {
-            return ((global::ASP.global_asax)(this.Context.ApplicationInstance));
-        }
-    }
 }

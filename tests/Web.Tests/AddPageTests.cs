@@ -72,5 +72,20 @@ namespace Torbeto.Tests
             Assert.Contains("Komentarų nėra.", browser.Html);
             Assert.Equal(0, Convert.ToInt32(server.GetDataCell("select count(*) from AuditPages..Comments where ColumnId = '[Conclusion]'")));
         }
+
+        [Fact]
+        public void TheWorkPlanAddsAndDeletesRowsAndNamesTheirUsersAndDocuments()
+        {
+            server.Execute("insert into AuditPages..WrkAdtPlan (No, WrkDescription, ExcUserId, DocumentId) values (1, N'Planuoti', 'vadovas', 2)");
+            var browser = LoggedIn().Get("/Add/WrkAdtPlan.aspx");
+            Assert.Contains("1 Planuoti Vida Vadovė 1.2 - Darbo laiko planas Šalinti", Regex.Replace(Regex.Replace(browser.Html, "<[^>]+>", " "), "\\s+", " "));
+
+            browser.Post(new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$btnInsert", "Nauja eilutė" } });
+            Assert.Equal(2, Convert.ToInt32(server.GetDataCell("select max(No) from AuditPages..WrkAdtPlan")));
+
+            string delete = Regex.Match(browser.Html, "__doPostBack\\(&#39;([^&]*grdWrkAdtPlan[^&]+)&#39;").Groups[1].Value;
+            browser.Post(new Dictionary<string, string> { { "__EVENTTARGET", delete }, { "__EVENTARGUMENT", "" } });
+            Assert.Equal("2", server.GetDataCell("select convert(varchar (10), No) from AuditPages..WrkAdtPlan"));
+        }
     }
 }
