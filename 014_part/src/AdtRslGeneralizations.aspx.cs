@@ -35,10 +35,6 @@ public partial class AdtRslGeneralizations : AddPage
 		}
 	}
 
-	protected DefaultProfile Profile { get { return Context.Profile as DefaultProfile; } }
-
-	protected global_asax ApplicationInstance { get { return Context.ApplicationInstance as global_asax; } }
-
 	#endregion
 		
 	#region Methods

@@ -87,5 +87,16 @@ namespace Torbeto.Tests
             browser.Post(new Dictionary<string, string> { { "__EVENTTARGET", delete }, { "__EVENTARGUMENT", "" } });
             Assert.Equal("2", server.GetDataCell("select convert(varchar (10), No) from AuditPages..WrkAdtPlan"));
         }
+
+        [Fact]
+        public void TheResultsGeneralizationGroupsAFieldsProceduresByAssertion()
+        {
+            server.Execute("update AuditPages..AdtProcedures set Sum = 1250.5, Comment = N'Patikrinta' where Id = 2");
+            var html = LoggedIn().Get("/Add/AdtRslGeneralizations.aspx?AdtFieldId=1").Html;
+            var text = Regex.Replace(Regex.Replace(html, "<[^>]+>", " "), "\\s+", " ");
+            Assert.Contains("1 Egzistavimas 5.1.1 - Ilgalaikis turtas - audito programa 1 250,50 Patikrinta Neužpildytas ADD Išvada", text);
+            Assert.Contains("2 Įvertinimas ir paskirstymas 5.1.1 - Ilgalaikis turtas - audito programa Neužpildytas ADD Neužpildytas ADD Neužpildytas ADD", text);
+            Assert.Contains("rowspan='3'", html);
+        }
     }
 }
