@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
-using System.Web.UI.SessionState;
 using System.Web.UI.WebControls;
 using System.Data;
 using LantaVio;

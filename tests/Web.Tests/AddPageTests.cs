@@ -98,5 +98,24 @@ namespace Torbeto.Tests
             Assert.Contains("2 Įvertinimas ir paskirstymas 5.1.1 - Ilgalaikis turtas - audito programa Neužpildytas ADD Neužpildytas ADD Neužpildytas ADD", text);
             Assert.Contains("rowspan='3'", html);
         }
+
+        [Fact]
+        public void TheCashAuditRecalculatesItsSumsWhenAQuantityIsSaved()
+        {
+            server.Execute("update AuditPages..CshAudit set IncAmount = 100 where Id = 1\r\nupdate AuditPages..CshNotes set Quantity = null");
+            var browser = LoggedIn().Get("/Add/CshAudit.aspx");
+            var text = Regex.Replace(Regex.Replace(browser.Html, "<[^>]+>", " "), "\\s+", " ");
+            Assert.Contains("Kasos pajamos 100,00 Kupiūrų suma 0,00 Skirtumas 100,00", text);
+
+            int id = Convert.ToInt32(server.GetDataCell("select Id from AuditPages..CshNotes where Amount = 20"));
+            string key = Regex.Match(browser.Html, "id=\"pageName\"[^>]*value=\"([^\"]*)\"").Groups[1].Value;
+            int index = 0;
+            while (!browser.Call("CellService", "getCellAttributes", "{PageCellsKey:'" + key + "',index:" + index + "}")
+                .Contains("\"TableId\":\"CshNotes\",\"ColumnId\":\"Quantity\",\"RowId\":" + id + ",")) index++;
+            browser.Call("Update", "UpdateValue", "{tableId:'CshNotes',columnId:'Quantity',rowId:" + id + ",type:1,value:'3',formatExpression:'{0}',oldValue:'',docCode:'4.7',writeNegative:'false',documentId:null}");
+            var values = browser.Call("CellService", "getRelatedCellsValues", "{PageCellsKey:'" + key + "',index:" + index + "}");
+            Assert.Contains("\"Value\":\"60,00\"", values);
+            Assert.Contains("\"Value\":\"40,00\"", values);
+        }
     }
 }
