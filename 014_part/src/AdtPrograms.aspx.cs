@@ -3,7 +3,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Torbeto.Domain;
-using Torbeto.Domain.Resources;
 using Torbeto.Service;
 using Torbeto.Domain.Types;
 using ASP;
@@ -36,9 +35,6 @@ public partial class AdtPrograms : AddPage, IExpandablePage
         }
     }
 
-	protected DefaultProfile Profile { get { return Context.Profile as DefaultProfile; } }
-
-	protected global_asax ApplicationInstance { get { return Context.ApplicationInstance as global_asax; } }
 	#endregion
 
 	#region Methods

@@ -117,5 +117,23 @@ namespace Torbeto.Tests
             Assert.Contains("\"Value\":\"60,00\"", values);
             Assert.Contains("\"Value\":\"40,00\"", values);
         }
+
+        [Fact]
+        public void TheAuditProgrammeShowsGroupTotalsAndExpandsAGroup()
+        {
+            server.Execute("update AuditPages..AdtProcedures set ExcUserId = 'vadovas', ExcDate = '2026-03-02', ExcDuration = 2 where Id = 2\r\n" +
+                "update AuditPages..AdtProcedures set ExcDuration = 1.5 where Id = 3");
+            var browser = LoggedIn().Get("/Add/AdtPrograms.aspx?AdtFieldId=1&DocumentId=24");
+            var text = Regex.Replace(Regex.Replace(browser.Html, "<[^>]+>", " "), "\\s+", " ");
+            Assert.Contains("1 Ilgalaikio turto procedūros 3,5 3,5 2026-03-02", text);
+            Assert.DoesNotContain("Patikrinti ilgalaikio turto", text);
+
+            string expand = Regex.Match(browser.Html, "name=\"([^\"]*\\$imageButton)\"").Groups[1].Value;
+            browser.Post(new Dictionary<string, string> { { expand + ".x", "1" }, { expand + ".y", "1" } });
+            text = Regex.Replace(Regex.Replace(browser.Html, "<[^>]+>", " "), "\\s+", " ");
+            Assert.Contains("1.1 Patikrinti ilgalaikio turto", text);
+            Assert.Contains("5.1.1 - Ilgalaikis turtas - audito programa Egzistavimas Vida Vadovė", text);
+            Assert.Contains("Iš viso 3,5 3,5 2026-03-02", text);
+        }
     }
 }
