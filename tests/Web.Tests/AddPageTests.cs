@@ -135,5 +135,22 @@ namespace Torbeto.Tests
             Assert.Contains("5.1.1 - Ilgalaikis turtas - audito programa Egzistavimas Vida Vadovė", text);
             Assert.Contains("Iš viso 3,5 3,5 2026-03-02", text);
         }
+
+        [Fact]
+        public void TheWorkingTimePlanShowsEveryFieldsGroupAndExpandsOne()
+        {
+            server.Execute("update AuditPages..AdtProcedures set VrfUserId = 'vadovas', VrfDuration = 0.5 where Id = 5");
+            var browser = LoggedIn().Get("/Add/WrkTmPlan.aspx");
+            var text = Regex.Replace(Regex.Replace(browser.Html, "<[^>]+>", " "), "\\s+", " ");
+            Assert.Contains("1 Ilgalaikio turto procedūros", text);
+            Assert.Contains("2 Pinigų procedūros 1,5", text);
+            Assert.DoesNotContain("Gauti banko patvirtinimus", text);
+
+            var expanders = Regex.Matches(browser.Html, "name=\"([^\"]*\\$imageButton)\"");
+            browser.Post(new Dictionary<string, string> { { expanders[1].Groups[1].Value + ".x", "1" }, { expanders[1].Groups[1].Value + ".y", "1" } });
+            text = Regex.Replace(Regex.Replace(browser.Html, "<[^>]+>", " "), "\\s+", " ");
+            Assert.Contains("2.1 Gauti banko patvirtinimus Pinigai", text);
+            Assert.Contains("Vida Vadovė", text);
+        }
     }
 }
