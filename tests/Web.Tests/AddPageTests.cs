@@ -152,5 +152,22 @@ namespace Torbeto.Tests
             Assert.Contains("2.1 Gauti banko patvirtinimus Pinigai", text);
             Assert.Contains("Vida Vadovė", text);
         }
+
+        [Fact]
+        public void TheInternalAuditPlanTotalsTheProceduresAndFiltersByWhoDoesThem()
+        {
+            server.Execute("update AuditPages..AdtProcedures set ExcUserId = null, ExcDuration = null\r\nupdate AuditPages..AdtProcedures set ExcUserId = 'vadovas', ExcDuration = 4 where Id = 3");
+            var browser = LoggedIn().Get("/Add/IntAdtPlan.aspx");
+            var text = Regex.Replace(Regex.Replace(browser.Html, "<[^>]+>", " "), "\\s+", " ");
+            Assert.Contains("1 Ilgalaikio turto procedūros 3,5 4,0", text);
+            Assert.Contains("2 Pinigų procedūros", text);
+            Assert.Contains("Iš viso 5,0 4,0", text);
+
+            browser.Post(new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$filter$ctl02$ddlExcUser", "vadovas" },
+                { "ctl00$ContentPlaceHolder1$filter$btnFilter", "Filtruoti" } });
+            text = Regex.Replace(Regex.Replace(browser.Html, "<[^>]+>", " "), "\\s+", " ");
+            Assert.Contains("1 Ilgalaikio turto procedūros", text);
+            Assert.DoesNotContain("2 Pinigų procedūros", text);
+        }
     }
 }
