@@ -169,5 +169,16 @@ namespace Torbeto.Tests
             Assert.Contains("1 Ilgalaikio turto procedūros", text);
             Assert.DoesNotContain("2 Pinigų procedūros", text);
         }
+
+        [Fact]
+        public void AWorkingPaperShowsItsDocumentsTitleCommentConclusionAndRemarks()
+        {
+            server.Execute("update AuditPages..Documents set Comment = N'Peržiūrėti', Conclusion = N'Tvarkinga', HasRsrRmr = 1, RsrRmrAdtConclusion = N'Be išlygų' where Id = 22");
+            var html = LoggedIn().Get("/Add/CnsData.aspx?CnsDtTypeId=1&docCode=4.9").Html;
+            var text = Regex.Replace(Regex.Replace(html, "<[^>]+>", " "), "\\s+", " ");
+            Assert.Contains("4.9 Konsolidavimo duomenys", text);
+            Assert.Contains("Komentaras Peržiūrėti Išvada Tvarkinga", text);
+            Assert.Contains("Išlygos ir pastabos Auditoriaus išvadoje Be išlygų Audito ataskaitoje", text);
+        }
     }
 }
