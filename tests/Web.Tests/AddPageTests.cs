@@ -180,5 +180,20 @@ namespace Torbeto.Tests
             Assert.Contains("Komentaras Peržiūrėti Išvada Tvarkinga", text);
             Assert.Contains("Išlygos ir pastabos Auditoriaus išvadoje Be išlygų Audito ataskaitoje", text);
         }
+
+        [Fact]
+        public void TheMemorandumListsEachDocumentsMarkedQuestions()
+        {
+            server.Execute("update AuditPages..Questionaries set Comment = N'Pasirašyta sausio 10 d.' where Id = 2");
+            var browser = LoggedIn().Get("/Add/Memorandum.aspx");
+            var text = Regex.Replace(Regex.Replace(browser.Html, "<[^>]+>", " "), "\\s+", " ");
+            Assert.Contains("Audito sutarties klausimynas Nr. Klausimas Komentaras 1 Sutarties sąlygos Vidaus kontrolės klausimynas", text);
+
+            string expand = Regex.Match(browser.Html, "name=\"([^\"]*rptIntCstData[^\"]*\\$imageButton)\"").Groups[1].Value;
+            browser.Post(new Dictionary<string, string> { { expand + ".x", "1" }, { expand + ".y", "1" } });
+            text = Regex.Replace(Regex.Replace(browser.Html, "<[^>]+>", " "), "\\s+", " ");
+            Assert.Contains("1.1 Ar pasirašyta audito sutartis? Pasirašyta sausio 10 d.", text);
+            Assert.DoesNotContain("Ar sutartyje nurodyta audito apimtis?", text);
+        }
     }
 }
