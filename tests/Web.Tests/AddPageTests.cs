@@ -35,8 +35,7 @@ namespace Torbeto.Tests
         {
             server.Execute("update AuditPages..Documents set RsrRmrAdtReport = N'Atsargų likutis nepatvirtintas' where Id = 33\r\n" +
                 "update AuditPages..AdtConclusions set Comment = N'Pasirinkta' where No = 2");
-            var html = LoggedIn().Get("/Add/DocRsrRmrSummary.aspx").Html;
-            var text = Regex.Replace(Regex.Replace(html, "<[^>]+>", " "), "\\s+", " ");
+            var text = LoggedIn().Get("/Add/DocRsrRmrSummary.aspx").PlainText;
             Assert.Contains("7.1 - Išlygos ir pastabos Auditoriaus išvadoje Išvados nėra Audito ataskaitoje Atsargų likutis nepatvirtintas", text);
             Assert.Contains("2 Sąlyginė nuomonė Pasirinkta", text);
             Assert.Contains("1 Besąlyginė nuomonė Išvados nėra", text);
@@ -47,7 +46,7 @@ namespace Torbeto.Tests
         {
             var browser = LoggedIn();
             browser.Call("Update", "UpdateValue", "{tableId:'Documents',columnId:'Comment',rowId:1,type:0,value:'Suderinta',formatExpression:'{0}',oldValue:'',docCode:'1.1',writeNegative:'false',documentId:null}");
-            var text = Regex.Replace(Regex.Replace(browser.Get("/Add/LogSummary.aspx").Html, "<[^>]+>", " "), "\\s+", " ");
+            var text = browser.Get("/Add/LogSummary.aspx").PlainText;
             Assert.Contains("1.1 - Vidinis audito planas Documents.Comment " + DateTime.Today.ToString("yyyy-MM-dd"), text);
             Assert.Contains("Vida Vadovė Suderinta", text);
             Assert.DoesNotContain("Pakeitimų nėra.", text);
@@ -63,7 +62,7 @@ namespace Torbeto.Tests
         {
             var browser = LoggedIn();
             browser.Call("CommentService", "addComment", "{tableId:'Documents',columnId:'Conclusion',rowId:2,comment:'Trūksta parašo',docCode:'1.2'}");
-            var text = Regex.Replace(Regex.Replace(browser.Get("/Add/CommentsSummary.aspx").Html, "<[^>]+>", " "), "\\s+", " ");
+            var text = browser.Get("/Add/CommentsSummary.aspx").PlainText;
             Assert.Contains("1.2 - Darbo laiko planas [Documents].[Conclusion] " + DateTime.Today.ToString("yyyy-MM-dd"), text);
             Assert.Contains("Vida Vadovė Trūksta parašo", text);
 
@@ -78,7 +77,7 @@ namespace Torbeto.Tests
         {
             server.Execute("insert into AuditPages..WrkAdtPlan (No, WrkDescription, ExcUserId, DocumentId) values (1, N'Planuoti', 'vadovas', 2)");
             var browser = LoggedIn().Get("/Add/WrkAdtPlan.aspx");
-            Assert.Contains("1 Planuoti Vida Vadovė 1.2 - Darbo laiko planas Šalinti", Regex.Replace(Regex.Replace(browser.Html, "<[^>]+>", " "), "\\s+", " "));
+            Assert.Contains("1 Planuoti Vida Vadovė 1.2 - Darbo laiko planas Šalinti", browser.PlainText);
 
             browser.Post(new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$btnInsert", "Nauja eilutė" } });
             Assert.Equal(2, Convert.ToInt32(server.GetDataCell("select max(No) from AuditPages..WrkAdtPlan")));
@@ -92,11 +91,11 @@ namespace Torbeto.Tests
         public void TheResultsGeneralizationGroupsAFieldsProceduresByAssertion()
         {
             server.Execute("update AuditPages..AdtProcedures set Sum = 1250.5, Comment = N'Patikrinta' where Id = 2");
-            var html = LoggedIn().Get("/Add/AdtRslGeneralizations.aspx?AdtFieldId=1").Html;
-            var text = Regex.Replace(Regex.Replace(html, "<[^>]+>", " "), "\\s+", " ");
+            var browser = LoggedIn().Get("/Add/AdtRslGeneralizations.aspx?AdtFieldId=1");
+            var text = browser.PlainText;
             Assert.Contains("1 Egzistavimas 5.1.1 - Ilgalaikis turtas - audito programa 1 250,50 Patikrinta Neužpildytas ADD Išvada", text);
             Assert.Contains("2 Įvertinimas ir paskirstymas 5.1.1 - Ilgalaikis turtas - audito programa Neužpildytas ADD Neužpildytas ADD Neužpildytas ADD", text);
-            Assert.Contains("rowspan='3'", html);
+            Assert.Contains("rowspan='3'", browser.Html);
         }
 
         [Fact]
@@ -104,11 +103,11 @@ namespace Torbeto.Tests
         {
             server.Execute("update AuditPages..CshAudit set IncAmount = 100 where Id = 1\r\nupdate AuditPages..CshNotes set Quantity = null");
             var browser = LoggedIn().Get("/Add/CshAudit.aspx");
-            var text = Regex.Replace(Regex.Replace(browser.Html, "<[^>]+>", " "), "\\s+", " ");
+            var text = browser.PlainText;
             Assert.Contains("Kasos pajamos 100,00 Kupiūrų suma 0,00 Skirtumas 100,00", text);
 
             int id = Convert.ToInt32(server.GetDataCell("select Id from AuditPages..CshNotes where Amount = 20"));
-            string key = Regex.Match(browser.Html, "id=\"pageName\"[^>]*value=\"([^\"]*)\"").Groups[1].Value;
+            string key = browser.PageCellsKey;
             int index = 0;
             while (!browser.Call("CellService", "getCellAttributes", "{PageCellsKey:'" + key + "',index:" + index + "}")
                 .Contains("\"TableId\":\"CshNotes\",\"ColumnId\":\"Quantity\",\"RowId\":" + id + ",")) index++;
@@ -124,13 +123,13 @@ namespace Torbeto.Tests
             server.Execute("update AuditPages..AdtProcedures set ExcUserId = 'vadovas', ExcDate = '2026-03-02', ExcDuration = 2 where Id = 2\r\n" +
                 "update AuditPages..AdtProcedures set ExcDuration = 1.5 where Id = 3");
             var browser = LoggedIn().Get("/Add/AdtPrograms.aspx?AdtFieldId=1&DocumentId=24");
-            var text = Regex.Replace(Regex.Replace(browser.Html, "<[^>]+>", " "), "\\s+", " ");
+            var text = browser.PlainText;
             Assert.Contains("1 Ilgalaikio turto procedūros 3,5 3,5 2026-03-02", text);
             Assert.DoesNotContain("Patikrinti ilgalaikio turto", text);
 
             string expand = Regex.Match(browser.Html, "name=\"([^\"]*\\$imageButton)\"").Groups[1].Value;
             browser.Post(new Dictionary<string, string> { { expand + ".x", "1" }, { expand + ".y", "1" } });
-            text = Regex.Replace(Regex.Replace(browser.Html, "<[^>]+>", " "), "\\s+", " ");
+            text = browser.PlainText;
             Assert.Contains("1.1 Patikrinti ilgalaikio turto", text);
             Assert.Contains("5.1.1 - Ilgalaikis turtas - audito programa Egzistavimas Vida Vadovė", text);
             Assert.Contains("Iš viso 3,5 3,5 2026-03-02", text);
@@ -141,14 +140,14 @@ namespace Torbeto.Tests
         {
             server.Execute("update AuditPages..AdtProcedures set VrfUserId = 'vadovas', VrfDuration = 0.5 where Id = 5");
             var browser = LoggedIn().Get("/Add/WrkTmPlan.aspx");
-            var text = Regex.Replace(Regex.Replace(browser.Html, "<[^>]+>", " "), "\\s+", " ");
+            var text = browser.PlainText;
             Assert.Contains("1 Ilgalaikio turto procedūros", text);
             Assert.Contains("2 Pinigų procedūros 1,5", text);
             Assert.DoesNotContain("Gauti banko patvirtinimus", text);
 
             var expanders = Regex.Matches(browser.Html, "name=\"([^\"]*\\$imageButton)\"");
             browser.Post(new Dictionary<string, string> { { expanders[1].Groups[1].Value + ".x", "1" }, { expanders[1].Groups[1].Value + ".y", "1" } });
-            text = Regex.Replace(Regex.Replace(browser.Html, "<[^>]+>", " "), "\\s+", " ");
+            text = browser.PlainText;
             Assert.Contains("2.1 Gauti banko patvirtinimus Pinigai", text);
             Assert.Contains("Vida Vadovė", text);
         }
@@ -158,14 +157,14 @@ namespace Torbeto.Tests
         {
             server.Execute("update AuditPages..AdtProcedures set ExcUserId = null, ExcDuration = null\r\nupdate AuditPages..AdtProcedures set ExcUserId = 'vadovas', ExcDuration = 4 where Id = 3");
             var browser = LoggedIn().Get("/Add/IntAdtPlan.aspx");
-            var text = Regex.Replace(Regex.Replace(browser.Html, "<[^>]+>", " "), "\\s+", " ");
+            var text = browser.PlainText;
             Assert.Contains("1 Ilgalaikio turto procedūros 3,5 4,0", text);
             Assert.Contains("2 Pinigų procedūros", text);
             Assert.Contains("Iš viso 5,0 4,0", text);
 
             browser.Post(new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$filter$ctl02$ddlExcUser", "vadovas" },
                 { "ctl00$ContentPlaceHolder1$filter$btnFilter", "Filtruoti" } });
-            text = Regex.Replace(Regex.Replace(browser.Html, "<[^>]+>", " "), "\\s+", " ");
+            text = browser.PlainText;
             Assert.Contains("1 Ilgalaikio turto procedūros", text);
             Assert.DoesNotContain("2 Pinigų procedūros", text);
         }
@@ -174,8 +173,7 @@ namespace Torbeto.Tests
         public void AWorkingPaperShowsItsDocumentsTitleCommentConclusionAndRemarks()
         {
             server.Execute("update AuditPages..Documents set Comment = N'Peržiūrėti', Conclusion = N'Tvarkinga', HasRsrRmr = 1, RsrRmrAdtConclusion = N'Be išlygų' where Id = 22");
-            var html = LoggedIn().Get("/Add/CnsData.aspx?CnsDtTypeId=1&docCode=4.9").Html;
-            var text = Regex.Replace(Regex.Replace(html, "<[^>]+>", " "), "\\s+", " ");
+            var text = LoggedIn().Get("/Add/CnsData.aspx?CnsDtTypeId=1&docCode=4.9").PlainText;
             Assert.Contains("4.9 Konsolidavimo duomenys", text);
             Assert.Contains("Komentaras Peržiūrėti Išvada Tvarkinga", text);
             Assert.Contains("Išlygos ir pastabos Auditoriaus išvadoje Be išlygų Audito ataskaitoje", text);
@@ -186,12 +184,12 @@ namespace Torbeto.Tests
         {
             server.Execute("update AuditPages..Questionaries set Comment = N'Pasirašyta sausio 10 d.' where Id = 2");
             var browser = LoggedIn().Get("/Add/Memorandum.aspx");
-            var text = Regex.Replace(Regex.Replace(browser.Html, "<[^>]+>", " "), "\\s+", " ");
+            var text = browser.PlainText;
             Assert.Contains("Audito sutarties klausimynas Nr. Klausimas Komentaras 1 Sutarties sąlygos Vidaus kontrolės klausimynas", text);
 
             string expand = Regex.Match(browser.Html, "name=\"([^\"]*rptIntCstData[^\"]*\\$imageButton)\"").Groups[1].Value;
             browser.Post(new Dictionary<string, string> { { expand + ".x", "1" }, { expand + ".y", "1" } });
-            text = Regex.Replace(Regex.Replace(browser.Html, "<[^>]+>", " "), "\\s+", " ");
+            text = browser.PlainText;
             Assert.Contains("1.1 Ar pasirašyta audito sutartis? Pasirašyta sausio 10 d.", text);
             Assert.DoesNotContain("Ar sutartyje nurodyta audito apimtis?", text);
         }

@@ -75,8 +75,7 @@ namespace Torbeto.Tests
             browser.Call("CommentService", "addComment", "{tableId:'CnsDtLines',columnId:'Note',rowId:" + id + ",comment:'Patikslinti',docCode:'4.9'}");
             browser.Get("/Add/CnsData.aspx?CnsDtTypeId=2");
 
-            string key = Regex.Match(browser.Html, "id=\"pageName\"[^>]*value=\"([^\"]*)\"|value=\"([^\"]*)\"[^>]*id=\"pageName\"").Value;
-            key = Regex.Match(key, "value=\"([^\"]*)\"").Groups[1].Value;
+            string key = browser.PageCellsKey;
             var cells = Regex.Matches(browser.Html, "<td[^>]*data-cell=\"(\\d+)\"[^>]*>");
             Assert.Equal(4, cells.Count);
             Assert.Contains("commentedCss", cells[3].Value);
