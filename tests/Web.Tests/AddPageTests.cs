@@ -193,5 +193,26 @@ namespace Torbeto.Tests
             Assert.Contains("1.1 Ar pasirašyta audito sutartis? Pasirašyta sausio 10 d.", text);
             Assert.DoesNotContain("Ar sutartyje nurodyta audito apimtis?", text);
         }
+
+        [Fact]
+        public void TheCompanysFactualDataSumsEachLineAndRefreshesWhenOneChanges()
+        {
+            server.Execute("update AuditPages..Accounts set IntBalance = 500 where Id = 4\r\nupdate AuditPages..BlnProfit set ClnBlnBfrAdtSum = 450 where Id = 7");
+            var browser = LoggedIn().Get("/Add/PrgRprCmpFctData.aspx");
+            Assert.Contains("B TRUMPALAIKIS TURTAS 450,00 500,00 0,00 500,00 50,00 Turtas 450,00 500,00 0,00 500,00 50,00", browser.PlainText);
+
+            var expanders = Regex.Matches(browser.Html, "name=\"([^\"]*\\$imageButton)\"");
+            browser.Post(new Dictionary<string, string> { { expanders[1].Groups[1].Value + ".x", "1" }, { expanders[1].Groups[1].Value + ".y", "1" } });
+            Assert.Contains("B.III Pinigai ir pinigų ekvivalentai 450,00 500,00 0,00 500,00 50,00 5.2.4 Turtas", browser.PlainText);
+
+            string key = browser.PageCellsKey;
+            int index = 0;
+            while (!browser.Call("CellService", "getCellAttributes", "{PageCellsKey:'" + key + "',index:" + index + "}")
+                .Contains("\"TableId\":\"BlnProfit\",\"ColumnId\":\"ClnBlnBfrAdtSum\",\"RowId\":7,")) index++;
+            browser.Call("Update", "UpdateValue", "{tableId:'BlnProfit',columnId:'ClnBlnBfrAdtSum',rowId:7,type:1,value:'480',formatExpression:'{0:N2}',oldValue:'450',docCode:'',writeNegative:'false',documentId:null}");
+            var values = browser.Call("CellService", "getRelatedCellsValues", "{PageCellsKey:'" + key + "',index:" + index + "}");
+            Assert.Contains("\"Value\":\"480,00\"", values);
+            Assert.Contains("\"Value\":\"20,00\"", values);
+        }
     }
 }
