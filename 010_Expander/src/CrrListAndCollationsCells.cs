@@ -107,7 +107,7 @@ public class CrrListAndCollationsCells : IFieldRefresh
     /// accountId adds an exact match on one account. With no filters and no accountId there is no
     /// where clause and every joined account is returned.
     /// </summary>
-    public static string SQLMain(Dictionary<string, IFilterControl> filter, int? accountId, int? accounts = null, int? blnProfits = null)
+    public static string SQLMain(Dictionary<string, IFilterControl> filter, int? accountId = null, int? accounts = null, int? blnProfits = null)
     {
         var whereFilter = "";
 

@@ -2,9 +2,9 @@ using System;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
-using System.Web.UI.SessionState;
 using System.Web.UI.WebControls;
 using System.Data;
+using LantaVio;
 public partial class Add_CmnProfitAnalysis : AddPage
 {
     protected void Page_Load(object sender, EventArgs e)

@@ -15,7 +15,7 @@ public partial class CrrListAndCollations : AddPage
 	/// </summary>
 	protected void Page_Load(object sender, EventArgs e)
     {
-		filter.onFilterClick += new LantaVio.Filter.FilterClick(CrrListAndCollations_onFilterClick);
+		filter.onFilterClick += new Filter.FilterClick(CrrListAndCollations_onFilterClick);
 		hlImportFromCsv.NavigateUrl = this.UrlCrrListAndCollationsImport;
 		hlExportFromCsv.NavigateUrl = this.UrlCrrListAndCollationsDownload;
 

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Text;
 using LantaVio;
-using FormatLib;
 
 public partial class Download : AddPage
 {

@@ -440,13 +440,14 @@ public class Translator
         BinaryExpression b when b.BinaryExpressionType == BinaryExpressionType.Add => IsString(b.FirstExpression) || IsString(b.SecondExpression),
         CastCall c => IsStringType(c.DataType),
         ConvertCall c => IsStringType(c.DataType),
+        FunctionCall f when f.FunctionName.Value.Equals("isnull", StringComparison.OrdinalIgnoreCase) => f.Parameters.Any(IsString),
         FunctionCall f => stringFunctions.Contains(f.FunctionName.Value),
         LeftFunctionCall or RightFunctionCall => true,
         _ => false
     };
 
     static readonly HashSet<string> stringFunctions = new(StringComparer.OrdinalIgnoreCase)
-    { "replicate", "replace", "substring", "ltrim", "rtrim", "upper", "lower", "isnull", "suser_sname", "db_name", "error_message", "str", "space", "reverse", "stuff", "quotename", "concat", "trim" };
+    { "replicate", "replace", "substring", "ltrim", "rtrim", "upper", "lower", "suser_sname", "db_name", "error_message", "str", "space", "reverse", "stuff", "quotename", "concat", "trim" };
 
     static bool IsStringType(DataTypeReference t) => PgType(t.Name.BaseIdentifier.Value.ToLowerInvariant(), new()) == "text"
         && !t.Name.BaseIdentifier.Value.StartsWith("dt", StringComparison.OrdinalIgnoreCase);

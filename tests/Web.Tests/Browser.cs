@@ -35,14 +35,25 @@ namespace Torbeto.Tests
         }
 
         /// <summary>Posts the page's form with its hidden fields, the given fields and the pressed button.</summary>
-        public Browser Post(IDictionary<string, string> fields)
+        public Browser Post(IDictionary<string, string> fields) => Post(fields, form => new FormUrlEncodedContent(form));
+
+        /// <summary>Posts the form as multipart, with this file's content in the named upload field.</summary>
+        public Browser Upload(string field, string fileName, string content, IDictionary<string, string> fields) => Post(fields, form =>
+        {
+            var multipart = new MultipartFormDataContent();
+            foreach (var f in form) multipart.Add(new StringContent(f.Value), f.Key);
+            multipart.Add(new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes(content)), field, fileName);
+            return multipart;
+        });
+
+        Browser Post(IDictionary<string, string> fields, Func<Dictionary<string, string>, HttpContent> body)
         {
             var form = Regex.Matches(Html, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\"")
                 .Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => HttpUtility.HtmlDecode(m.Groups[2].Value));
             foreach (var f in fields) form[f.Key] = f.Value;
             string action = HttpUtility.HtmlDecode(Regex.Match(Html, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value);
             var target = new Uri(new Uri(Site + Url), action);
-            Read(client.PostAsync(target, new FormUrlEncodedContent(form)).Result);
+            Read(client.PostAsync(target, body(form)).Result);
             return this;
         }
 

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeFile="Download.aspx.cs" Inherits="Download" %><%-- The page writes only the CSV: its form, which TorbetoPage needs, renders nothing. --%><form id="form1" runat="server" visible="false"></form>

@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+using Optimum.Library;
+using Xunit;
+
+namespace Torbeto.Tests
+{
+    /// <summary>The pages of accounts, balance and profit, over accounts and turnovers imported from a CSV file.</summary>
+    public class AccountPageTests
+    {
+        const string Csv = "271;K1;500;;300;100;50;20\r\n448;K2;;400;;200\r\n500;K3;;;;900;;800\r\n600;K4;;;600;;500\r\n";
+        const string Upload = "ctl00$ContentPlaceHolder1$fuCrrAndCllImport";
+        static readonly Server server = Build();
+
+        static Server Build()
+        {
+            var server = AuditFile.Connected();
+            AuditFile.Create(server, "AuditAccounts");
+            server.Execute("execute AuditAccounts..spUserIns 'vadovas', 'Vida', 'Vadovė', 1");
+            LoggedIn().Get("/Add/CrrListAndCollationsImport.aspx")
+                .Upload(Upload, "apyvartos.csv", Csv, new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$btnAttach", "Nuskaityti" } })
+                .Post(new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$btnImport", "Importuoti" } });
+            return server;
+        }
+
+        static Browser LoggedIn() => new Browser().LogIn("AuditAccounts", "vadovas", "vadovas");
+
+        [Fact]
+        public void TheImportWritesBalancesAndTurnoversAndMarksWhatItCannotWrite()
+        {
+            Assert.Equal("500.00", server.GetDataCell("select IntBalance from AuditAccounts..Accounts where No = '271'").ToString());
+            Assert.Equal("-400.00", server.GetDataCell("select IntBalance from AuditAccounts..Accounts where No = '448'").ToString());
+            Assert.Equal("-20.00", server.GetDataCell("select Credit from AuditAccounts..AccMonthTrnDC where AccountId = 4 and MonthId = 2").ToString());
+
+            var browser = LoggedIn().Get("/Add/CrrListAndCollationsImport.aspx")
+                .Upload(Upload, "apyvartos.csv", "271;K1;10;;abc\r\n9999;K9;1\r\n", new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$btnAttach", "Nuskaityti" } });
+            Assert.Contains("title='Byloje suma jau įrašyta.", browser.Html);
+            Assert.Contains("title='Nurodyta suma nėra skaičius.'", browser.Html);
+            Assert.Contains("title='Nurodyto TORBETO saskaitos numerio byloje nėra.'", browser.Html);
+
+            browser.Post(new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$btnImport", "Importuoti" } });
+            Assert.Equal("500.00", server.GetDataCell("select IntBalance from AuditAccounts..Accounts where No = '271'").ToString());
+            Assert.Equal("300.00", server.GetDataCell("select Debit from AuditAccounts..AccMonthTrnDC where AccountId = 4 and MonthId = 1").ToString());
+        }
+
+        [Fact]
+        public void TheAccountsListShowsEachAccountsBalancesAndFiltersByBalanceLine()
+        {
+            var browser = LoggedIn().Get("/Add/CrrListAndCollations.aspx");
+            Assert.Contains("271 Pinigai banke 500,00 350,00 120,00 730,00 0,00 0,00 730,00 0,00 730,00", browser.PlainText);
+
+            browser.Post(new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$filter$ctl02$ddlBlnProfits", "8" },
+                { "ctl00$ContentPlaceHolder1$filter$btnFilter", "Filtruoti" } });
+            Assert.Contains("Iš viso", browser.PlainText);
+            Assert.DoesNotContain("Pinigai banke 500,00", browser.PlainText);
+        }
+
+        [Fact]
+        public void TheDownloadWritesEachAccountsBalanceAndMonths()
+        {
+            var browser = LoggedIn().Get("/Add/Download.aspx");
+            Assert.Contains("\r\n271;;Pinigai banke;500,00;0;300,00;100,00;50,00;20,00;0,00;", browser.Html);
+        }
+
+        [Fact]
+        public void TheProfitAnalysisShowsEachMonthsSalesCostAndMargin()
+        {
+            var text = LoggedIn().Get("/Add/CmnProfitAnalysis.aspx").PlainText;
+            Assert.Contains("Sausis 900,00 600,00 300,00 33,33 %", text);
+            Assert.Contains("Vasaris 800,00 500,00 300,00 37,50 %", text);
+            Assert.Contains("600,00 35,29 %", text);
+        }
+    }
+}
