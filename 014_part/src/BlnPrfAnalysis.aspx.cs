@@ -3,10 +3,8 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Collections.Generic;
 using Torbeto.Domain;
-using Torbeto.Domain.Resources;
 using Torbeto.Service;
 using Torbeto.Domain.Types;
-using Torbeto.Service.RunTime;
 using Torbeto.Repository;
 using ASP;
 using LantaVio;
@@ -18,10 +16,6 @@ using System.Linq;
 public partial class BlnPrfAnalysis : AddPage
 {
 	#region Properties
-
-	protected DefaultProfile Profile { get { return Context.Profile as DefaultProfile; } }
-
-	protected global_asax ApplicationInstance { get { return Context.ApplicationInstance as global_asax; } }
 
 	#endregion
 

@@ -69,5 +69,22 @@ namespace Torbeto.Tests
             Assert.Contains("Vasaris 800,00 500,00 300,00 37,50 %", text);
             Assert.Contains("600,00 35,29 %", text);
         }
+
+        [Fact]
+        public void TheBalanceAnalysisComparesTheYearWithTheLastAndRefreshesAChangedLine()
+        {
+            server.Execute("update AuditAccounts..BlnProfit set SumBfr1 = 500 where Id = 7");
+            var browser = LoggedIn().Get("/Add/BlnPrfAnalysis.aspx");
+            Assert.Contains("B.III Pinigai ir pinigų ekvivalentai 500,00 730,00 100,00 % 230,00 46,00 %", browser.PlainText);
+            Assert.Contains("Turtas 500,00 730,00 100,00 % 230,00 46,00 %", browser.PlainText);
+
+            string key = browser.PageCellsKey;
+            int index = 0;
+            while (!browser.Call("CellService", "getCellAttributes", "{PageCellsKey:'" + key + "',index:" + index + "}")
+                .Contains("\"TableId\":\"BlnProfit\",\"ColumnId\":\"SumBfr1\",\"RowId\":7,")) index++;
+            browser.Call("Update", "UpdateValue", "{tableId:'BlnProfit',columnId:'SumBfr1',rowId:7,type:1,value:'600',formatExpression:'{0:#,##0.00}',oldValue:'500',docCode:'',writeNegative:'false',documentId:null}");
+            var values = browser.Call("CellService", "getRelatedCellsValues", "{PageCellsKey:'" + key + "',index:" + index + "}");
+            Assert.Contains("\"Value\":\"130,00\"", values);
+        }
     }
 }
