@@ -4,11 +4,7 @@ using System.Data;
 using System.Web.Profile;
 using System.Web.UI.WebControls;
 using LantaVio;
-using Torbeto.Domain.Exceptions;
-using Torbeto.Domain.WorkingPaper;
-using Torbeto.Domain.Admin;
 using Torbeto.Domain;
-using Torbeto.Domain.Localization;
 using Expander;
 
 public partial class BlnOpening : AddPage, IExpandablePage

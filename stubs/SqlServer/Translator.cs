@@ -162,6 +162,10 @@ public class Translator
                 first = false;
                 sb.Append(Id(cte.ExpressionName));
                 if (cte.Columns.Count > 0) sb.Append(" (").Append(string.Join(", ", cte.Columns.Select(Id))).Append(')');
+                // A recursive CTE's anchor fixes its columns' types, and SQL Server types a bare NULL as int.
+                QueryExpression anchor = cte.QueryExpression;
+                while (anchor is BinaryQueryExpression b) anchor = b.FirstQueryExpression;
+                cteAnchor = anchor == cte.QueryExpression ? null : anchor as QuerySpecification;
                 sb.Append(" AS (").Append(Query(cte.QueryExpression, false)).Append(')');
             }
             sb.Append(' ').Append(body());
@@ -199,6 +203,8 @@ public class Translator
         return q is QuerySpecification spec && (spec.OrderByClause != null || spec.TopRowFilter != null) ? "(" + sql + ")" : sql;
     }
 
+    QuerySpecification cteAnchor;
+
     string Specification(QuerySpecification s, bool top)
     {
         var sb = new StringBuilder("SELECT ");
@@ -212,7 +218,7 @@ public class Translator
             {
                 case SelectScalarExpression sse:
                 {
-                    string expr = Expr(sse.Expression);
+                    string expr = sse.Expression is NullLiteral && s == cteAnchor ? "NULL::int" : Expr(sse.Expression);
                     string name = sse.ColumnName?.Value ?? (sse.Expression is ColumnReferenceExpression c && c.MultiPartIdentifier != null ? c.MultiPartIdentifier.Identifiers.Last().Value : "");
                     if (sse.ColumnName != null) session.Server.Catalog.RememberName(name);
                     names.Add(name);

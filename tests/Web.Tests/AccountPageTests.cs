@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using Optimum.Library;
 using Xunit;
 
@@ -85,6 +86,27 @@ namespace Torbeto.Tests
             browser.Call("Update", "UpdateValue", "{tableId:'BlnProfit',columnId:'SumBfr1',rowId:7,type:1,value:'600',formatExpression:'{0:#,##0.00}',oldValue:'500',docCode:'',writeNegative:'false',documentId:null}");
             var values = browser.Call("CellService", "getRelatedCellsValues", "{PageCellsKey:'" + key + "',index:" + index + "}");
             Assert.Contains("\"Value\":\"130,00\"", values);
+        }
+
+        [Fact]
+        public void TheOpeningBalancesAreCheckedAgainstLastYearsStatementsPerLine()
+        {
+            server.Execute("update AuditAccounts..BlnProfit set LstYrFnnDtSum = 450 where Id = 7");
+            var browser = LoggedIn().Get("/Add/BlnOpening.aspx");
+            Assert.Contains("B TRUMPALAIKIS TURTAS 450,00 500,00 -50,00 Turtas 450,00 500,00 -50,00", browser.PlainText);
+
+            var expanders = Regex.Matches(browser.Html, "name=\"([^\"]*\\$imageButton)\"");
+            browser.Post(new Dictionary<string, string> { { expanders[1].Groups[1].Value + ".x", "1" }, { expanders[1].Groups[1].Value + ".y", "1" } });
+            Assert.Contains("B.III Pinigai ir pinigų ekvivalentai 450,00 500,00 -50,00", browser.PlainText);
+
+            string key = browser.PageCellsKey;
+            int index = 0;
+            while (!browser.Call("CellService", "getCellAttributes", "{PageCellsKey:'" + key + "',index:" + index + "}")
+                .Contains("\"TableId\":\"BlnProfit\",\"ColumnId\":\"LstYrFnnDtSum\",\"RowId\":7,")) index++;
+            browser.Call("Update", "UpdateValue", "{tableId:'BlnProfit',columnId:'LstYrFnnDtSum',rowId:7,type:1,value:'500',formatExpression:'{0:#,##0.00}',oldValue:'450',docCode:'',writeNegative:'false',documentId:null}");
+            var values = browser.Call("CellService", "getRelatedCellsValues", "{PageCellsKey:'" + key + "',index:" + index + "}");
+            Assert.Contains("\"Value\":\"0,00\"", values);
+            Assert.Contains("\"Value\":\"500,00\"", values);
         }
     }
 }
