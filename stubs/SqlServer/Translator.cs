@@ -165,7 +165,10 @@ public class Translator
                 // A recursive CTE's anchor fixes its columns' types, and SQL Server types a bare NULL as int.
                 QueryExpression anchor = cte.QueryExpression;
                 while (anchor is BinaryQueryExpression b) anchor = b.FirstQueryExpression;
-                cteAnchor = anchor == cte.QueryExpression ? null : anchor as QuerySpecification;
+                var q = cte.QueryExpression;
+                bool recursive = q.ScriptTokenStream != null && Enumerable.Range(anchor.LastTokenIndex + 1, Math.Max(0, q.LastTokenIndex - anchor.LastTokenIndex))
+                    .Any(i => q.ScriptTokenStream[i].Text.Trim('[', ']').Equals(cte.ExpressionName.Value, StringComparison.OrdinalIgnoreCase));
+                cteAnchor = recursive ? anchor as QuerySpecification : null;
                 sb.Append(" AS (").Append(Query(cte.QueryExpression, false)).Append(')');
             }
             sb.Append(' ').Append(body());

@@ -108,5 +108,22 @@ namespace Torbeto.Tests
             Assert.Contains("\"Value\":\"0,00\"", values);
             Assert.Contains("\"Value\":\"500,00\"", values);
         }
+
+        [Fact]
+        public void TheSocialInsuranceTurnoversAreComparedMonthByMonthAndRecalculatedOnAChange()
+        {
+            server.Execute("update AuditAccounts..SclScrTurnovers set Credit = -200 where MonthId = 1");
+            var browser = LoggedIn().Get("/Add/SclScrTurnovers.aspx");
+            Assert.Contains("Sausis 200,00 200,00 0,00 0,00 0,00 0,00 600,00 200,00 400,00", browser.PlainText);
+
+            int id = System.Convert.ToInt32(server.GetDataCell("select Id from AuditAccounts..SclScrTurnovers where MonthId = 2"));
+            string key = browser.PageCellsKey;
+            int index = 0;
+            while (!browser.Call("CellService", "getCellAttributes", "{PageCellsKey:'" + key + "',index:" + index + "}")
+                .Contains("\"TableId\":\"SclScrTurnovers\",\"ColumnId\":\"Credit\",\"RowId\":" + id + ",")) index++;
+            browser.Call("Update", "UpdateValue", "{tableId:'SclScrTurnovers',columnId:'Credit',rowId:" + id + ",type:1,value:'50',formatExpression:'{0:#,##0.00}',oldValue:'',docCode:'',writeNegative:'true',documentId:null}");
+            Assert.Equal("-50.00", server.GetDataCell("select Credit from AuditAccounts..SclScrTurnovers where Id = " + id).ToString());
+            Assert.Contains("\"Value\":\"250,00\"", browser.Call("CellService", "getRelatedCellsValues", "{PageCellsKey:'" + key + "',index:" + index + "}"));
+        }
     }
 }
