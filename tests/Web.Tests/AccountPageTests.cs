@@ -125,5 +125,18 @@ namespace Torbeto.Tests
             Assert.Equal("-50.00", server.GetDataCell("select Credit from AuditAccounts..SclScrTurnovers where Id = " + id).ToString());
             Assert.Contains("\"Value\":\"250,00\"", browser.Call("CellService", "getRelatedCellsValues", "{PageCellsKey:'" + key + "',index:" + index + "}"));
         }
+
+        [Fact]
+        public void TheFieldSummaryTotalsItsLinesAccountsAndNamesTheAccountsLeftOut()
+        {
+            server.Execute("update AuditAccounts..BlnProfit set AdtPrgSmrGroup = 1 where Id = 7");
+            var text = LoggedIn().Get("/Add/FldAudit.aspx?AdtFieldId=2").PlainText;
+            Assert.Contains("B.III - Pinigai ir pinigų ekvivalentai", text);
+            Assert.Contains("271 Pinigai banke 730,00 730,00 0,00 0,00 0,00 %", text);
+            Assert.Contains("Iš viso (D) 730,00 (D) 730,00 0,00 0,00 0,00 %", text);
+
+            text = LoggedIn().Get("/Add/FldAudit.aspx?AdtFieldId=1").PlainText;
+            Assert.Contains("Klaida: Į suvestinę nepatenka šios audito srities sąskaitos: 12.", text);
+        }
     }
 }
