@@ -15,6 +15,8 @@ public class Translator
     public readonly List<NpgsqlParameter> Parameters = new();
     readonly Dictionary<string, string> placeholders = new(StringComparer.OrdinalIgnoreCase);
     readonly Stack<HashSet<string>> cteNames = new();
+    /// <summary>The CTEs translated so far, so a PIVOT over one can learn its columns.</summary>
+    readonly Stack<List<string>> cteDefs = new();
     /// <summary>Inside a function body the function's own parameters stand for these variables.</summary>
     public Dictionary<string, string> FixedVariables;
     /// <summary>Output names of the top-level select list, as T-SQL spells them ("" where unnamed).</summary>
@@ -151,6 +153,8 @@ public class Translator
         if (with == null || with.CommonTableExpressions.Count == 0) return body();
         var names = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         cteNames.Push(names);
+        var defs = new List<string>();
+        cteDefs.Push(defs);
         try
         {
             var sb = new StringBuilder("WITH RECURSIVE ");
@@ -160,6 +164,7 @@ public class Translator
                 names.Add(cte.ExpressionName.Value);
                 if (!first) sb.Append(", ");
                 first = false;
+                int start = sb.Length;
                 sb.Append(Id(cte.ExpressionName));
                 if (cte.Columns.Count > 0) sb.Append(" (").Append(string.Join(", ", cte.Columns.Select(Id))).Append(')');
                 // A recursive CTE's anchor fixes its columns' types, and SQL Server types a bare NULL as int.
@@ -170,11 +175,12 @@ public class Translator
                     .Any(i => q.ScriptTokenStream[i].Text.Trim('[', ']').Equals(cte.ExpressionName.Value, StringComparison.OrdinalIgnoreCase));
                 cteAnchor = recursive ? anchor as QuerySpecification : null;
                 sb.Append(" AS (").Append(Query(cte.QueryExpression, false)).Append(')');
+                defs.Add(sb.ToString(start, sb.Length - start));
             }
             sb.Append(' ').Append(body());
             return sb.ToString();
         }
-        finally { cteNames.Pop(); }
+        finally { cteNames.Pop(); cteDefs.Pop(); }
     }
 
     public string Query(QueryExpression q, bool top)
@@ -345,7 +351,8 @@ public class Translator
     string Pivot(PivotedTableReference p)
     {
         string source = Table(p.TableReference);
-        var sourceColumns = session.DescribeColumns(this, "SELECT * FROM " + source);
+        var defs = cteDefs.Reverse().SelectMany(d => d).ToList();
+        var sourceColumns = session.DescribeColumns(this, (defs.Count > 0 ? "WITH RECURSIVE " + string.Join(", ", defs) + " " : "") + "SELECT * FROM " + source);
         string pivot = p.PivotColumn.MultiPartIdentifier.Identifiers.Last().Value;
         var values = p.ValueColumns.Select(v => v.MultiPartIdentifier.Identifiers.Last().Value).ToList();
         var groups = sourceColumns.Where(c => !c.Equals(pivot, StringComparison.OrdinalIgnoreCase) && !values.Any(v => v.Equals(c, StringComparison.OrdinalIgnoreCase))).ToList();

@@ -138,5 +138,14 @@ namespace Torbeto.Tests
             text = LoggedIn().Get("/Add/FldAudit.aspx?AdtFieldId=1").PlainText;
             Assert.Contains("Klaida: Į suvestinę nepatenka šios audito srities sąskaitos: 12.", text);
         }
+
+        [Fact]
+        public void TheIncomeAndExpenseAnalysisSharesEachMonthsCostsOutOfSales()
+        {
+            var text = LoggedIn().Get("/Add/IncExpAnalysis.aspx").PlainText;
+            Assert.Contains("II - Pardavimo savikaina 600 Parduotų prekių savikaina 600,00 67,00 % 500,00 63,00 %", text);
+            Assert.Contains("Pardavimo rezultatas 300,00 33,33 % 300,00 37,50 %", text);
+            Assert.Contains("Veiklos pelnas (nuostoliai) 300,00 33,33 % 300,00 37,50 %", text);
+        }
     }
 }
