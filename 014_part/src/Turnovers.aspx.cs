@@ -4,7 +4,6 @@ using Expander;
 using System.Data.SqlClient;
 using LantaVio;
 using System.Data;
-using FormatLib;
 
 public partial class Turnovers : AddPage, IExpandablePage
 {

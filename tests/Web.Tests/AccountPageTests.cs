@@ -147,5 +147,25 @@ namespace Torbeto.Tests
             Assert.Contains("Pardavimo rezultatas 300,00 33,33 % 300,00 37,50 %", text);
             Assert.Contains("Veiklos pelnas (nuostoliai) 300,00 33,33 % 300,00 37,50 %", text);
         }
+
+        [Fact]
+        public void TheTurnoversOfAnAccountChosenInTheTreeShowItsMonthsAndRefreshTheTotalsOnAChange()
+        {
+            var browser = LoggedIn().Get("/Add/Turnovers.aspx?AdtFieldId=2&docCode=5.2.4");
+            string account = Regex.Match(browser.Html, "__doPostBack\\(&#39;([^&]+)&#39;,&#39;&#39;\\)\">271 - Pinigai banke<").Groups[1].Value;
+            browser.Post(new Dictionary<string, string> { { "__EVENTTARGET", account }, { "__EVENTARGUMENT", "" } });
+            Assert.Contains("accountId=4", browser.Url);
+            Assert.Contains("271 - Pinigai banke Debetas Kreditas Likutis metų pradžioje 500,00 Sausis 300,00 100,00 Vasaris 50,00 20,00", browser.PlainText);
+            Assert.Contains("Apyvartos 350,00 120,00 Likutis paskutinei metų dienai 730,00", browser.PlainText);
+
+            int id = System.Convert.ToInt32(server.GetDataCell("select Id from AuditAccounts..AccMonthTrnDC where AccountId = 4 and MonthId = 3"));
+            string key = browser.PageCellsKey;
+            int index = 0;
+            while (!browser.Call("CellService", "getCellAttributes", "{PageCellsKey:'" + key + "',index:" + index + "}")
+                .Contains("\"TableId\":\"AccMonthTrnDC\",\"ColumnId\":\"Debit\",\"RowId\":" + id + ",")) index++;
+            browser.Call("Update", "UpdateValue", "{tableId:'AccMonthTrnDC',columnId:'Debit',rowId:" + id + ",type:1,value:'10',formatExpression:'{0:#,##0.00}',oldValue:'0',docCode:'5.2.4',writeNegative:'false',documentId:null}");
+            Assert.Contains("\"Value\":\"360,00\"", browser.Call("CellService", "getRelatedCellsValues", "{PageCellsKey:'" + key + "',index:" + index + "}"));
+            server.Execute("update AuditAccounts..AccMonthTrnDC set Debit = 0 where Id = " + id);
+        }
     }
 }
