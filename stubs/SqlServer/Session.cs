@@ -472,6 +472,13 @@ public partial class Session : IDisposable
         return Enumerable.Range(0, reader.FieldCount).Select(reader.GetName).ToList();
     }
 
+    public List<Type> DescribeTypes(Translator t, string sql)
+    {
+        using var cmd = Command(sql + " LIMIT 0", t.Parameters.Select(p => p.Clone()).ToList());
+        using var reader = cmd.ExecuteReader(CommandBehavior.SchemaOnly);
+        return Enumerable.Range(0, reader.FieldCount).Select(reader.GetFieldType).ToList();
+    }
+
     /// <summary>Runs a query and reads its whole result, typed for TDS.</summary>
     public ResultSet Read(string sql, List<NpgsqlParameter> parameters, List<string> names)
     {

@@ -198,12 +198,40 @@ public class Translator
                     BinaryQueryExpressionType.Except => "EXCEPT",
                     _ => "INTERSECT"
                 } + (bin.All ? " ALL" : "");
+                if (bin.BinaryQueryExpressionType == BinaryQueryExpressionType.Union) MarkNumericLiterals(bin);
                 string first = Branch(bin.FirstQueryExpression, top);
                 string second = Branch(bin.SecondQueryExpression, false);
                 return first + " " + op + " " + second + OrderBy(bin.OrderByClause);
             }
         }
         throw Unsupported(q);
+    }
+
+    /// <summary>String literals that SQL Server converts to the number type of their UNION column
+    /// ('' gives 0); PostgreSQL will not join text with a number.</summary>
+    readonly HashSet<StringLiteral> numericLiterals = new();
+
+    void MarkNumericLiterals(BinaryQueryExpression bin)
+    {
+        var specs = new List<QuerySpecification>();
+        void Flatten(QueryExpression q)
+        {
+            if (q is BinaryQueryExpression b && b.BinaryQueryExpressionType == BinaryQueryExpressionType.Union) { Flatten(b.FirstQueryExpression); Flatten(b.SecondQueryExpression); }
+            else if (q is QuerySpecification spec) specs.Add(spec);
+        }
+        Flatten(bin);
+        ScalarExpression At(QuerySpecification spec, int i) => i < spec.SelectElements.Count && spec.SelectElements[i] is SelectScalarExpression e ? e.Expression : null;
+        int count = specs.Min(spec => spec.SelectElements.Count);
+        for (int i = 0; i < count; i++)
+        {
+            var literals = specs.Select(spec => At(spec, i) as StringLiteral).Where(l => l != null).ToList();
+            var typed = specs.FirstOrDefault(spec => At(spec, i) != null && !(At(spec, i) is StringLiteral) && !(At(spec, i) is NullLiteral));
+            if (literals.Count == 0 || typed == null) continue;
+            var defs = cteDefs.Reverse().SelectMany(d => d).ToList();
+            var types = session.DescribeTypes(this, (defs.Count > 0 ? "WITH RECURSIVE " + string.Join(", ", defs) + " " : "") + "SELECT * FROM (" + Specification(typed, false) + ") AS x");
+            var t = types[i];
+            if (t == typeof(int) || t == typeof(long) || t == typeof(short) || t == typeof(decimal) || t == typeof(double)) literals.ForEach(l => numericLiterals.Add(l));
+        }
     }
 
     string Branch(QueryExpression q, bool top)
@@ -377,7 +405,7 @@ public class Translator
             case NumericLiteral n: return n.Value;
             case RealLiteral r: return r.Value + "::float8";
             case MoneyLiteral m: return m.Value.TrimStart('$');
-            case StringLiteral s: return Literal(s.Value);
+            case StringLiteral s: return numericLiterals.Contains(s) ? (s.Value.Trim() == "" ? "0" : decimal.Parse(s.Value.Trim(), System.Globalization.CultureInfo.InvariantCulture).ToString(System.Globalization.CultureInfo.InvariantCulture)) : Literal(s.Value);
             case NullLiteral: return "NULL";
             case BinaryLiteral b: return "'\\x" + b.Value.Substring(2) + "'::bytea";
             case DefaultLiteral: return "DEFAULT";

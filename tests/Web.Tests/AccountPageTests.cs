@@ -167,5 +167,26 @@ namespace Torbeto.Tests
             Assert.Contains("\"Value\":\"360,00\"", browser.Call("CellService", "getRelatedCellsValues", "{PageCellsKey:'" + key + "',index:" + index + "}"));
             server.Execute("update AuditAccounts..AccMonthTrnDC set Debit = 0 where Id = " + id);
         }
+
+        [Fact]
+        public void AnalyticalDataLinesAreAddedSummedPerGroupAndDeleted()
+        {
+            const string page = "/Add/AnalyticalData.aspx?AdtFieldId=1&docCode=5.1.5&accountId=2";
+            var browser = LoggedIn().Get(page);
+            Assert.Contains("12 - Materialusis turtas Inventorizacijos duomenys", browser.PlainText);
+            browser.Post(new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$rptAccAnlDataGroups$ctl00$btnAccAnlDataInsert", "Nauja eilutė" } });
+            int id = System.Convert.ToInt32(server.GetDataCell("select Id from AuditAccounts..AccAnlData where AccountId = 2 and AccAnlDtGroupId = 1"));
+
+            browser.Call("Update", "UpdateValue", "{tableId:'AccAnlData',columnId:'SumRegistered',rowId:" + id + ",type:1,value:'100',formatExpression:'{0:#,##0.00}',oldValue:'',docCode:'5.1.5',writeNegative:'false',documentId:null}");
+            browser.Call("Update", "UpdateValue", "{tableId:'AccAnlData',columnId:'SumByDocs',rowId:" + id + ",type:1,value:'80',formatExpression:'{0:#,##0.00}',oldValue:'',docCode:'5.1.5',writeNegative:'false',documentId:null}");
+            var text = browser.Get(page).PlainText;
+            Assert.Contains("100,00 80,00 20,00", text);
+            Assert.Contains("Iš viso 100,00 80,00 20,00", text);
+
+            string delete = Regex.Match(browser.Html, "name=\"([^\"]*\\$imgBtnDelete)\"").Groups[1].Value;
+            browser.Post(new Dictionary<string, string> { { delete + ".x", "1" }, { delete + ".y", "1" } });
+            Assert.Equal(0, System.Convert.ToInt32(server.GetDataCell("select count(*) from AuditAccounts..AccAnlData")));
+            Assert.DoesNotContain("100,00 80,00 20,00", browser.PlainText);
+        }
     }
 }
