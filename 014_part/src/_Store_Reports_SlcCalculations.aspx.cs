@@ -2,7 +2,7 @@ using Torbeto.Domain;
 using Torbeto.Repository.MsSql;
 using System;
 using System.Collections.Generic;
-using Unity.Attributes;
+using Unity;
 using Torbeto.Domain.SgnDstValuation;
 using LantaVio;
 
@@ -70,7 +70,7 @@ public partial class SlcCalculations : AddPage, Expander.IExpandablePage
                         // With no evaluation id the calculator receives an empty list rather than
                         // null.
                         if (account.SgnDstEvaluationId.HasValue)
-                            sgnDstEvaluations = unitOfWork.SgnDstEvaluations.GetSgnDstEvaluations(new int[] { account.SgnDstEvaluationId.Value }, onlyGroups: true);
+                            sgnDstEvaluations = unitOfWork.SgnDstEvaluations.GetSgnDstEvaluations(new int[] { account.SgnDstEvaluationId.Value }, true);
                         selectionCalculator = SelectionCalculatorBuilder.Create(account, sgnDstEvaluations,
                                                                                 unitOfWork.SgnLvlGroups,
                                                                                 unitOfWork.QstQuestions, unitOfWork.QstDocuments);
@@ -260,24 +260,6 @@ public partial class SlcCalculations : AddPage, Expander.IExpandablePage
     public string SqlMain()
     {
         return ((Expander.IExpandablePage)this.Master).SqlMain();
-    }
-    #endregion
-
-    #region Объявления методов и свойств из класса.
-    protected global::System.Web.Profile.DefaultProfile Profile
-    {
-        get
-        {
-            return ((global::System.Web.Profile.DefaultProfile)(this.Context.Profile));
-        }
-    }
-
-    protected global::ASP.global_asax ApplicationInstance
-    {
-        get
-        {
-            return ((global::ASP.global_asax)(this.Context.ApplicationInstance));
-        }
     }
     #endregion
 

@@ -8,7 +8,7 @@ namespace Torbeto.Tests
     /// <summary>The pages of accounts, balance and profit, over accounts and turnovers imported from a CSV file.</summary>
     public class AccountPageTests
     {
-        const string Csv = "271;K1;500;;300;100;50;20\r\n448;K2;;400;;200\r\n500;K3;;;;900;;800\r\n600;K4;;;600;;500\r\n";
+        const string Csv = "12;K0;900\r\n271;K1;500;;300;100;50;20\r\n448;K2;;400;;200\r\n500;K3;;;;900;;800\r\n600;K4;;;600;;500\r\n";
         const string Upload = "ctl00$ContentPlaceHolder1$fuCrrAndCllImport";
         static readonly Server server = Build();
 
@@ -76,8 +76,8 @@ namespace Torbeto.Tests
         {
             server.Execute("update AuditAccounts..BlnProfit set SumBfr1 = 500 where Id = 7");
             var browser = LoggedIn().Get("/Add/BlnPrfAnalysis.aspx");
-            Assert.Contains("B.III Pinigai ir pinigų ekvivalentai 500,00 730,00 100,00 % 230,00 46,00 %", browser.PlainText);
-            Assert.Contains("Turtas 500,00 730,00 100,00 % 230,00 46,00 %", browser.PlainText);
+            Assert.Contains("B.III Pinigai ir pinigų ekvivalentai 500,00 730,00 44,79 % 230,00 46,00 %", browser.PlainText);
+            Assert.Contains("Turtas 500,00 1 630,00 100,00 % 1 130,00 226,00 %", browser.PlainText);
 
             string key = browser.PageCellsKey;
             int index = 0;
@@ -93,7 +93,7 @@ namespace Torbeto.Tests
         {
             server.Execute("update AuditAccounts..BlnProfit set LstYrFnnDtSum = 450 where Id = 7");
             var browser = LoggedIn().Get("/Add/BlnOpening.aspx");
-            Assert.Contains("B TRUMPALAIKIS TURTAS 450,00 500,00 -50,00 Turtas 450,00 500,00 -50,00", browser.PlainText);
+            Assert.Contains("B TRUMPALAIKIS TURTAS 450,00 500,00 -50,00 Turtas 450,00 1 400,00 -950,00", browser.PlainText);
 
             var expanders = Regex.Matches(browser.Html, "name=\"([^\"]*\\$imageButton)\"");
             browser.Post(new Dictionary<string, string> { { expanders[1].Groups[1].Value + ".x", "1" }, { expanders[1].Groups[1].Value + ".y", "1" } });
@@ -187,6 +187,17 @@ namespace Torbeto.Tests
             browser.Post(new Dictionary<string, string> { { delete + ".x", "1" }, { delete + ".y", "1" } });
             Assert.Equal(0, System.Convert.ToInt32(server.GetDataCell("select count(*) from AuditAccounts..AccAnlData")));
             Assert.DoesNotContain("100,00 80,00 20,00", browser.PlainText);
+        }
+
+        [Fact]
+        public void TheSelectionCalculatorThatUnityInjectsSizesTheAccountsSelection()
+        {
+            server.Execute("update AuditAccounts..Accounts set IndChcPositions = 500 where Id = 2");
+            var text = LoggedIn().Get("/Add/SlcCalculations.aspx?AdtFieldId=1&docCode=5.1.6&accountId=2").PlainText;
+            Assert.Contains("12 - Materialusis turtas Rizikos faktorius Nevertinama Toleruojama klaida 0,00 Visuma 900,00 Individualiai tikrinamos pozicijos 500,00 Patikrinta vienetų 0 Atrankos dydis -", text);
+
+            text = LoggedIn().Get("/Add/SlcCalculations.aspx?AdtFieldId=1&docCode=5.1.6&accountId=1").PlainText;
+            Assert.DoesNotContain("Visuma", text);
         }
     }
 }

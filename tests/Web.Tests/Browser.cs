@@ -72,8 +72,8 @@ namespace Torbeto.Tests
             return response.Content.ReadAsStringAsync().Result;
         }
 
-        /// <summary>The page's text, tags and runs of white space each made one space.</summary>
-        public string PlainText => Regex.Replace(Regex.Replace(Html, "<[^>]+>", " "), "\\s+", " ");
+        /// <summary>The page's text, entities decoded, tags and runs of white space each made one space.</summary>
+        public string PlainText => Regex.Replace(HttpUtility.HtmlDecode(Regex.Replace(Html, "<[^>]+>", " ")), "\\s+", " ");
 
         /// <summary>The session key of the page's cells, from the hidden pageName field TorbetoPage writes.</summary>
         public string PageCellsKey => Regex.Match(Html, "id=\"pageName\"[^>]*value=\"([^\"]*)\"").Groups[1].Value;
