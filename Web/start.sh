@@ -5,10 +5,14 @@ set -euo pipefail
 here="$(cd "$(dirname "$0")" && pwd)"
 "$here/../stubs/SqlServer/start.sh"
 dotnet build -v q -nologo "$here/Web.csproj" >/dev/null
-site="$here/bin/site"
-cp -r "$here/Images" "$here/Style" "$site/"
+cp -r "$here/Images" "$here/Style" "$here/bin/site/"
 run="${WEB_RUN:-/tmp/torbeto-web}"
-mkdir -p "$run"
+mkdir -p "$run" "$here/bin/site/scripts"
+# TorbetoPage looks for a page's script by its path in lower case, as on Windows: the site is served
+# from a lower-case path, and each script stands under its own name and in lower case.
+for f in "$here/Scripts/"*; do n="$(basename "$f")"; cp "$f" "$here/bin/site/scripts/$n"; cp "$f" "$here/bin/site/scripts/${n,,}"; done
+ln -sfn "$here/bin/site" "$run/site"
+site="$run/site"
 port="${WEB_PORT:-8080}" fastcgi="${WEB_FASTCGI_PORT:-9000}"
 if ! (exec 3<>"/dev/tcp/127.0.0.1/$fastcgi") 2>/dev/null; then
     MONO_IOMAP=all nohup fastcgi-mono-server4 "/applications=/:$site" "/socket=tcp:127.0.0.1:$fastcgi" > "$run/fastcgi.log" 2>&1 &

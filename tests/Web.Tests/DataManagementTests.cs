@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using Optimum.Library;
+using Xunit;
+
+namespace Torbeto.Tests
+{
+    /// <summary>The data management pages under ~/DataManagement, which only role 1 may open.</summary>
+    public class DataManagementTests
+    {
+        static readonly Server server = Build();
+
+        static Server Build()
+        {
+            var server = AuditFile.Connected();
+            AuditFile.Create(server, "AuditData");
+            server.Execute("execute AuditData..spUserIns 'vadovas', 'Vida', 'Vadovė', 1\r\nexecute AuditData..spUserIns 'auditor', 'Rasa', 'Auditorė', 2");
+            return server;
+        }
+
+        static Browser LoggedIn(string user = "vadovas") => new Browser().LogIn("AuditData", user, user);
+
+        [Fact]
+        public void TheFilePageEditsTheFilesDataAndRefusesALicenceThatDoesNotDecrypt()
+        {
+            var browser = LoggedIn().Get("/DataManagement/AdtData.aspx");
+            Assert.Contains("Audito įmonė Klientas Užduotis Metai Bylos Nr. Būsena Ruošiama naudojimui Licencija", browser.PlainText);
+            Assert.Contains("src=\"../scripts/AdtData.js\"", browser.Html);
+
+            string key = browser.PageCellsKey;
+            int index = 0;
+            while (!browser.Call("CellService", "getCellAttributes", "{PageCellsKey:'" + key + "',index:" + index + "}")
+                .Contains("\"TableId\":\"Settings\",\"ColumnId\":\"AdtCmpName\",")) index++;
+            browser.Call("Update", "UpdateValue", "{tableId:'Settings',columnId:'AdtCmpName',rowId:1,type:0,value:'UAB Auditas',formatExpression:'{0}',oldValue:'',docCode:'',writeNegative:'false',documentId:null}");
+            Assert.Contains("\"Value\":\"UAB Auditas\"", browser.Call("CellService", "getRelatedCellsValues", "{PageCellsKey:'" + key + "',index:" + index + "}"));
+
+            string refused = browser.Call("CommonService", "DecryptAndSaveFileSettings", "{payload:'bm90IGEgbGljZW5jZQ=='}");
+            Assert.Equal(HttpStatusCode.InternalServerError, browser.Status);
+            Assert.Contains("salted OpenSSL", refused);
+            Assert.Equal(DBNull.Value, server.GetDataCell("select Licence from AuditData..Settings"));
+        }
+
+        [Fact]
+        public void AUserOfAnotherRoleIsSentBackToTheLogin()
+        {
+            var browser = LoggedIn("auditor").Get("/DataManagement/AdtData.aspx");
+            Assert.Contains("/Login/Login.aspx", browser.Url);
+            Assert.Contains("/DataManagement/Default.aspx", LoggedIn().Get("/DataManagement/Default.aspx").Url);
+        }
+
+        [Fact]
+        public void AFileInUseForMoreThanTwoDaysWithoutALicenceOpensOnlyItsLicencePage()
+        {
+            AuditFile.Create(server, "AuditLocked");
+            server.Execute("execute AuditLocked..spUserIns 'vadovas', 'Vida', 'Vadovė', 1\r\n" +
+                "insert into AuditLocked..Log (DtTime, TableId, ColumnId, RowId, Action, UserId) values ('2026-01-01', 'Settings', 'Task', 1, 1, 'vadovas'), ('2026-01-06', 'Settings', 'Task', 1, 1, 'vadovas')");
+            var browser = new Browser().LogIn("AuditLocked", "vadovas", "vadovas");
+            Assert.Contains("/DataManagement/AdtData.aspx", browser.Url);
+            Assert.Contains("/DataManagement/AdtData.aspx", browser.Get("/Add/CnsData.aspx").Url);
+        }
+    }
+}
