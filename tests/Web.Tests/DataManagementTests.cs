@@ -59,5 +59,35 @@ namespace Torbeto.Tests
             Assert.Contains("/DataManagement/AdtData.aspx", browser.Url);
             Assert.Contains("/DataManagement/AdtData.aspx", browser.Get("/Add/CnsData.aspx").Url);
         }
+
+        static Dictionary<string, string> Fields(params string[] pairs)
+        {
+            var fields = new Dictionary<string, string>();
+            for (int i = 0; i < pairs.Length; i += 2) fields["ctl00$ContentPlaceHolder1$" + pairs[i]] = pairs[i + 1];
+            return fields;
+        }
+
+        [Fact]
+        public void SignificanceLevelGroupsAreListedAddedChangedAndDeleted()
+        {
+            var browser = LoggedIn().Get("/DataManagement/SgnLvlGroupsEdit.aspx")
+                .Post(Fields("tbNo", "5", "tbDescription", "", "tbMinRate", "1", "tbMaxRate", "2", "tbRtIncrement", "0,5", "btnSubmit", "Įrašyti"));
+            Assert.Contains("Klaida: Nenurodytas pavadinimas.", browser.PlainText);
+
+            browser.Post(Fields("tbNo", "5", "tbDescription", "Atsargos", "tbMinRate", "1", "tbMaxRate", "2", "tbRtIncrement", "0,5", "btnSubmit", "Įrašyti"));
+            Assert.Contains("/DataManagement/SgnLvlGroupsView.aspx", browser.Url);
+            Assert.Contains("4 Pelnas prieš apmokestinimą 100,00 % 300,00 % 25,00 % 5 Atsargos 1,00 % 2,00 % 0,50 %", browser.PlainText);
+
+            int id = Convert.ToInt32(server.GetDataCell("select Id from AuditData..SgnLvlGroups where No = 5"));
+            browser.Get("/DataManagement/SgnLvlGroupsEdit.aspx?id=" + id)
+                .Post(Fields("tbNo", "5", "tbDescription", "Atsargos ir pinigai", "tbMinRate", "1", "tbMaxRate", "3", "tbRtIncrement", "0,5", "btnSubmit", "Įrašyti"));
+            Assert.Contains("5 Atsargos ir pinigai 1,00 % 3,00 % 0,50 %", browser.PlainText);
+
+            var deletes = System.Text.RegularExpressions.Regex.Matches(browser.Html, "<input type=\"image\" name=\"([^\"]+)\"");
+            string delete = deletes[deletes.Count - 1].Groups[1].Value;
+            browser.Post(new Dictionary<string, string> { { delete + ".x", "1" }, { delete + ".y", "1" } });
+            Assert.DoesNotContain("Atsargos ir pinigai", browser.PlainText);
+            Assert.Contains("4 Pelnas prieš apmokestinimą", browser.PlainText);
+        }
     }
 }
