@@ -5,7 +5,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 
 using LantaVio;
-using LantaVio.Managements;
 using Expander;
 using Torbeto.Domain;
 

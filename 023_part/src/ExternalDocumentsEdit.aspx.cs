@@ -6,7 +6,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 
 using LantaVio;
-using LantaVio.Managements;
 
 public partial class DataManagement_ExternalDocumentsEdit : DtMngPage
 {

@@ -6,10 +6,8 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 
 using LantaVio;
-using LantaVio.Managements;
 using Expander;
 using Torbeto.Domain;
-using LantaVio.Managements.Filters;
 
 
 public partial class DataManagement_QuestionariesView : DtMngPage, IExpandablePage

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
+using System.Text.RegularExpressions;
 using Optimum.Library;
 using Xunit;
 
@@ -67,27 +68,66 @@ namespace Torbeto.Tests
             return fields;
         }
 
-        [Fact]
-        public void SignificanceLevelGroupsAreListedAddedChangedAndDeleted()
+        /// <summary>On an Edit page: refuses the form with an empty required field, adds a record, changes it;
+        /// on its View page: lists each and deletes the record with the button of its row.</summary>
+        void AddChangeDelete(string entity, string refusal, Dictionary<string, string> empty, Dictionary<string, string> added, string listedAdded,
+            string idSql, Dictionary<string, string> changed, string listedChanged)
         {
-            var browser = LoggedIn().Get("/DataManagement/SgnLvlGroupsEdit.aspx")
-                .Post(Fields("tbNo", "5", "tbDescription", "", "tbMinRate", "1", "tbMaxRate", "2", "tbRtIncrement", "0,5", "btnSubmit", "Įrašyti"));
-            Assert.Contains("Klaida: Nenurodytas pavadinimas.", browser.PlainText);
+            var browser = LoggedIn().Get("/DataManagement/" + entity + "Edit.aspx").Post(empty);
+            Assert.Contains("Klaida: " + refusal, browser.PlainText);
+            browser.Post(added);
+            Assert.Contains("/DataManagement/" + entity + "View.aspx", browser.Url);
+            Assert.Contains(listedAdded, browser.PlainText);
 
-            browser.Post(Fields("tbNo", "5", "tbDescription", "Atsargos", "tbMinRate", "1", "tbMaxRate", "2", "tbRtIncrement", "0,5", "btnSubmit", "Įrašyti"));
-            Assert.Contains("/DataManagement/SgnLvlGroupsView.aspx", browser.Url);
-            Assert.Contains("4 Pelnas prieš apmokestinimą 100,00 % 300,00 % 25,00 % 5 Atsargos 1,00 % 2,00 % 0,50 %", browser.PlainText);
+            int id = Convert.ToInt32(server.GetDataCell(idSql));
+            browser.Get("/DataManagement/" + entity + "Edit.aspx?id=" + id).Post(changed);
+            Assert.Contains(listedChanged, browser.PlainText);
 
-            int id = Convert.ToInt32(server.GetDataCell("select Id from AuditData..SgnLvlGroups where No = 5"));
-            browser.Get("/DataManagement/SgnLvlGroupsEdit.aspx?id=" + id)
-                .Post(Fields("tbNo", "5", "tbDescription", "Atsargos ir pinigai", "tbMinRate", "1", "tbMaxRate", "3", "tbRtIncrement", "0,5", "btnSubmit", "Įrašyti"));
-            Assert.Contains("5 Atsargos ir pinigai 1,00 % 3,00 % 0,50 %", browser.PlainText);
-
-            var deletes = System.Text.RegularExpressions.Regex.Matches(browser.Html, "<input type=\"image\" name=\"([^\"]+)\"");
-            string delete = deletes[deletes.Count - 1].Groups[1].Value;
+            string row = browser.Html.Substring(browser.Html.IndexOf("Edit.aspx?id=" + id + "'"));
+            string delete = Regex.Match(row, "<input type=\"image\" name=\"([^\"]+)\"").Groups[1].Value;
             browser.Post(new Dictionary<string, string> { { delete + ".x", "1" }, { delete + ".y", "1" } });
-            Assert.DoesNotContain("Atsargos ir pinigai", browser.PlainText);
-            Assert.Contains("4 Pelnas prieš apmokestinimą", browser.PlainText);
+            Assert.DoesNotContain(listedChanged, browser.PlainText);
+            Assert.Null(server.GetDataCell(idSql.Replace("select Id", "select min(Id)")) as int?);
         }
+
+        [Fact]
+        public void SignificanceLevelGroupsAreListedAddedChangedAndDeleted() =>
+            AddChangeDelete("SgnLvlGroups", "Nenurodytas pavadinimas.",
+                Fields("tbNo", "5", "tbDescription", "", "tbMinRate", "1", "tbMaxRate", "2", "tbRtIncrement", "0,5", "btnSubmit", "Įrašyti"),
+                Fields("tbNo", "5", "tbDescription", "Atsargos", "tbMinRate", "1", "tbMaxRate", "2", "tbRtIncrement", "0,5", "btnSubmit", "Įrašyti"),
+                "4 Pelnas prieš apmokestinimą 100,00 % 300,00 % 25,00 % 5 Atsargos 1,00 % 2,00 % 0,50 %",
+                "select Id from AuditData..SgnLvlGroups where No = 5",
+                Fields("tbNo", "5", "tbDescription", "Atsargos ir pinigai", "tbMinRate", "1", "tbMaxRate", "3", "tbRtIncrement", "0,5", "btnSubmit", "Įrašyti"),
+                "5 Atsargos ir pinigai 1,00 % 3,00 % 0,50 %");
+
+        [Fact]
+        public void AssertionsAreListedAddedChangedAndDeleted() =>
+            AddChangeDelete("Assertions", "Nenurodytas aprašas.",
+                Fields("tbDescription", "", "txtMtdReference", "M-1", "btnSubmit", "Įrašyti"),
+                Fields("tbDescription", "Pateikimas", "txtMtdReference", "M-1", "btnSubmit", "Įrašyti"),
+                "Tikslumas Pateikimas M-1",
+                "select Id from AuditData..Assertions where MtdReference = 'M-1'",
+                Fields("tbDescription", "Pateikimas ir atskleidimas", "txtMtdReference", "M-1", "btnSubmit", "Įrašyti"),
+                "Pateikimas ir atskleidimas M-1");
+
+        [Fact]
+        public void ControlQuestionsAreListedAddedChangedAndDeleted() =>
+            AddChangeDelete("AdtFieldsControlQuestions", "Nenurodytas aprašymas.",
+                Fields("txtDescription", "", "btnSubmit", "Įrašyti"),
+                Fields("txtDescription", "Ar gauti patvirtinimai?", "btnSubmit", "Įrašyti"),
+                "Ar gauti patvirtinimai?",
+                "select Id from AuditData..AdtPrgSmmTypes where Description like 'Ar gauti%'",
+                Fields("txtDescription", "Ar gauti visi patvirtinimai?", "btnSubmit", "Įrašyti"),
+                "Ar gauti visi patvirtinimai?");
+
+        [Fact]
+        public void ExternalDocumentsAreListedAddedChangedAndDeleted() =>
+            AddChangeDelete("ExternalDocuments", "Nenurodytas pavadinimas.",
+                Fields("ddlParentId", "7", "txtNo", "9", "txtDescription", "", "btnSubmit", "Įrašyti"),
+                Fields("ddlParentId", "7", "txtNo", "9", "txtDescription", "Teisininko raštas", "btnSubmit", "Įrašyti"),
+                "7.9 Teisininko raštas",
+                "select Id from AuditData..Documents where Description like 'Teisininko%'",
+                Fields("ddlParentId", "7", "txtNo", "9", "txtDescription", "Teisininko atsakymas", "btnSubmit", "Įrašyti"),
+                "7.9 Teisininko atsakymas");
     }
 }
