@@ -71,16 +71,17 @@ namespace Torbeto.Tests
         /// <summary>On an Edit page: refuses the form with an empty required field, adds a record, changes it;
         /// on its View page: lists each and deletes the record with the button of its row.</summary>
         void AddChangeDelete(string entity, string refusal, Dictionary<string, string> empty, Dictionary<string, string> added, string listedAdded,
-            string idSql, Dictionary<string, string> changed, string listedChanged)
+            string idSql, Dictionary<string, string> changed, string listedChanged, string editPage = null)
         {
-            var browser = LoggedIn().Get("/DataManagement/" + entity + "Edit.aspx").Post(empty);
+            editPage = "/DataManagement/" + (editPage ?? entity + "Edit") + ".aspx";
+            var browser = LoggedIn().Get(editPage).Post(empty);
             Assert.Contains("Klaida: " + refusal, browser.PlainText);
             browser.Post(added);
             Assert.Contains("/DataManagement/" + entity + "View.aspx", browser.Url);
             Assert.Contains(listedAdded, browser.PlainText);
 
             int id = Convert.ToInt32(server.GetDataCell(idSql));
-            browser.Get("/DataManagement/" + entity + "Edit.aspx?id=" + id).Post(changed);
+            browser.Get(editPage + "?id=" + id).Post(changed);
             Assert.Contains(listedChanged, browser.PlainText);
 
             string row = browser.Html.Substring(browser.Html.IndexOf("Edit.aspx?id=" + id + "'"));
@@ -129,5 +130,25 @@ namespace Torbeto.Tests
                 "select Id from AuditData..Documents where Description like 'Teisininko%'",
                 Fields("ddlParentId", "7", "txtNo", "9", "txtDescription", "Teisininko atsakymas", "btnSubmit", "Įrašyti"),
                 "7.9 Teisininko atsakymas");
+
+        [Fact]
+        public void DocumentGroupsAreListedAddedChangedAndDeleted() =>
+            AddChangeDelete("DocGroups", "Nenurodytas pavadinimas.",
+                Fields("ddlParentId", "", "txtNo", "9", "txtDescription", "", "btnSubmit", "Įrašyti"),
+                Fields("ddlParentId", "", "txtNo", "9", "txtDescription", "Kiti dokumentai", "btnSubmit", "Įrašyti"),
+                "8 Suvestinės 9 Kiti dokumentai",
+                "select Id from AuditData..DocGroups where No = 9 and ParentId is null",
+                Fields("ddlParentId", "", "txtNo", "9", "txtDescription", "Kiti darbo dokumentai", "btnSubmit", "Įrašyti"),
+                "9 Kiti darbo dokumentai");
+
+        [Fact]
+        public void AuditFieldsAreListedAddedChangedAndDeleted() =>
+            AddChangeDelete("AdtFields", "Nenurodytas numeris.",
+                Fields("txtNo", "", "txtDescription", "Atsargos", "txtGntDescription", "Atsargų", "ddlDocGroupId", "5", "cbHasTrn", "on", "btnSubmit", "Įrašyti"),
+                Fields("txtNo", "3", "txtDescription", "Atsargos", "txtGntDescription", "Atsargų", "ddlDocGroupId", "5", "cbHasTrn", "on", "btnSubmit", "Įrašyti"),
+                "3 Atsargos Atsargų",
+                "select Id from AuditData..AdtFields where No = 3",
+                Fields("txtNo", "3", "txtDescription", "Atsargos ir žaliavos", "txtGntDescription", "Atsargų ir žaliavų", "ddlDocGroupId", "5", "cbHasTrn", "on", "btnSubmit", "Įrašyti"),
+                "3 Atsargos ir žaliavos Atsargų ir žaliavų", "MngAdtFieldsEdit");
     }
 }
