@@ -106,7 +106,7 @@ public partial class DataManagement_IntCstDataEdit : DtMngPage
                         SQLUpdate(id, ddlParentId.SelectedValue, txtNo.Text, (cbGroup.Checked) ? "1" : "0", txtDescription.Text, memorandum)
                     );
 
-                Response.Redirect("IntCustomerDataView.aspx");
+                Response.Redirect("IntCstDataView.aspx");
             }
         }
         catch (Exception ex)
@@ -123,7 +123,7 @@ public partial class DataManagement_IntCstDataEdit : DtMngPage
     /// <param name="e"></param>
     protected void CancelClicked(object sender, EventArgs e)
     {
-        Response.Redirect("IntCustomerDataView.aspx");
+        Response.Redirect("IntCstDataView.aspx");
     }
 
 

@@ -111,28 +111,33 @@ public partial class Session
     {
         var spec = s.UpdateSpecification;
         var t = new Translator(this);
-        var (table, reference) = DmlTarget(t, spec.Target, spec.FromClause);
-        var sets = new List<string>();
-        foreach (var c in spec.SetClauses)
+        // A WITH before the statement: its CTEs are named while the statement is translated.
+        string sql = t.WithCtes(s.WithCtesAndXmlNamespaces, () =>
         {
-            if (c is not AssignmentSetClause a || a.Column == null) throw Translator.Unsupported(c);
-            string column = Translator.Id(a.Column.MultiPartIdentifier.Identifiers.Last().Value);
-            string value = t.Expr(a.NewValue);
-            if (a.AssignmentKind != AssignmentKind.Equals) value = $"{(reference ?? table)}.{column} {Translator.AssignOperator(a.AssignmentKind)} {value}";
-            sets.Add(column + " = " + value);
-        }
-        string sql;
-        if (reference != null)
-        {
-            sql = $"UPDATE {table} AS \"__target\" SET {string.Join(", ", sets)} FROM {t.From(spec.FromClause.TableReferences)} WHERE \"__target\".ctid = {reference}.ctid";
-            if (spec.WhereClause != null) sql += " AND (" + t.Bool(spec.WhereClause.SearchCondition) + ")";
-        }
-        else
-        {
-            sql = $"UPDATE {table} SET {string.Join(", ", sets)}";
-            if (spec.FromClause != null) sql += " FROM " + t.From(spec.FromClause.TableReferences);
-            if (spec.WhereClause != null) sql += " WHERE " + t.Bool(spec.WhereClause.SearchCondition);
-        }
+            var (table, reference) = DmlTarget(t, spec.Target, spec.FromClause);
+            var sets = new List<string>();
+            foreach (var c in spec.SetClauses)
+            {
+                if (c is not AssignmentSetClause a || a.Column == null) throw Translator.Unsupported(c);
+                string column = Translator.Id(a.Column.MultiPartIdentifier.Identifiers.Last().Value);
+                string value = t.Expr(a.NewValue);
+                if (a.AssignmentKind != AssignmentKind.Equals) value = $"{(reference ?? table)}.{column} {Translator.AssignOperator(a.AssignmentKind)} {value}";
+                sets.Add(column + " = " + value);
+            }
+            string sql;
+            if (reference != null)
+            {
+                sql = $"UPDATE {table} AS \"__target\" SET {string.Join(", ", sets)} FROM {t.From(spec.FromClause.TableReferences)} WHERE \"__target\".ctid = {reference}.ctid";
+                if (spec.WhereClause != null) sql += " AND (" + t.Bool(spec.WhereClause.SearchCondition) + ")";
+            }
+            else
+            {
+                sql = $"UPDATE {table} SET {string.Join(", ", sets)}";
+                if (spec.FromClause != null) sql += " FROM " + t.From(spec.FromClause.TableReferences);
+                if (spec.WhereClause != null) sql += " WHERE " + t.Bool(spec.WhereClause.SearchCondition);
+            }
+            return sql;
+        });
         RowCountValue = NonQuery(sql, t.Parameters);
         sink.RowCount(RowCountValue);
     }
@@ -141,19 +146,23 @@ public partial class Session
     {
         var spec = s.DeleteSpecification;
         var t = new Translator(this);
-        var (table, reference) = DmlTarget(t, spec.Target, spec.FromClause);
-        string sql;
-        if (reference != null)
+        string sql = t.WithCtes(s.WithCtesAndXmlNamespaces, () =>
         {
-            sql = $"DELETE FROM {table} AS \"__target\" USING {t.From(spec.FromClause.TableReferences)} WHERE \"__target\".ctid = {reference}.ctid";
-            if (spec.WhereClause != null) sql += " AND (" + t.Bool(spec.WhereClause.SearchCondition) + ")";
-        }
-        else
-        {
-            sql = "DELETE FROM " + table;
-            if (spec.FromClause != null) sql += " USING " + t.From(spec.FromClause.TableReferences);
-            if (spec.WhereClause != null) sql += " WHERE " + t.Bool(spec.WhereClause.SearchCondition);
-        }
+            var (table, reference) = DmlTarget(t, spec.Target, spec.FromClause);
+            string sql;
+            if (reference != null)
+            {
+                sql = $"DELETE FROM {table} AS \"__target\" USING {t.From(spec.FromClause.TableReferences)} WHERE \"__target\".ctid = {reference}.ctid";
+                if (spec.WhereClause != null) sql += " AND (" + t.Bool(spec.WhereClause.SearchCondition) + ")";
+            }
+            else
+            {
+                sql = "DELETE FROM " + table;
+                if (spec.FromClause != null) sql += " USING " + t.From(spec.FromClause.TableReferences);
+                if (spec.WhereClause != null) sql += " WHERE " + t.Bool(spec.WhereClause.SearchCondition);
+            }
+            return sql;
+        });
         RowCountValue = NonQuery(sql, t.Parameters);
         sink.RowCount(RowCountValue);
     }

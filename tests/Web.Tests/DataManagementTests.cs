@@ -150,5 +150,25 @@ namespace Torbeto.Tests
                 "select Id from AuditData..AdtFields where No = 3",
                 Fields("txtNo", "3", "txtDescription", "Atsargos ir žaliavos", "txtGntDescription", "Atsargų ir žaliavų", "ddlDocGroupId", "5", "cbHasTrn", "on", "btnSubmit", "Įrašyti"),
                 "3 Atsargos ir žaliavos Atsargų ir žaliavų", "MngAdtFieldsEdit");
+
+        [Fact]
+        public void InternalCustomerDataGroupsAreListedAddedChangedAndDeleted() =>
+            AddChangeDelete("IntCstData", "Nenurodytas pavadinimas.",
+                Fields("ddlParentId", "", "txtNo", "3", "txtDescription", "", "btnSubmit", "Įrašyti"),
+                Fields("ddlParentId", "", "txtNo", "3", "txtDescription", "Klientai", "cbMemorandum", "on", "btnSubmit", "Įrašyti"),
+                "2 Veikla Taip 3 Klientai Taip",
+                "select Id from AuditData..IntCstData where No = 3 and ParentId is null",
+                Fields("ddlParentId", "", "txtNo", "3", "txtDescription", "Pagrindiniai klientai", "btnSubmit", "Įrašyti"),
+                "3 Pagrindiniai klientai");
+
+        [Fact]
+        public void PossibleAuditEstimationsAreListedAddedChangedAndDeleted() =>
+            AddChangeDelete("PsbDoAdtEstimations", "Nenurodytas numeris.",
+                Fields("ddlParentId", "", "txtNo", "", "txtDescription", "Tęstinumas", "btnSubmit", "Įrašyti"),
+                Fields("ddlParentId", "", "txtNo", "3", "txtDescription", "Tęstinumas", "btnSubmit", "Įrašyti"),
+                "2 Nepriklausomumas Taip 3 Tęstinumas",
+                "select Id from AuditData..PsbDoAdtEstimations where No = 3 and ParentId is null",
+                Fields("ddlParentId", "", "txtNo", "3", "txtDescription", "Veiklos tęstinumas", "cbMemorandum", "on", "btnSubmit", "Įrašyti"),
+                "3 Veiklos tęstinumas Taip");
     }
 }

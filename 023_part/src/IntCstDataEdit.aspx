@@ -1,0 +1,15 @@
+<%@ Page Language="C#" MasterPageFile="~/Master/DataManagement.master" AutoEventWireup="true" CodeFile="IntCstDataEdit.aspx.cs" Inherits="DataManagement_IntCstDataEdit" %>
+<asp:Content ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
+    <h3><asp:Label ID="lblTitle" runat="server" Text="Naujas įrašas" /></h3>
+    <uc:Message ID="myErrMsg" runat="server" Type="Error" />
+    <asp:SqlDataSource ID="dtSrcDocGroupsParent" runat="server" />
+    <table>
+        <tr><td>Grupė</td><td><asp:DropDownList ID="ddlParentId" runat="server" DataSourceID="dtSrcDocGroupsParent" DataTextField="Text" DataValueField="Value" /></td></tr>
+        <tr><td>Nr.</td><td><asp:TextBox ID="txtNo" runat="server" /></td></tr>
+        <tr><td>Pavadinimas</td><td><asp:TextBox ID="txtDescription" runat="server" /></td></tr>
+        <tr><td>Grupė (turi eilučių)</td><td><asp:CheckBox ID="cbGroup" runat="server" AutoPostBack="true" OnCheckedChanged="cbGroup_CheckedChanged" /></td></tr>
+        <tr><td>Memorandume</td><td><asp:CheckBox ID="cbMemorandum" runat="server" /></td></tr>
+    </table>
+    <asp:Button ID="btnSubmit" runat="server" Text="Įrašyti" OnClick="SubmitClicked" />
+    <asp:Button ID="btnCancel" runat="server" Text="Atšaukti" OnClick="CancelClicked" />
+</asp:Content>
