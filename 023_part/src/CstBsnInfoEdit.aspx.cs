@@ -30,7 +30,7 @@ public class DataManagement_CstBsnInfoEdit : DtMngPage, IRequiresSessionState
         tdError.Visible = false;
         this.Form.DefaultFocus = txtNo.ClientID;  //set default focus
         this.Form.DefaultButton = btnSubmit.UniqueID; // set default button
-        SQLParent().SetSql(dtSrcDocGroupsParent);
+        dtSrcDocGroupsParent.SetSql(SQLParent());
 
         if (Request.QueryString["id"] != null)
         {

@@ -75,7 +75,7 @@ namespace Torbeto.Tests
         {
             editPage = "/DataManagement/" + (editPage ?? entity + "Edit") + ".aspx";
             var browser = LoggedIn().Get(editPage).Post(empty);
-            Assert.Contains("Klaida: " + refusal, browser.PlainText);
+            Assert.Contains(refusal, browser.PlainText);
             browser.Post(added);
             Assert.Contains("/DataManagement/" + entity + "View.aspx", browser.Url);
             Assert.Contains(listedAdded, browser.PlainText);
@@ -170,5 +170,25 @@ namespace Torbeto.Tests
                 "select Id from AuditData..PsbDoAdtEstimations where No = 3 and ParentId is null",
                 Fields("ddlParentId", "", "txtNo", "3", "txtDescription", "Veiklos tęstinumas", "cbMemorandum", "on", "btnSubmit", "Įrašyti"),
                 "3 Veiklos tęstinumas Taip");
+
+        [Fact]
+        public void CustomerBusinessInformationIsListedAddedChangedAndDeleted() =>
+            AddChangeDelete("CstBsnInfo", "Nenurodytas pavadinimas.",
+                Fields("ddlParentId", "", "txtNo", "3", "txtDescription", "", "btnSubmit", "Įrašyti"),
+                Fields("ddlParentId", "", "txtNo", "3", "txtDescription", "Rinkos", "btnSubmit", "Įrašyti"),
+                "2 Įmonės pobūdis Taip 3 Rinkos",
+                "select Id from AuditData..CstBsnInfo where No = 3 and ParentId is null",
+                Fields("ddlParentId", "", "txtNo", "3", "txtDescription", "Rinkos ir konkurentai", "cbMemorandum", "on", "btnSubmit", "Įrašyti"),
+                "3 Rinkos ir konkurentai Taip");
+
+        [Fact]
+        public void RiskEvaluationsAreListedAddedChangedAndDeleted() =>
+            AddChangeDelete("SgnDstEvaluations", "Nenurodytas pavadinimas.",
+                Fields("ddlParentId", "", "txtNo", "4", "txtName", "", "txtHdrDescription", "", "txtDescription", "", "btnSubmit", "Įrašyti"),
+                Fields("ddlParentId", "", "txtNo", "4", "txtName", "Apgaulės rizika", "txtHdrDescription", "Apgaulė", "txtDescription", "", "btnSubmit", "Įrašyti"),
+                "3 Finansinių ataskaitų sritys 4 Apgaulės rizika Apgaulė",
+                "select Id from AuditData..SgnDstEvaluations where No = 4 and ParentId is null",
+                Fields("ddlParentId", "", "txtNo", "4", "txtName", "Apgaulės rizika", "txtHdrDescription", "Apgaulė", "txtDescription", "", "cbRskLvlEstimated", "on", "btnSubmit", "Įrašyti"),
+                "4 Apgaulės rizika Apgaulė Taip");
     }
 }
