@@ -20,7 +20,7 @@ public partial class DataManagement_SgnDstEvlItemsEdit : DtMngPage
         // The evaluation group chosen in the filter on the list page is kept in session; without
         // it the parent list is built for a null group and shows only the blank row, because "=
         // null" matches nothing in SQL.
-        if (Session["SgnDstEvlItemsFilterSelectedValue"] != null)
+        if (Session["SgnDstEvlItemsFilterSelectedValue"] != null && (string)Session["SgnDstEvlItemsFilterSelectedValue"] != "null")
         {            
              dtSrcSgnDstEvlItems.SetSql(SQLParent(Session["SgnDstEvlItemsFilterSelectedValue"].ToString()));            
              ddlSgnDstEvaluation.SelectedValue = Session["SgnDstEvlItemsFilterSelectedValue"].ToString();            

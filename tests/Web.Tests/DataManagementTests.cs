@@ -71,10 +71,10 @@ namespace Torbeto.Tests
         /// <summary>On an Edit page: refuses the form with an empty required field, adds a record, changes it;
         /// on its View page: lists each and deletes the record with the button of its row.</summary>
         void AddChangeDelete(string entity, string refusal, Dictionary<string, string> empty, Dictionary<string, string> added, string listedAdded,
-            string idSql, Dictionary<string, string> changed, string listedChanged, string editPage = null)
+            string idSql, Dictionary<string, string> changed, string listedChanged, string editPage = null, Browser browser = null)
         {
             editPage = "/DataManagement/" + (editPage ?? entity + "Edit") + ".aspx";
-            var browser = LoggedIn().Get(editPage).Post(empty);
+            browser = (browser ?? LoggedIn()).Get(editPage).Post(empty);
             Assert.Contains(refusal, browser.PlainText);
             browser.Post(added);
             Assert.Contains("/DataManagement/" + entity + "View.aspx", browser.Url);
@@ -190,5 +190,21 @@ namespace Torbeto.Tests
                 "select Id from AuditData..SgnDstEvaluations where No = 4 and ParentId is null",
                 Fields("ddlParentId", "", "txtNo", "4", "txtName", "Apgaulės rizika", "txtHdrDescription", "Apgaulė", "txtDescription", "", "cbRskLvlEstimated", "on", "btnSubmit", "Įrašyti"),
                 "4 Apgaulės rizika Apgaulė Taip");
+
+        [Fact]
+        public void RiskEvaluationQuestionsAreFilteredByEvaluationAddedChangedAndDeleted()
+        {
+            var browser = LoggedIn().Get("/DataManagement/SgnDstEvlItemsView.aspx")
+                .Post(Fields("filter$ctl02$ddlFilter", "3", "filter$btnFilter", "Filtruoti"));
+            Assert.Contains("1 Ar vadovybė demonstruoja sąžiningumą ir etines vertybes? Kontrolės aplinka", browser.PlainText);
+            Assert.DoesNotContain("Ar buvo reikšmingų įsigijimų?", browser.PlainText);
+            AddChangeDelete("SgnDstEvlItems", "Nenurodytas klausimas.",
+                Fields("ddlSgnDstEvaluation", "3", "ddlParentId", "", "txtNo", "3", "txtDescription", "", "btnSubmit", "Įrašyti"),
+                Fields("ddlSgnDstEvaluation", "3", "ddlParentId", "", "txtNo", "3", "txtDescription", "Ar yra vidaus auditas?", "btnSubmit", "Įrašyti"),
+                "2 Ar valdyba prižiūri vidaus kontrolę? Kontrolės aplinka 3 Ar yra vidaus auditas?",
+                "select Id from AuditData..SgnDstEvlItems where Description like 'Ar yra vidaus%'",
+                Fields("ddlSgnDstEvaluation", "3", "ddlParentId", "", "txtNo", "3", "txtDescription", "Ar veikia vidaus auditas?", "btnSubmit", "Įrašyti"),
+                "3 Ar veikia vidaus auditas?", null, browser);
+        }
     }
 }
