@@ -77,7 +77,7 @@ public partial class DataManagement_QstDocumentsEdit : DtMngPage
                     DbServer.Main.Execute(SQLUpdate(id, ddlParentId.SelectedValue, txtNo.Text, txtDescription.Text));
                 }
 
-                Page.Response.Redirect("QstDocumentsView.aspx");
+                Page.Response.Redirect("MngGnrQstDocuments.aspx");
             }
         }
         catch (Exception ex)
@@ -89,7 +89,7 @@ public partial class DataManagement_QstDocumentsEdit : DtMngPage
 
     protected void CancelClicked(object sender, EventArgs e)
     {        
-        Page.Response.Redirect("QstDocumentsView.aspx");
+        Page.Response.Redirect("MngGnrQstDocuments.aspx");
     }
     #endregion
 

@@ -36,7 +36,7 @@ public partial class DataManagement_QuestionariesEdit : DtMngPage
         // The questionnaire chosen in the list filter is kept in session. It limits the parent
         // list to that questionnaire and is preselected here. Without it, "null" is passed, the
         // anchor condition DocumentId = null matches no row, and only the blank entry is offered.
-        if (Session["QuestionariesFilterSelectedValue"] != null)
+        if (Session["QuestionariesFilterSelectedValue"] != null && (string)Session["QuestionariesFilterSelectedValue"] != "null")
         {
             dtSrcQuestionaries.SetSql(SQLParent(Session["QuestionariesFilterSelectedValue"].ToString()));
             ddlQuestionariesDocuments.SelectedValue = Session["QuestionariesFilterSelectedValue"].ToString();

@@ -29,7 +29,7 @@ public partial class DataManagement_QuestionariesView : DtMngPage, IExpandablePa
 
             if (filterControls["ddlFilter"].IsEmpty && !string.IsNullOrEmpty(Session["QuestionariesFilterSelectedValue"] as string) && (string)Session["QuestionariesFilterSelectedValue"] != "null")
             {
-                Helpers.findControl<DropDownList>("ddlFilter", filter).DataBind();
+                Helpers.findControl("ddlFilter", filter).DataBind();
 
                 filterControls["ddlFilter"].Value = (string)Session["QuestionariesFilterSelectedValue"];
             }

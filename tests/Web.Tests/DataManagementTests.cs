@@ -71,13 +71,13 @@ namespace Torbeto.Tests
         /// <summary>On an Edit page: refuses the form with an empty required field, adds a record, changes it;
         /// on its View page: lists each and deletes the record with the button of its row.</summary>
         void AddChangeDelete(string entity, string refusal, Dictionary<string, string> empty, Dictionary<string, string> added, string listedAdded,
-            string idSql, Dictionary<string, string> changed, string listedChanged, string editPage = null, Browser browser = null)
+            string idSql, Dictionary<string, string> changed, string listedChanged, string editPage = null, Browser browser = null, string viewPage = null)
         {
             editPage = "/DataManagement/" + (editPage ?? entity + "Edit") + ".aspx";
             browser = (browser ?? LoggedIn()).Get(editPage).Post(empty);
             Assert.Contains(refusal, browser.PlainText);
             browser.Post(added);
-            Assert.Contains("/DataManagement/" + entity + "View.aspx", browser.Url);
+            Assert.Contains("/DataManagement/" + (viewPage ?? entity + "View") + ".aspx", browser.Url);
             Assert.Contains(listedAdded, browser.PlainText);
 
             int id = Convert.ToInt32(server.GetDataCell(idSql));
@@ -206,5 +206,31 @@ namespace Torbeto.Tests
                 Fields("ddlSgnDstEvaluation", "3", "ddlParentId", "", "txtNo", "3", "txtDescription", "Ar veikia vidaus auditas?", "btnSubmit", "Įrašyti"),
                 "3 Ar veikia vidaus auditas?", null, browser);
         }
+
+        [Fact]
+        public void QuestionnaireQuestionsAreFilteredByQuestionnaireAddedChangedAndDeleted()
+        {
+            var browser = LoggedIn().Get("/DataManagement/QuestionariesView.aspx")
+                .Post(Fields("filter$ctl02$ddlFilter", "4", "filter$btnFilter", "Filtruoti"));
+            Assert.Contains("1 Sutarties sąlygos", browser.PlainText);
+            Assert.DoesNotContain("Kontrolės aplinka", browser.PlainText);
+            AddChangeDelete("Questionaries", "Nenurodytas klausimas.",
+                Fields("ddlQuestionariesDocuments", "4", "ddlParentId", "", "txtNo", "2", "txtDescription", "", "txtMtdReference", "TAS 210", "btnSubmit", "Įrašyti"),
+                Fields("ddlQuestionariesDocuments", "4", "ddlParentId", "", "txtNo", "2", "txtDescription", "Ar sutartas atlygis?", "txtMtdReference", "TAS 210", "btnSubmit", "Įrašyti"),
+                "1 Sutarties sąlygos 2 Ar sutartas atlygis? TAS 210",
+                "select Id from AuditData..Questionaries where Question like 'Ar sutartas%'",
+                Fields("ddlQuestionariesDocuments", "4", "ddlParentId", "", "txtNo", "2", "txtDescription", "Ar sutartas atlygis raštu?", "txtMtdReference", "TAS 210", "btnSubmit", "Įrašyti"),
+                "2 Ar sutartas atlygis raštu? TAS 210", null, browser);
+        }
+
+        [Fact]
+        public void QuestionnaireDocumentsAreListedAddedChangedAndDeleted() =>
+            AddChangeDelete("QstDocuments", "Nenurodytas pavadinimas.",
+                Fields("ddlParentId", "2", "txtNo", "6", "txtDescription", "", "btnSubmit", "Įrašyti"),
+                Fields("ddlParentId", "2", "txtNo", "6", "txtDescription", "Rizikos klausimynas", "btnSubmit", "Įrašyti"),
+                "2.6 Rizikos klausimynas",
+                "select Id from AuditData..Documents where Description = 'Rizikos klausimynas'",
+                Fields("ddlParentId", "2", "txtNo", "6", "txtDescription", "Rizikos vertinimo klausimynas", "btnSubmit", "Įrašyti"),
+                "2.6 Rizikos vertinimo klausimynas", null, null, "MngGnrQstDocuments");
     }
 }

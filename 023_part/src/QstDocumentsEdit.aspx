@@ -1,0 +1,13 @@
+<%@ Page Language="C#" MasterPageFile="~/Master/DataManagement.master" AutoEventWireup="true" CodeFile="QstDocumentsEdit.aspx.cs" Inherits="DataManagement_QstDocumentsEdit" %>
+<asp:Content ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
+    <h3><asp:Label ID="lblTitle" runat="server" Text="Naujas įrašas" /></h3>
+    <uc:Message ID="myErrMsg" runat="server" Type="Error" />
+    <asp:SqlDataSource ID="dtSrcDocGroupsParent" runat="server" />
+    <table>
+        <tr><td>Dokumentų grupė</td><td><asp:DropDownList ID="ddlParentId" runat="server" DataSourceID="dtSrcDocGroupsParent" DataTextField="Text" DataValueField="Value" /></td></tr>
+        <tr><td>Nr.</td><td><asp:TextBox ID="txtNo" runat="server" /></td></tr>
+        <tr><td>Pavadinimas</td><td><asp:TextBox ID="txtDescription" runat="server" /></td></tr>
+    </table>
+    <asp:Button ID="btnSubmit" runat="server" Text="Įrašyti" OnClick="SubmitClicked" />
+    <asp:Button ID="btnCancel" runat="server" Text="Atšaukti" OnClick="CancelClicked" />
+</asp:Content>
