@@ -174,9 +174,11 @@ public class Translator
                 bool recursive = q.ScriptTokenStream != null && Enumerable.Range(anchor.LastTokenIndex + 1, Math.Max(0, q.LastTokenIndex - anchor.LastTokenIndex))
                     .Any(i => q.ScriptTokenStream[i].Text.Trim('[', ']').Equals(cte.ExpressionName.Value, StringComparison.OrdinalIgnoreCase));
                 cteAnchor = recursive ? anchor as QuerySpecification : null;
+                cteInProgress = cte.ExpressionName.Value;
                 sb.Append(" AS (").Append(Query(cte.QueryExpression, false)).Append(')');
                 defs.Add(sb.ToString(start, sb.Length - start));
             }
+            cteInProgress = null;
             sb.Append(' ').Append(body());
             return sb.ToString();
         }
@@ -208,8 +210,16 @@ public class Translator
     }
 
     /// <summary>String literals that SQL Server converts to the number type of their UNION column
-    /// ('' gives 0); PostgreSQL will not join text with a number.</summary>
+    /// ('' gives 0), and conversions to text that it converts back to that number type; PostgreSQL
+    /// will not join text with a number.</summary>
     readonly HashSet<StringLiteral> numericLiterals = new();
+    readonly Dictionary<ScalarExpression, string> numericConversions = new();
+    /// <summary>The CTE being translated: a branch that reads it cannot be run on its own.</summary>
+    string cteInProgress;
+
+    bool ReadsCteInProgress(QuerySpecification spec) => cteInProgress != null && spec.ScriptTokenStream != null &&
+        Enumerable.Range(spec.FirstTokenIndex, spec.LastTokenIndex - spec.FirstTokenIndex + 1)
+            .Any(i => spec.ScriptTokenStream[i].Text.Trim('[', ']').Equals(cteInProgress, StringComparison.OrdinalIgnoreCase));
 
     void MarkNumericLiterals(BinaryQueryExpression bin)
     {
@@ -225,12 +235,18 @@ public class Translator
         for (int i = 0; i < count; i++)
         {
             var literals = specs.Select(spec => At(spec, i) as StringLiteral).Where(l => l != null).ToList();
-            var typed = specs.FirstOrDefault(spec => At(spec, i) != null && !(At(spec, i) is StringLiteral) && !(At(spec, i) is NullLiteral));
-            if (literals.Count == 0 || typed == null) continue;
+            bool ToText(ScalarExpression e) => e is ConvertCall c && IsStringType(c.DataType) || e is CastCall k && IsStringType(k.DataType);
+            var conversions = specs.Select(spec => At(spec, i)).Where(ToText).ToList();
+            var typed = specs.FirstOrDefault(spec => At(spec, i) != null && !(At(spec, i) is StringLiteral) && !(At(spec, i) is NullLiteral) && !ToText(At(spec, i)) && !ReadsCteInProgress(spec));
+            if (literals.Count + conversions.Count == 0 || typed == null) continue;
             var defs = cteDefs.Reverse().SelectMany(d => d).ToList();
             var types = session.DescribeTypes(this, (defs.Count > 0 ? "WITH RECURSIVE " + string.Join(", ", defs) + " " : "") + "SELECT * FROM (" + Specification(typed, false) + ") AS x");
             var t = types[i];
-            if (t == typeof(int) || t == typeof(long) || t == typeof(short) || t == typeof(decimal) || t == typeof(double)) literals.ForEach(l => numericLiterals.Add(l));
+            if (t == typeof(int) || t == typeof(long) || t == typeof(short) || t == typeof(decimal) || t == typeof(double))
+            {
+                literals.ForEach(l => numericLiterals.Add(l));
+                conversions.ForEach(c => numericConversions[c] = t == typeof(int) ? "int4" : t == typeof(long) ? "int8" : t == typeof(short) ? "int2" : t == typeof(decimal) ? "numeric" : "float8");
+            }
         }
     }
 
@@ -397,6 +413,11 @@ public class Translator
     // ------------------------------------------------------------------ expressions
     public string Expr(ScalarExpression e)
     {
+        if (e != null && numericConversions.TryGetValue(e, out string numberType))
+        {
+            numericConversions.Remove(e);
+            return "CAST(" + Expr(e) + " AS " + numberType + ")";
+        }
         switch (e)
         {
             case null: return "NULL";

@@ -232,5 +232,24 @@ namespace Torbeto.Tests
                 "select Id from AuditData..Documents where Description = 'Rizikos klausimynas'",
                 Fields("ddlParentId", "2", "txtNo", "6", "txtDescription", "Rizikos vertinimo klausimynas", "btnSubmit", "Įrašyti"),
                 "2.6 Rizikos vertinimo klausimynas", null, null, "MngGnrQstDocuments");
+
+        [Fact]
+        public void BalanceAndProfitLinesAreListedAddedChangedAndDeleted() =>
+            AddChangeDelete("BlnProfit", "Nenurodytas pavadinimas.",
+                Fields("ddlParentId", "", "txtCode", "XIV", "txtNo", "14", "txtDescription", "", "ddlType", "2", "ddlCodeType", "1", "ddlSortType", "0", "ddlSgnLvlGroups", "", "btnSubmit", "Įrašyti"),
+                Fields("ddlParentId", "", "txtCode", "XIV", "txtNo", "14", "txtDescription", "Pelno paskirstymas", "ddlType", "2", "ddlCodeType", "1", "ddlSortType", "0", "ddlSgnLvlGroups", "", "btnSubmit", "Įrašyti"),
+                "XIII GRYNASIS PELNAS (NUOSTOLIAI) Pelnas XIV Pelno paskirstymas Pelnas",
+                "select Id from AuditData..BlnProfit where Code = 'XIV'",
+                Fields("ddlParentId", "", "txtCode", "XIV", "txtNo", "14", "txtDescription", "Pelno paskirstymas ir dividendai", "ddlType", "2", "ddlCodeType", "1", "ddlSortType", "0", "ddlSgnLvlGroups", "", "btnSubmit", "Įrašyti"),
+                "XIV Pelno paskirstymas ir dividendai Pelnas");
+
+        [Fact]
+        public void TheProfitLinesOfTheAnalysesAreChosenInTheFileSettings()
+        {
+            var browser = LoggedIn().Get("/DataManagement/SetBlnProfit.aspx");
+            Assert.Contains("Pardavimo sąnaudos IV - Veiklos sąnaudos", browser.PlainText);
+            browser.Call("Update", "UpdateValue", "{tableId:'Settings',columnId:'SlsExpBlnProfitId',rowId:1,type:4,value:'19',formatExpression:'{0}',oldValue:'18',docCode:'',writeNegative:'false',documentId:null}");
+            Assert.Contains("Pardavimo sąnaudos V - Kitos veiklos rezultatai", browser.Get("/DataManagement/SetBlnProfit.aspx").PlainText);
+        }
     }
 }
