@@ -38,7 +38,7 @@ namespace LantaVio
                 //Открытие шаблона для чтения
                 streamReader = new StreamReader(myStream);
                 //Открытие файла стиля на изменение
-                streamWriter = new StreamWriter(path + "\\Style\\Style.css", false);
+                streamWriter = new StreamWriter(Path.Combine(path, "Style", "Style.css"), false);
                 //Чтение шаблона
                 result = streamReader.ReadToEnd();
 

@@ -8,12 +8,16 @@ public partial class Message : System.Web.UI.UserControl
     private Dictionary<MessageType, string> messageHeader = new Dictionary<MessageType, string>()
     {
         { MessageType.Error, "Klaida:" },
-        { MessageType.Info, "Pranešimas:" }
+        { MessageType.Info, "Pranešimas:" },
+        { MessageType.Issue, "Pranešimas:" },
+        { MessageType.Valid, "Pranešimas:" }
     };
     private Dictionary<MessageType, string> messageClass = new Dictionary<MessageType, string>()
     {
         { MessageType.Error, "errorMessage" },
-        { MessageType.Info, "infoMessage" }
+        { MessageType.Info, "infoMessage" },
+        { MessageType.Issue, "infoMessage" },
+        { MessageType.Valid, "infoMessage" }
     };
 
     MessageType type;
@@ -38,7 +42,6 @@ public partial class Message : System.Web.UI.UserControl
 
     protected override void OnPreRender(EventArgs e)
     {
-        // The indexers throw KeyNotFoundException for any MessageType other than Error and Info.
         this.MessageP.Attributes["class"] = this.messageClass[this.Type];
         this.spnHeader.InnerText = this.messageHeader[this.Type];
 

@@ -15,47 +15,11 @@ using Torbeto.Repository.MsSql.Repositories;
 using Torbeto.Domain;
 using Torbeto.Domain.Types;
 
-public class DataManagement_MngAdtProceduresEdit : DtMngPage, System.Web.SessionState.IRequiresSessionState
+public partial class DataManagement_MngAdtProceduresEdit : DtMngPage, System.Web.SessionState.IRequiresSessionState
 {
-    protected Label lblTitle;
-    protected DropDownList ddlParent;
-    protected TextBox txtNo;
     protected FormatExtender FormatExtender1;
-    protected TextBox txtAdtProcedure;
-    protected CheckBox cbGroup;
-    protected CheckBox cbAdtFieldGroup;
-    protected DropDownList ddlAdtField;
-    protected CheckBox cbAdtPrcStatus;
-    protected DropDownList ddlAdtPrcStatus;
-    protected CheckBox cbMtdReferenceGroup;
-    protected TextBox txtMtdReference;
-    protected CheckBox cbDocumentGroup;
-    protected DropDownList ddlDocuments;
-    protected CheckBox cbAssertionGroup;
-    protected DropDownList ddlAssertions;
-    protected CheckBox cbExcUserGroup;
-    protected DropDownList ddlExcUsers;
-    protected CheckBox cbVrfUserGroup;
-    protected DropDownList ddlVrfUsers;
-    protected CheckBox cbTrgDuration;
-    protected Label lblTotalDuration;
-    protected TextBox txtTotalDuration;
-    protected Label lbProcCount;
-    protected TextBox lbValuePrcCount;
-    protected Label lbPrcDuration;
-    protected TextBox txtTrgDuration;
-    protected CheckBox cbTrgDate;
-    protected TextBox txtTrgDate;
     protected FormatExtender FormatExtender3;
-    protected Button btnSubmit;
-    protected Button btnCancel;
-    protected Message myErrMsg;
     protected UpdatePanel updDtlAdtProcedures;
-    protected SqlDataSource dtSrcProcedures;
-    protected SqlDataSource dtSrcDocuments;
-    protected SqlDataSource dtSrcAdtFields;
-    protected SqlDataSource dtSrcAssertions;
-    protected SqlDataSource dtSrcUsers;
 
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -120,11 +84,11 @@ public class DataManagement_MngAdtProceduresEdit : DtMngPage, System.Web.Session
     }
     protected void BindDropDownLists()
     {
-        SQLAdtFields().SetSql(dtSrcAdtFields);
-        SQLAssertions().SetSql(dtSrcAssertions);
-        SQLDocuments().SetSql(dtSrcDocuments);
-        SQLParent().SetSql(dtSrcProcedures);
-        SQLUsers().SetSql(dtSrcUsers);
+        dtSrcAdtFields.SetSql(SQLAdtFields());
+        dtSrcAssertions.SetSql(SQLAssertions());
+        dtSrcDocuments.SetSql(SQLDocuments());
+        dtSrcProcedures.SetSql(SQLParent());
+        dtSrcUsers.SetSql(SQLUsers());
 
         if (!IsPostBack)
         {
@@ -158,7 +122,7 @@ public class DataManagement_MngAdtProceduresEdit : DtMngPage, System.Web.Session
                 {
                     Update(id, parentId);
                 }
-                Page.Response.Redirect("AdtProceduresView.aspx");
+                Page.Response.Redirect("MngAdtProceduresView.aspx");
             }
 
         }
@@ -169,7 +133,7 @@ public class DataManagement_MngAdtProceduresEdit : DtMngPage, System.Web.Session
     }
     protected void CancelClicked(object sender, EventArgs e)
     {
-        Page.Response.Redirect("AdtProceduresView.aspx");
+        Page.Response.Redirect("MngAdtProceduresView.aspx");
     }
     protected void cbGroup_CheckedChanged(object sender, EventArgs e)
     {

@@ -251,5 +251,38 @@ namespace Torbeto.Tests
             browser.Call("Update", "UpdateValue", "{tableId:'Settings',columnId:'SlsExpBlnProfitId',rowId:1,type:4,value:'19',formatExpression:'{0}',oldValue:'18',docCode:'',writeNegative:'false',documentId:null}");
             Assert.Contains("Pardavimo sąnaudos V - Kitos veiklos rezultatai", browser.Get("/DataManagement/SetBlnProfit.aspx").PlainText);
         }
+
+        [Fact]
+        public void AccountsAreListedAddedChangedAndDeleted() =>
+            AddChangeDelete("Accounts", "Nenurodytas kodas.",
+                Fields("ddlParent", "", "txtCode", "", "txtNo", "9", "txtDescription", "Nebalansinės sąskaitos", "btnSubmit", "Įrašyti"),
+                Fields("ddlParent", "", "txtCode", "9", "txtNo", "9", "txtDescription", "Nebalansinės sąskaitos", "btnSubmit", "Įrašyti"),
+                "6 6 Sąnaudos 9 9 Nebalansinės sąskaitos",
+                "select Id from AuditData..Accounts where No = '9'",
+                Fields("ddlParent", "", "txtCode", "9", "txtNo", "9", "txtDescription", "Užbalansinės sąskaitos", "btnSubmit", "Įrašyti"),
+                "9 9 Užbalansinės sąskaitos");
+
+        [Fact]
+        public void TheThemeWritesItsColoursAndFontSizesToTheSitesStyle()
+        {
+            var fields = Fields("glbFontSize", "13px", "hdrFontSize", "15px", "btnSubmit", "Įrašyti");
+            foreach (var part in new[] { "bg", "dt", "dtb", "fc", "cr", "crfc" })
+                foreach (var colour in new[] { "R", "G", "B" }) fields["ctl00$ContentPlaceHolder1$" + part + colour] = part == "dt" ? (colour == "R" ? "10" : colour == "G" ? "20" : "30") : "255";
+            var browser = LoggedIn().Get("/DataManagement/Themes.aspx").Post(fields);
+            Assert.Contains("Tam, kad įsigaliotų pakeitimai, atnaujinkite atidarytus langus.", browser.PlainText);
+            var style = browser.Get("/Style/Style.css").Html;
+            Assert.Contains("rgb(10, 20, 30)", style);
+            Assert.Contains("13px", style);
+        }
+
+        [Fact]
+        public void AuditProceduresAreListedAddedChangedAndDeleted() =>
+            AddChangeDelete("MngAdtProcedures", "Nenurodytas numeris.",
+                Fields("ddlParent", "", "txtNo", "", "txtAdtProcedure", "Atsargų procedūros", "cbGroup", "on", "btnSubmit", "Įrašyti"),
+                Fields("ddlParent", "", "txtNo", "3", "txtAdtProcedure", "Atsargų procedūros", "cbGroup", "on", "btnSubmit", "Įrašyti"),
+                "2 Pinigų procedūros Pinigai 5.2.1 - Pinigai - audito programa 3 Atsargų procedūros",
+                "select Id from AuditData..AdtProcedures where Description = 'Atsargų procedūros'",
+                Fields("ddlParent", "", "txtNo", "3", "txtAdtProcedure", "Atsargų ir žaliavų procedūros", "cbGroup", "on", "btnSubmit", "Įrašyti"),
+                "3 Atsargų ir žaliavų procedūros");
     }
 }
