@@ -33,5 +33,33 @@ namespace Torbeto.Tests
             list = browser.Call("CommonService", "GetQstQuestionsList", "{documentId:4,parentIds:[1],expandAll:false}");
             Assert.Contains("\"Question\":\"Ar pasirašyta ir galioja audito sutartis?\",\"MtdReference\":\"TAS 210\",\"Answer\":\"Taip\"", list);
         }
+
+        [Fact]
+        public void TheSignificanceLevelGroupsAreFilledFromTheReportAndListed()
+        {
+            server.Execute("update AuditScripts..Accounts set IntBalance = 500 where Id = 4");
+            var browser = LoggedIn();
+            browser.Call("CommonService", "PrefillSgnLvlGroupsEstablishment", "{}");
+            Assert.Equal("-500.00", server.GetDataCell("select IntAmount from AuditScripts..SgnLvlGroups where Id = 1").ToString());
+            string groups = browser.Call("CommonService", "GetSgnLvlGroupsEstablishmentList", "{parentIds:[],expandAll:true}");
+            Assert.Contains("\"Description\":\"Turtas\",\"MinRate\":1.0000,\"MaxRate\":3.0000,\"RtIncrement\":0.2500,\"IntAmount\":-500.00", groups);
+        }
+
+        [Fact]
+        public void TheBalanceAndProfitReportTotalsEachPart()
+        {
+            server.Execute("update AuditScripts..Accounts set IntBalance = 500 where Id = 4");
+            string report = LoggedIn().Call("CommonService", "GetBlnProfitReport", "{parentIds:[],expandAll:true}");
+            Assert.Contains("\"Name\":\"TRUMPALAIKIS TURTAS\"", report);
+            Assert.Contains("\"Name\":\"Turtas iš viso:\",\"Accumulative\":false,\"WebFrmFlName\":null,\"WebFrmDescription\":null,\"RmnAftClnCrrAdtTime\":-500", report);
+        }
+
+        [Fact]
+        public void TheRiskEvaluationsAreListed()
+        {
+            string evaluations = LoggedIn().Call("CommonService", "GetSgnDstEvaluationsList", "{parentIds:[],expandAll:true}");
+            Assert.Contains("\"Name\":\"Bendras rizikos vertinimas\"", evaluations);
+            Assert.Contains("\"FllNo\":\"2.1\"", evaluations);
+        }
     }
 }
