@@ -61,5 +61,23 @@ namespace Torbeto.Tests
             Assert.Contains("\"Name\":\"Bendras rizikos vertinimas\"", evaluations);
             Assert.Contains("\"FllNo\":\"2.1\"", evaluations);
         }
+
+        [Fact]
+        public void TheClassificationsUsersAndTheUsersDocumentsAreListed()
+        {
+            var browser = LoggedIn();
+            Assert.Contains("{\"Id\":1,\"Name\":\"S2\",\"Description\":\"Vidaus kontroles sistemos vertinimas\"}", browser.Call("CommonService", "GetClassifications", "{code:1}"));
+            Assert.StartsWith("[{\"Login\":\"vadovas\",\"RoleDescription\":\"Partneris\",\"UserFllName\":\"Vida Vadovė\",\"IsCurrentUser\":true}]", browser.Call("CommonService", "GetUsersInfo", "{}"));
+            Assert.Contains("\"Description\":\"Vidinis audito planas\",\"Url\":\"IntAdtPlan.aspx", browser.Call("CommonService", "GetUserDocumentsInfo", "{}"));
+        }
+
+        [Fact]
+        public void TheFilesSettingsAreSavedAndReadBack()
+        {
+            var browser = LoggedIn();
+            browser.Call("CommonService", "SaveFileSettings", "{item:{Id:1,FileName:'AuditScripts',AuditCompanyCode:'123',AuditCompany:'UAB Auditas',AuditYear:2026,MainTask:'Metinis auditas',FileNumber:'B-1',FileStatus:1,LicenceNo:null}}");
+            Assert.StartsWith("{\"Id\":1,\"FileName\":\"AuditScripts\",\"AuditCompanyCode\":\"123\",\"AuditCompany\":\"UAB Auditas\",\"AuditYear\":2026,\"MainTask\":\"Metinis auditas\",\"FileNumber\":\"B-1\",\"FileStatus\":1,\"LicenceNo\":null",
+                browser.Call("CommonService", "GetFileSettings", "{}"));
+        }
     }
 }
