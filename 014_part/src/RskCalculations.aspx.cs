@@ -5,7 +5,6 @@ using Torbeto.Repository;
 using System.Web.UI.WebControls;
 using Torbeto.Domain;
 using Torbeto.Domain.Types;
-using Torbeto.Service.RunTime;
 using ASP;
 using log4net;
 using LantaVio;
@@ -15,9 +14,6 @@ public partial class RskCalculations : AddPage
 {
 	#region Properties
 
-	protected DefaultProfile Profile { get { return Context.Profile as DefaultProfile; } }
-
-	protected global_asax ApplicationInstance { get { return Context.ApplicationInstance as global_asax; } }
 
 	#endregion
 		

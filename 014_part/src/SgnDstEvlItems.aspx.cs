@@ -1,7 +1,6 @@
 using System;
 using System.Web.UI.WebControls;
 using LantaVio;
-using FormatLib;
 
 public partial class SgnDstEvlItems : AddPage 
 {

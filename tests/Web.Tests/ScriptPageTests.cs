@@ -79,5 +79,18 @@ namespace Torbeto.Tests
             Assert.StartsWith("{\"Id\":1,\"FileName\":\"AuditScripts\",\"AuditCompanyCode\":\"123\",\"AuditCompany\":\"UAB Auditas\",\"AuditYear\":2026,\"MainTask\":\"Metinis auditas\",\"FileNumber\":\"B-1\",\"FileStatus\":1,\"LicenceNo\":null",
                 browser.Call("CommonService", "GetFileSettings", "{}"));
         }
+
+        [Fact]
+        public void TheRiskCalculationGivesEachEvaluationsMaximumRiskAndFactor() =>
+            Assert.Contains("\"FllNo\":\"2.1\",\"Group\":false,\"Name\":\"Kontrolės aplinka\",\"MaxRiskPrc\":0.05,\"MaxRiskRFactor\":3",
+                LoggedIn().Call("CommonService", "GetTtlSgnDstEvaluationsList", "{parentIds:[],expandAll:true}"));
+
+        [Fact]
+        public void TheRiskEvaluationQuestionsAreListedUnderTheirEvaluations()
+        {
+            string questions = LoggedIn().Call("CommonService", "GetSgnDstEvaluationsQuestions", "{parentIds:[],expandAll:true,sgnDstEvaluationId:null}");
+            Assert.Contains("\"FllNo\":\"2.1\",\"No\":1,\"Group\":true,\"Description\":\"Kontrolės aplinka\"", questions);
+            Assert.Contains("\"FllNo\":\"2.1.1\"", questions);
+        }
     }
 }
