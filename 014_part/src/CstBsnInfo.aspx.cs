@@ -10,8 +10,6 @@ using System.Web.Profile;
 
 public partial class CstBsnInfo : AddPage
 {
-    protected DefaultProfile Profile { get { return Context.Profile as DefaultProfile; } }
-    protected global_asax ApplicationInstance { get { return Context.ApplicationInstance as global_asax; } }
 
     /// <summary>
     /// The master page is asked to hide its older elements on every request.

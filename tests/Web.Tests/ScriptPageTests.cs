@@ -92,5 +92,13 @@ namespace Torbeto.Tests
             Assert.Contains("\"FllNo\":\"2.1\",\"No\":1,\"Group\":true,\"Description\":\"Kontrolės aplinka\"", questions);
             Assert.Contains("\"FllNo\":\"2.1.1\"", questions);
         }
+
+        [Fact]
+        public void TheCustomersBusinessInformationIsAQuestionnaireOfItsDocument()
+        {
+            var browser = LoggedIn();
+            browser.Call("CommonService", "SaveQstQuestion", "{item:{Id:null,ParentId:null,DocumentId:5,No:1,Question:'Kokia įmonės veikla?',MtdReference:null,Group:false,Memorandum:true,RskAssertionId:null,FllNo:null}}");
+            Assert.Contains("\"DocumentId\":5,\"No\":1,\"Question\":\"Kokia įmonės veikla?\"", browser.Call("CommonService", "GetQstQuestionsList", "{documentId:5,parentIds:[],expandAll:true}"));
+        }
     }
 }
