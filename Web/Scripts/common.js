@@ -42,3 +42,15 @@ function showQuestionnaire() {
         });
     });
 }
+
+// An input in the table's cell whose change saves the value as a cell of the row (Update.UpdateValue).
+function addCellInput(cell, tableId, columnId, rowId, value) {
+    var input = document.createElement('input');
+    input.value = value || '';
+    input.addEventListener('change', function () {
+        callService('Update', 'UpdateValue', { tableId: tableId, columnId: columnId, rowId: rowId, type: 0, value: input.value,
+            formatExpression: '{0}', oldValue: value || '', docCode: '', writeNegative: 'false', documentId: null });
+        value = input.value;
+    });
+    cell.appendChild(input);
+}

@@ -55,11 +55,14 @@ namespace Torbeto.Tests
         }
 
         [Fact]
-        public void TheRiskEvaluationsAreListed()
+        public void TheRiskEvaluationsAreListedWithTheConclusionsWrittenToThem()
         {
-            string evaluations = LoggedIn().Call("CommonService", "GetSgnDstEvaluationsList", "{parentIds:[],expandAll:true}");
+            var browser = LoggedIn();
+            browser.Call("Update", "UpdateValue", "{tableId:'SgnDstEvaluations',columnId:'InbConclusion',rowId:3,type:0,value:'Rizika vidutinė',formatExpression:'{0}',oldValue:'',docCode:'',writeNegative:'false',documentId:null}");
+            string evaluations = browser.Call("CommonService", "GetSgnDstEvaluationsList", "{parentIds:[],expandAll:true}");
             Assert.Contains("\"Name\":\"Bendras rizikos vertinimas\"", evaluations);
-            Assert.Contains("\"FllNo\":\"2.1\"", evaluations);
+            Assert.Contains("\"Name\":\"Kontrolės aplinka\",\"HdrDescription\":null,", evaluations);
+            Assert.Contains("\"InbConclusion\":\"Rizika vidutinė\"", evaluations);
         }
 
         [Fact]
@@ -84,6 +87,15 @@ namespace Torbeto.Tests
         public void TheRiskCalculationGivesEachEvaluationsMaximumRiskAndFactor() =>
             Assert.Contains("\"FllNo\":\"2.1\",\"Group\":false,\"Name\":\"Kontrolės aplinka\",\"MaxRiskPrc\":0.05,\"MaxRiskRFactor\":3",
                 LoggedIn().Call("CommonService", "GetTtlSgnDstEvaluationsList", "{parentIds:[],expandAll:true}"));
+
+        [Fact]
+        public void ARiskEvaluationQuestionsCommentIsWrittenAndListed()
+        {
+            var browser = LoggedIn();
+            browser.Call("Update", "UpdateValue", "{tableId:'SgnDstEvlItems',columnId:'Comment',rowId:1,type:0,value:'Etikos kodeksas patvirtintas',formatExpression:'{0}',oldValue:'',docCode:'',writeNegative:'false',documentId:null}");
+            Assert.Contains("\"Description\":\"Ar vadovybė demonstruoja sąžiningumą ir etines vertybes?\",\"Comment\":\"Etikos kodeksas patvirtintas\"",
+                browser.Call("CommonService", "GetSgnDstEvaluationsQuestions", "{parentIds:[],expandAll:true,sgnDstEvaluationId:null}"));
+        }
 
         [Fact]
         public void TheRiskEvaluationQuestionsAreListedUnderTheirEvaluations()
