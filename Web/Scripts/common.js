@@ -43,13 +43,14 @@ function showQuestionnaire() {
     });
 }
 
-// An input in the table's cell whose change saves the value as a cell of the row (Update.UpdateValue).
-function addCellInput(cell, tableId, columnId, rowId, value) {
+// An input in the table's cell whose change saves the value as a cell of the row (Update.UpdateValue,
+// a text unless type says otherwise: 1 number, 3 percent); done runs after the save.
+function addCellInput(cell, tableId, columnId, rowId, value, type, done) {
     var input = document.createElement('input');
     input.value = value || '';
     input.addEventListener('change', function () {
-        callService('Update', 'UpdateValue', { tableId: tableId, columnId: columnId, rowId: rowId, type: 0, value: input.value,
-            formatExpression: '{0}', oldValue: value || '', docCode: '', writeNegative: 'false', documentId: null });
+        callService('Update', 'UpdateValue', { tableId: tableId, columnId: columnId, rowId: rowId, type: type || 0, value: input.value,
+            formatExpression: '{0}', oldValue: value || '', docCode: '', writeNegative: 'false', documentId: null }, done);
         value = input.value;
     });
     cell.appendChild(input);

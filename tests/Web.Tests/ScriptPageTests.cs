@@ -35,7 +35,7 @@ namespace Torbeto.Tests
         }
 
         [Fact]
-        public void TheSignificanceLevelGroupsAreFilledFromTheReportAndListed()
+        public void TheSignificanceLevelGroupsAreFilledFromTheReportAndTheirLevelSetsTheirAmount()
         {
             server.Execute("update AuditScripts..Accounts set IntBalance = 500 where Id = 4");
             var browser = LoggedIn();
@@ -43,6 +43,10 @@ namespace Torbeto.Tests
             Assert.Equal("-500.00", server.GetDataCell("select IntAmount from AuditScripts..SgnLvlGroups where Id = 1").ToString());
             string groups = browser.Call("CommonService", "GetSgnLvlGroupsEstablishmentList", "{parentIds:[],expandAll:true}");
             Assert.Contains("\"Description\":\"Turtas\",\"MinRate\":1.0000,\"MaxRate\":3.0000,\"RtIncrement\":0.2500,\"IntAmount\":-500.00", groups);
+
+            browser.Call("Update", "UpdateValue", "{tableId:'SgnLvlGroups',columnId:'IntSgnLvlRate',rowId:1,type:3,value:'2',formatExpression:'{0}',oldValue:'',docCode:'',writeNegative:'false',documentId:null}");
+            groups = browser.Call("CommonService", "GetSgnLvlGroupsEstablishmentList", "{parentIds:[],expandAll:true}");
+            Assert.Contains("\"IntAmount\":-500.00,\"IntSgnLvlRateText\":\"200,00 %\",\"IntSgnLvlAmount\":-1000.000000", groups);
         }
 
         [Fact]
