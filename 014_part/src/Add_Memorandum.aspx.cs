@@ -9,24 +9,11 @@ using Torbeto.Domain;
 using LantaVio;
 
 
-public class Add_Memorandum : AddPage, Expander.IExpandablePageIndex, System.Web.SessionState.IRequiresSessionState
+public partial class Add_Memorandum : AddPage, Expander.IExpandablePageIndex, System.Web.SessionState.IRequiresSessionState
 {
 
     private string treeSessionKey;
 
-    protected Label LblOne;
-    protected Repeater rptIntCstData;
-    protected UpdatePanel upFirstRepeater;
-    protected Label LblTwo;
-    protected Repeater rptPsbDoAdtEstimations;
-    protected UpdatePanel upSecondRepeater;
-    protected Label LblThird;
-    protected Repeater rptBsnCstInfo;
-    protected SqlDataSource dtSrcIntCstData;
-    protected SqlDataSource dtSrcPsbDoAdtEstimations;
-    protected SqlDataSource dtSrcBsnCstInfo;
-    protected HtmlTable noDataTable;
-    protected UpdatePanel upThirdRepeater;
 
 
     protected void Page_Load(object sender, EventArgs e)
@@ -275,24 +262,4 @@ public class Add_Memorandum : AddPage, Expander.IExpandablePageIndex, System.Web
             }
         }
     }
-
-
-
-    /// <summary>
-    /// Typed access to the request's profile.
-    /// </summary>
-    protected new System.Web.Profile.DefaultProfile Profile
-    {
-        get { return (System.Web.Profile.DefaultProfile)this.Context.Profile; }
-    }
-
-    /// <summary>
-    /// Typed access to the application instance.
-    /// </summary>
-    protected new ASP.global_asax ApplicationInstance
-    {
-        get { return (ASP.global_asax)this.Context.ApplicationInstance; }
-    }
-
-
 }

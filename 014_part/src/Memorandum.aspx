@@ -1,4 +1,4 @@
-<%@ Page Language="C#" MasterPageFile="~/Master/MasterPage.master" AutoEventWireup="true" Src="Add_Memorandum.aspx.cs" Inherits="Add_Memorandum" %>
+<%@ Page Language="C#" MasterPageFile="~/Master/MasterPage.master" AutoEventWireup="true" CodeFile="Add_Memorandum.aspx.cs" Inherits="Add_Memorandum" %>
 <%-- Its code file is a whole class declaring its own controls, so the page compiles it as its base (Src), not as a partial class. --%>
 <asp:Content ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
     <asp:UpdatePanel ID="upFirstRepeater" runat="server">

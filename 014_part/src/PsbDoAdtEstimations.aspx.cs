@@ -2,7 +2,6 @@ using System;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
-using System.Web.UI.SessionState;
 using System.Web.UI.WebControls;
 
 public partial class PsbDoAdtEstimations : AddPage
