@@ -232,7 +232,8 @@ namespace VelreRo.Tests
             using (var main = Shown()) Ui.Press(main, "openBackupFolder_Click");
             Assembly.Load("VelreRo").GetType("VelreRo.Startup").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new[] { "-o", "14.0" } });
             for (int i = 0; i < 50 && File.ReadAllLines(log).Length < 2; i++) System.Threading.Thread.Sleep(100);
-            Assert.Equal(new[] { "Explorer.exe " + server.BackupFolder, "iexplore.exe http://localhost/TORBETO14.0" }, File.ReadAllLines(log));
+            // The two programs start on their own, so their lines may come in either order.
+            Assert.Equal(new[] { "Explorer.exe " + server.BackupFolder, "iexplore.exe http://localhost/TORBETO14.0" }, File.ReadAllLines(log).OrderBy(line => line));
         }
 
         [Fact]
