@@ -465,18 +465,12 @@ public partial class Session : IDisposable
         return cmd.ExecuteNonQuery();
     }
 
-    public List<string> DescribeColumns(Translator t, string sql)
+    /// <summary>The names and types of a query's columns, without running it.</summary>
+    public List<(string Name, Type Type)> DescribeColumns(Translator t, string sql)
     {
         using var cmd = Command(sql + " LIMIT 0", t.Parameters.Select(p => p.Clone()).ToList());
         using var reader = cmd.ExecuteReader(CommandBehavior.SchemaOnly);
-        return Enumerable.Range(0, reader.FieldCount).Select(reader.GetName).ToList();
-    }
-
-    public List<Type> DescribeTypes(Translator t, string sql)
-    {
-        using var cmd = Command(sql + " LIMIT 0", t.Parameters.Select(p => p.Clone()).ToList());
-        using var reader = cmd.ExecuteReader(CommandBehavior.SchemaOnly);
-        return Enumerable.Range(0, reader.FieldCount).Select(reader.GetFieldType).ToList();
+        return Enumerable.Range(0, reader.FieldCount).Select(i => (reader.GetName(i), reader.GetFieldType(i))).ToList();
     }
 
     /// <summary>Runs a query and reads its whole result, typed for TDS.</summary>

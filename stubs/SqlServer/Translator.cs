@@ -170,9 +170,7 @@ public class Translator
                 // A recursive CTE's anchor fixes its columns' types, and SQL Server types a bare NULL as int.
                 QueryExpression anchor = cte.QueryExpression;
                 while (anchor is BinaryQueryExpression b) anchor = b.FirstQueryExpression;
-                var q = cte.QueryExpression;
-                bool recursive = q.ScriptTokenStream != null && Enumerable.Range(anchor.LastTokenIndex + 1, Math.Max(0, q.LastTokenIndex - anchor.LastTokenIndex))
-                    .Any(i => q.ScriptTokenStream[i].Text.Trim('[', ']').Equals(cte.ExpressionName.Value, StringComparison.OrdinalIgnoreCase));
+                bool recursive = Names(cte.QueryExpression, anchor.LastTokenIndex + 1, cte.QueryExpression.LastTokenIndex, cte.ExpressionName.Value);
                 cteAnchor = recursive ? anchor as QuerySpecification : null;
                 cteInProgress = cte.ExpressionName.Value;
                 sb.Append(" AS (").Append(Query(cte.QueryExpression, false)).Append(')');
@@ -217,9 +215,18 @@ public class Translator
     /// <summary>The CTE being translated: a branch that reads it cannot be run on its own.</summary>
     string cteInProgress;
 
-    bool ReadsCteInProgress(QuerySpecification spec) => cteInProgress != null && spec.ScriptTokenStream != null &&
-        Enumerable.Range(spec.FirstTokenIndex, spec.LastTokenIndex - spec.FirstTokenIndex + 1)
-            .Any(i => spec.ScriptTokenStream[i].Text.Trim('[', ']').Equals(cteInProgress, StringComparison.OrdinalIgnoreCase));
+    bool ReadsCteInProgress(QuerySpecification spec) => cteInProgress != null && Names(spec, spec.FirstTokenIndex, spec.LastTokenIndex, cteInProgress);
+
+    /// <summary>Whether a token of the script from one index to another names this object.</summary>
+    static bool Names(TSqlFragment f, int from, int to, string name) => f.ScriptTokenStream != null &&
+        Enumerable.Range(from, Math.Max(0, to - from + 1)).Any(i => f.ScriptTokenStream[i].Text.Trim('[', ']').Equals(name, StringComparison.OrdinalIgnoreCase));
+
+    /// <summary>The query after the CTEs translated so far, so a part of a statement can be run on its own.</summary>
+    string AfterDefinedCtes(string sql)
+    {
+        var defs = cteDefs.Reverse().SelectMany(d => d).ToList();
+        return (defs.Count > 0 ? "WITH RECURSIVE " + string.Join(", ", defs) + " " : "") + sql;
+    }
 
     void MarkNumericLiterals(BinaryQueryExpression bin)
     {
@@ -239,9 +246,7 @@ public class Translator
             var conversions = specs.Select(spec => At(spec, i)).Where(ToText).ToList();
             var typed = specs.FirstOrDefault(spec => At(spec, i) != null && !(At(spec, i) is StringLiteral) && !(At(spec, i) is NullLiteral) && !ToText(At(spec, i)) && !ReadsCteInProgress(spec));
             if (literals.Count + conversions.Count == 0 || typed == null) continue;
-            var defs = cteDefs.Reverse().SelectMany(d => d).ToList();
-            var types = session.DescribeTypes(this, (defs.Count > 0 ? "WITH RECURSIVE " + string.Join(", ", defs) + " " : "") + "SELECT * FROM (" + Specification(typed, false) + ") AS x");
-            var t = types[i];
+            var t = session.DescribeColumns(this, AfterDefinedCtes("SELECT * FROM (" + Specification(typed, false) + ") AS x"))[i].Type;
             if (t == typeof(int) || t == typeof(long) || t == typeof(short) || t == typeof(decimal) || t == typeof(double))
             {
                 literals.ForEach(l => numericLiterals.Add(l));
@@ -395,8 +400,7 @@ public class Translator
     string Pivot(PivotedTableReference p)
     {
         string source = Table(p.TableReference);
-        var defs = cteDefs.Reverse().SelectMany(d => d).ToList();
-        var sourceColumns = session.DescribeColumns(this, (defs.Count > 0 ? "WITH RECURSIVE " + string.Join(", ", defs) + " " : "") + "SELECT * FROM " + source);
+        var sourceColumns = session.DescribeColumns(this, AfterDefinedCtes("SELECT * FROM " + source)).Select(c => c.Name).ToList();
         string pivot = p.PivotColumn.MultiPartIdentifier.Identifiers.Last().Value;
         var values = p.ValueColumns.Select(v => v.MultiPartIdentifier.Identifiers.Last().Value).ToList();
         var groups = sourceColumns.Where(c => !c.Equals(pivot, StringComparison.OrdinalIgnoreCase) && !values.Any(v => v.Equals(c, StringComparison.OrdinalIgnoreCase))).ToList();

@@ -79,12 +79,9 @@ namespace Torbeto.Tests
             Assert.Contains("B.III Pinigai ir pinigų ekvivalentai 500,00 730,00 44,79 % 230,00 46,00 %", browser.PlainText);
             Assert.Contains("Turtas 500,00 1 630,00 100,00 % 1 130,00 226,00 %", browser.PlainText);
 
-            string key = browser.PageCellsKey;
-            int index = 0;
-            while (!browser.Call("CellService", "getCellAttributes", "{PageCellsKey:'" + key + "',index:" + index + "}")
-                .Contains("\"TableId\":\"BlnProfit\",\"ColumnId\":\"SumBfr1\",\"RowId\":7,")) index++;
+            int index = browser.CellIndex("\"TableId\":\"BlnProfit\",\"ColumnId\":\"SumBfr1\",\"RowId\":7,");
             browser.Call("Update", "UpdateValue", "{tableId:'BlnProfit',columnId:'SumBfr1',rowId:7,type:1,value:'600',formatExpression:'{0:#,##0.00}',oldValue:'500',docCode:'',writeNegative:'false',documentId:null}");
-            var values = browser.Call("CellService", "getRelatedCellsValues", "{PageCellsKey:'" + key + "',index:" + index + "}");
+            var values = browser.RelatedValues(index);
             Assert.Contains("\"Value\":\"130,00\"", values);
         }
 
@@ -99,12 +96,9 @@ namespace Torbeto.Tests
             browser.Post(new Dictionary<string, string> { { expanders[1].Groups[1].Value + ".x", "1" }, { expanders[1].Groups[1].Value + ".y", "1" } });
             Assert.Contains("B.III Pinigai ir pinigų ekvivalentai 450,00 500,00 -50,00", browser.PlainText);
 
-            string key = browser.PageCellsKey;
-            int index = 0;
-            while (!browser.Call("CellService", "getCellAttributes", "{PageCellsKey:'" + key + "',index:" + index + "}")
-                .Contains("\"TableId\":\"BlnProfit\",\"ColumnId\":\"LstYrFnnDtSum\",\"RowId\":7,")) index++;
+            int index = browser.CellIndex("\"TableId\":\"BlnProfit\",\"ColumnId\":\"LstYrFnnDtSum\",\"RowId\":7,");
             browser.Call("Update", "UpdateValue", "{tableId:'BlnProfit',columnId:'LstYrFnnDtSum',rowId:7,type:1,value:'500',formatExpression:'{0:#,##0.00}',oldValue:'450',docCode:'',writeNegative:'false',documentId:null}");
-            var values = browser.Call("CellService", "getRelatedCellsValues", "{PageCellsKey:'" + key + "',index:" + index + "}");
+            var values = browser.RelatedValues(index);
             Assert.Contains("\"Value\":\"0,00\"", values);
             Assert.Contains("\"Value\":\"500,00\"", values);
         }
@@ -117,13 +111,10 @@ namespace Torbeto.Tests
             Assert.Contains("Sausis 200,00 200,00 0,00 0,00 0,00 0,00 600,00 200,00 400,00", browser.PlainText);
 
             int id = System.Convert.ToInt32(server.GetDataCell("select Id from AuditAccounts..SclScrTurnovers where MonthId = 2"));
-            string key = browser.PageCellsKey;
-            int index = 0;
-            while (!browser.Call("CellService", "getCellAttributes", "{PageCellsKey:'" + key + "',index:" + index + "}")
-                .Contains("\"TableId\":\"SclScrTurnovers\",\"ColumnId\":\"Credit\",\"RowId\":" + id + ",")) index++;
+            int index = browser.CellIndex("\"TableId\":\"SclScrTurnovers\",\"ColumnId\":\"Credit\",\"RowId\":" + id + ",");
             browser.Call("Update", "UpdateValue", "{tableId:'SclScrTurnovers',columnId:'Credit',rowId:" + id + ",type:1,value:'50',formatExpression:'{0:#,##0.00}',oldValue:'',docCode:'',writeNegative:'true',documentId:null}");
             Assert.Equal("-50.00", server.GetDataCell("select Credit from AuditAccounts..SclScrTurnovers where Id = " + id).ToString());
-            Assert.Contains("\"Value\":\"250,00\"", browser.Call("CellService", "getRelatedCellsValues", "{PageCellsKey:'" + key + "',index:" + index + "}"));
+            Assert.Contains("\"Value\":\"250,00\"", browser.RelatedValues(index));
         }
 
         [Fact]
@@ -159,12 +150,9 @@ namespace Torbeto.Tests
             Assert.Contains("Apyvartos 350,00 120,00 Likutis paskutinei metų dienai 730,00", browser.PlainText);
 
             int id = System.Convert.ToInt32(server.GetDataCell("select Id from AuditAccounts..AccMonthTrnDC where AccountId = 4 and MonthId = 3"));
-            string key = browser.PageCellsKey;
-            int index = 0;
-            while (!browser.Call("CellService", "getCellAttributes", "{PageCellsKey:'" + key + "',index:" + index + "}")
-                .Contains("\"TableId\":\"AccMonthTrnDC\",\"ColumnId\":\"Debit\",\"RowId\":" + id + ",")) index++;
+            int index = browser.CellIndex("\"TableId\":\"AccMonthTrnDC\",\"ColumnId\":\"Debit\",\"RowId\":" + id + ",");
             browser.Call("Update", "UpdateValue", "{tableId:'AccMonthTrnDC',columnId:'Debit',rowId:" + id + ",type:1,value:'10',formatExpression:'{0:#,##0.00}',oldValue:'0',docCode:'5.2.4',writeNegative:'false',documentId:null}");
-            Assert.Contains("\"Value\":\"360,00\"", browser.Call("CellService", "getRelatedCellsValues", "{PageCellsKey:'" + key + "',index:" + index + "}"));
+            Assert.Contains("\"Value\":\"360,00\"", browser.RelatedValues(index));
             server.Execute("update AuditAccounts..AccMonthTrnDC set Debit = 0 where Id = " + id);
         }
 

@@ -107,12 +107,9 @@ namespace Torbeto.Tests
             Assert.Contains("Kasos pajamos 100,00 Kupiūrų suma 0,00 Skirtumas 100,00", text);
 
             int id = Convert.ToInt32(server.GetDataCell("select Id from AuditPages..CshNotes where Amount = 20"));
-            string key = browser.PageCellsKey;
-            int index = 0;
-            while (!browser.Call("CellService", "getCellAttributes", "{PageCellsKey:'" + key + "',index:" + index + "}")
-                .Contains("\"TableId\":\"CshNotes\",\"ColumnId\":\"Quantity\",\"RowId\":" + id + ",")) index++;
+            int index = browser.CellIndex("\"TableId\":\"CshNotes\",\"ColumnId\":\"Quantity\",\"RowId\":" + id + ",");
             browser.Call("Update", "UpdateValue", "{tableId:'CshNotes',columnId:'Quantity',rowId:" + id + ",type:1,value:'3',formatExpression:'{0}',oldValue:'',docCode:'4.7',writeNegative:'false',documentId:null}");
-            var values = browser.Call("CellService", "getRelatedCellsValues", "{PageCellsKey:'" + key + "',index:" + index + "}");
+            var values = browser.RelatedValues(index);
             Assert.Contains("\"Value\":\"60,00\"", values);
             Assert.Contains("\"Value\":\"40,00\"", values);
         }
@@ -205,12 +202,9 @@ namespace Torbeto.Tests
             browser.Post(new Dictionary<string, string> { { expanders[1].Groups[1].Value + ".x", "1" }, { expanders[1].Groups[1].Value + ".y", "1" } });
             Assert.Contains("B.III Pinigai ir pinigų ekvivalentai 450,00 500,00 0,00 500,00 50,00 5.2.4 Turtas", browser.PlainText);
 
-            string key = browser.PageCellsKey;
-            int index = 0;
-            while (!browser.Call("CellService", "getCellAttributes", "{PageCellsKey:'" + key + "',index:" + index + "}")
-                .Contains("\"TableId\":\"BlnProfit\",\"ColumnId\":\"ClnBlnBfrAdtSum\",\"RowId\":7,")) index++;
+            int index = browser.CellIndex("\"TableId\":\"BlnProfit\",\"ColumnId\":\"ClnBlnBfrAdtSum\",\"RowId\":7,");
             browser.Call("Update", "UpdateValue", "{tableId:'BlnProfit',columnId:'ClnBlnBfrAdtSum',rowId:7,type:1,value:'480',formatExpression:'{0:N2}',oldValue:'450',docCode:'',writeNegative:'false',documentId:null}");
-            var values = browser.Call("CellService", "getRelatedCellsValues", "{PageCellsKey:'" + key + "',index:" + index + "}");
+            var values = browser.RelatedValues(index);
             Assert.Contains("\"Value\":\"480,00\"", values);
             Assert.Contains("\"Value\":\"20,00\"", values);
         }

@@ -75,6 +75,17 @@ namespace Torbeto.Tests
         /// <summary>The page's text, entities decoded, tags and runs of white space each made one space.</summary>
         public string PlainText => Regex.Replace(HttpUtility.HtmlDecode(Regex.Replace(Html, "<[^>]+>", " ")), "\\s+", " ");
 
+        /// <summary>The index of the page's first cell whose attributes (CellService.getCellAttributes) contain this text.</summary>
+        public int CellIndex(string attributes)
+        {
+            int index = 0;
+            while (!Call("CellService", "getCellAttributes", "{PageCellsKey:'" + PageCellsKey + "',index:" + index + "}").Contains(attributes)) index++;
+            return index;
+        }
+
+        /// <summary>The new values CellService gives the cells related to this one after it changed.</summary>
+        public string RelatedValues(int index) => Call("CellService", "getRelatedCellsValues", "{PageCellsKey:'" + PageCellsKey + "',index:" + index + "}");
+
         /// <summary>The session key of the page's cells, from the hidden pageName field TorbetoPage writes.</summary>
         public string PageCellsKey => Regex.Match(Html, "id=\"pageName\"[^>]*value=\"([^\"]*)\"").Groups[1].Value;
 

@@ -29,12 +29,9 @@ namespace Torbeto.Tests
             Assert.Contains("Audito įmonė Klientas Užduotis Metai Bylos Nr. Būsena Ruošiama naudojimui Licencija", browser.PlainText);
             Assert.Contains("src=\"../scripts/AdtData.js\"", browser.Html);
 
-            string key = browser.PageCellsKey;
-            int index = 0;
-            while (!browser.Call("CellService", "getCellAttributes", "{PageCellsKey:'" + key + "',index:" + index + "}")
-                .Contains("\"TableId\":\"Settings\",\"ColumnId\":\"AdtCmpName\",")) index++;
+            int index = browser.CellIndex("\"TableId\":\"Settings\",\"ColumnId\":\"AdtCmpName\",");
             browser.Call("Update", "UpdateValue", "{tableId:'Settings',columnId:'AdtCmpName',rowId:1,type:0,value:'UAB Auditas',formatExpression:'{0}',oldValue:'',docCode:'',writeNegative:'false',documentId:null}");
-            Assert.Contains("\"Value\":\"UAB Auditas\"", browser.Call("CellService", "getRelatedCellsValues", "{PageCellsKey:'" + key + "',index:" + index + "}"));
+            Assert.Contains("\"Value\":\"UAB Auditas\"", browser.RelatedValues(index));
 
             string refused = browser.Call("CommonService", "DecryptAndSaveFileSettings", "{payload:'bm90IGEgbGljZW5jZQ=='}");
             Assert.Equal(HttpStatusCode.InternalServerError, browser.Status);
