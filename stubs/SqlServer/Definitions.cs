@@ -133,6 +133,7 @@ public partial class Session
         var t = new Translator(this);
         string table = t.TableName(c.SchemaObjectName);
         bool temp = table.StartsWith("pg_temp.");
+        TempTables |= temp;
         var items = new List<string>();
         var computed = new List<ColumnDefinition>();
         var columns = new List<(string name, string type, bool nullable, bool identity, bool computed)>();

@@ -1,6 +1,6 @@
 // SQL Server stand-in: the server. Listens for TDS on the loopback addresses and answers the SQL
 // Server Browser's instance query on UDP 1434, so that ".\INSTANCE" reaches it; each client
-// connection gets a Session with a PostgreSQL connection of its own.
+// connection gets a Session, which takes a PostgreSQL connection from the pool for each request.
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
@@ -173,6 +173,7 @@ class Connection
                     case 0x0E: TransactionManager(data); break;
                     case 0x06: writer.Done(0xFD, 0x20, 0); writer.Flush(0x04); break;
                 }
+                session?.Release();
             }
         }
         catch (IOException) { }

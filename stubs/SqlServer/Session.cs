@@ -55,7 +55,10 @@ class ReturnSignal : Exception { public object Value; }
 public partial class Session : IDisposable
 {
     public readonly Server Server;
-    public NpgsqlConnection Pg;
+    NpgsqlConnection pg;
+    readonly string spid;
+    /// <summary>A temp table was made: the PostgreSQL connection that holds it stays with the session.</summary>
+    public bool TempTables;
     public string Login;
     public string Database;
     /// <summary>Closes the client's connection (ALTER DATABASE ... WITH ROLLBACK IMMEDIATE).</summary>
@@ -79,14 +82,37 @@ public partial class Session : IDisposable
         Server = server;
         Login = login;
         Database = database;
-        Pg = server.OpenPg();
-        using var cmd = new NpgsqlCommand("SELECT set_config('tsql.login', $1, false), set_config('tsql.spid', $2, false)", Pg);
-        cmd.Parameters.AddWithValue(login);
-        cmd.Parameters.AddWithValue(server.NextSpid().ToString());
-        cmd.ExecuteNonQuery();
+        spid = server.NextSpid().ToString();
     }
 
-    public void Dispose() => Pg?.Dispose();
+    /// <summary>The session's PostgreSQL connection, taken from the pool when a request needs one: a
+    /// client may stay connected for as long as it likes, as on SQL Server, while PostgreSQL allows
+    /// only so many connections.</summary>
+    public NpgsqlConnection Pg
+    {
+        get
+        {
+            if (pg != null) return pg;
+            pg = Server.OpenPg();
+            using var cmd = new NpgsqlCommand("SELECT set_config('tsql.login', $1, false), set_config('tsql.spid', $2, false)", pg);
+            cmd.Parameters.AddWithValue(Login);
+            cmd.Parameters.AddWithValue(spid);
+            cmd.ExecuteNonQuery();
+            return pg;
+        }
+    }
+
+    /// <summary>After a request: the PostgreSQL connection goes back to the pool unless a
+    /// transaction or a temp table lives on it.</summary>
+    public void Release()
+    {
+        if (pg == null || TranCount > 0) return;
+        if (TempTables && (bool)Scalar("SELECT EXISTS (SELECT 1 FROM pg_class WHERE relnamespace = pg_my_temp_schema())", null)) return;
+        TempTables = false;
+        Dispose();
+    }
+
+    public void Dispose() { pg?.Dispose(); pg = null; pgDatabase = null; }
 
     // ------------------------------------------------------------------ batches
     public static TSqlFragment Parse(string sql)

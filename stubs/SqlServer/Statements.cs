@@ -15,6 +15,7 @@ public partial class Session
             var t = new Translator(this);
             string query = t.Select(new SelectStatement { QueryExpression = s.QueryExpression, WithCtesAndXmlNamespaces = s.WithCtesAndXmlNamespaces });
             string target = t.TableName(s.Into);
+            TempTables |= target.StartsWith("pg_temp.");
             RowCountValue = NonQuery((target.StartsWith("pg_temp.") ? "CREATE TEMP TABLE " + target.Substring(8) : "CREATE TABLE " + target) + " AS " + query, t.Parameters);
             return;
         }

@@ -44,6 +44,20 @@ namespace Torbeto.Tests
         }
 
         [Fact]
+        public void EachSessionKeepsItsOwnConnectionBeyondWhatPostgreSqlAllows()
+        {
+            // A signed-in session holds its unpooled connection for its whole life, as SQL Server allows.
+            var sessions = new List<DbServer>();
+            for (int i = 0; i < 150; i++)
+            {
+                Request.Start("master", "sa", StandIn.SaPassword);
+                sessions.Add(DbServer.Main);
+            }
+            foreach (var session in sessions) Assert.Equal("master", session.GetDataCell("select db_name()"));
+            sessions.ForEach(session => session.Disconnect());
+        }
+
+        [Fact]
         public void ServerErrorsReachTheCallerInItsOwnWords()
         {
             Request.Start("master", "sa", StandIn.SaPassword);
