@@ -86,6 +86,7 @@ public class Server
         while (true)
         {
             var client = listener.AcceptTcpClient();
+            client.NoDelay = true; // a packet's header and body are two writes: neither waits for the client's acknowledgement
             new Thread(() => new Connection(this, client).Run()) { IsBackground = true }.Start();
         }
     }
