@@ -11,6 +11,7 @@
             </table>
         </FieldsTemplate>
     </uc:Filter>
+    <p><asp:HyperLink ID="hlHoursWorked" runat="server" NavigateUrl="~/Add/IntAdtPlnHoursWorkedSummaryDownload.aspx" Text="Dirbtų valandų suvestinė (CSV)" /></p>
     <asp:SqlDataSource ID="dtSrcIntAdtPlan" runat="server" />
     <asp:UpdatePanel ID="updAdtProcedures" runat="server" UpdateMode="Conditional">
         <ContentTemplate>

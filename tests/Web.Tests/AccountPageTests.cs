@@ -17,13 +17,21 @@ namespace Torbeto.Tests
             var server = AuditFile.Connected();
             AuditFile.Create(server, "AuditAccounts");
             server.Execute("execute AuditAccounts..spUserIns 'vadovas', 'Vida', 'Vadovė', 1");
-            LoggedIn().Get("/Add/CrrListAndCollationsImport.aspx")
+            LoggedIn().Contents().Follow("CrrListAndCollations.aspx").Follow("CrrListAndCollationsImport.aspx")
                 .Upload(Upload, "apyvartos.csv", Csv, new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$btnAttach", "Nuskaityti" } })
                 .Post(new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$btnImport", "Importuoti" } });
             return server;
         }
 
         static Browser LoggedIn() => new Browser().LogIn("AuditAccounts", "vadovas", "vadovas");
+
+        /// <summary>A field's page from the contents, with an account chosen in the master's tree.</summary>
+        static Browser WithAccount(string link, string account)
+        {
+            var browser = LoggedIn().Contents().Follow(link);
+            string target = Regex.Match(browser.Html, "__doPostBack\\(&#39;([^&]+)&#39;,&#39;&#39;\\)\">" + account + "<").Groups[1].Value;
+            return browser.Post(new Dictionary<string, string> { { "__EVENTTARGET", target }, { "__EVENTARGUMENT", "" } });
+        }
 
         [Fact]
         public void TheImportWritesBalancesAndTurnoversAndMarksWhatItCannotWrite()
@@ -32,7 +40,7 @@ namespace Torbeto.Tests
             Assert.Equal("-400.00", server.GetDataCell("select IntBalance from AuditAccounts..Accounts where No = '448'").ToString());
             Assert.Equal("-20.00", server.GetDataCell("select Credit from AuditAccounts..AccMonthTrnDC where AccountId = 4 and MonthId = 2").ToString());
 
-            var browser = LoggedIn().Get("/Add/CrrListAndCollationsImport.aspx")
+            var browser = LoggedIn().Contents().Follow("CrrListAndCollations.aspx").Follow("CrrListAndCollationsImport.aspx")
                 .Upload(Upload, "apyvartos.csv", "271;K1;10;;abc\r\n9999;K9;1\r\n", new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$btnAttach", "Nuskaityti" } });
             Assert.Contains("title='Byloje suma jau įrašyta.", browser.Html);
             Assert.Contains("title='Nurodyta suma nėra skaičius.'", browser.Html);
@@ -46,7 +54,7 @@ namespace Torbeto.Tests
         [Fact]
         public void TheAccountsListShowsEachAccountsBalancesAndFiltersByBalanceLine()
         {
-            var browser = LoggedIn().Get("/Add/CrrListAndCollations.aspx");
+            var browser = LoggedIn().Contents().Follow("CrrListAndCollations.aspx");
             Assert.Contains("271 Pinigai banke 500,00 350,00 120,00 730,00 0,00 0,00 730,00 0,00 730,00", browser.PlainText);
 
             browser.Post(new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$filter$ctl02$ddlBlnProfits", "8" },
@@ -58,14 +66,14 @@ namespace Torbeto.Tests
         [Fact]
         public void TheDownloadWritesEachAccountsBalanceAndMonths()
         {
-            var browser = LoggedIn().Get("/Add/Download.aspx");
+            var browser = LoggedIn().Contents().Follow("CrrListAndCollations.aspx").Follow("Download.aspx");
             Assert.Contains("\r\n271;;Pinigai banke;500,00;0;300,00;100,00;50,00;20,00;0,00;", browser.Html);
         }
 
         [Fact]
         public void TheProfitAnalysisShowsEachMonthsSalesCostAndMargin()
         {
-            var text = LoggedIn().Get("/Add/CmnProfitAnalysis.aspx").PlainText;
+            var text = LoggedIn().Contents().Follow("CmnProfitAnalysis.aspx").PlainText;
             Assert.Contains("Sausis 900,00 600,00 300,00 33,33 %", text);
             Assert.Contains("Vasaris 800,00 500,00 300,00 37,50 %", text);
             Assert.Contains("600,00 35,29 %", text);
@@ -75,7 +83,7 @@ namespace Torbeto.Tests
         public void TheBalanceAnalysisComparesTheYearWithTheLastAndRefreshesAChangedLine()
         {
             server.Execute("update AuditAccounts..BlnProfit set SumBfr1 = 500 where Id = 7");
-            var browser = LoggedIn().Get("/Add/BlnPrfAnalysis.aspx");
+            var browser = LoggedIn().Contents().Follow("BlnPrfAnalysis.aspx");
             Assert.Contains("B.III Pinigai ir pinigų ekvivalentai 500,00 730,00 44,79 % 230,00 46,00 %", browser.PlainText);
             Assert.Contains("Turtas 500,00 1 630,00 100,00 % 1 130,00 226,00 %", browser.PlainText);
 
@@ -89,11 +97,11 @@ namespace Torbeto.Tests
         public void TheOpeningBalancesAreCheckedAgainstLastYearsStatementsPerLine()
         {
             server.Execute("update AuditAccounts..BlnProfit set LstYrFnnDtSum = 450 where Id = 7");
-            var browser = LoggedIn().Get("/Add/BlnOpening.aspx");
+            var browser = LoggedIn().Contents().Follow("BlnOpening.aspx");
             Assert.Contains("B TRUMPALAIKIS TURTAS 450,00 500,00 -50,00 Turtas 450,00 1 400,00 -950,00", browser.PlainText);
 
             var expanders = Regex.Matches(browser.Html, "name=\"([^\"]*\\$imageButton)\"");
-            browser.Post(new Dictionary<string, string> { { expanders[1].Groups[1].Value + ".x", "1" }, { expanders[1].Groups[1].Value + ".y", "1" } });
+            browser.Click(expanders[1].Groups[1].Value);
             Assert.Contains("B.III Pinigai ir pinigų ekvivalentai 450,00 500,00 -50,00", browser.PlainText);
 
             int index = browser.CellIndex("\"TableId\":\"BlnProfit\",\"ColumnId\":\"LstYrFnnDtSum\",\"RowId\":7,");
@@ -107,7 +115,7 @@ namespace Torbeto.Tests
         public void TheSocialInsuranceTurnoversAreComparedMonthByMonthAndRecalculatedOnAChange()
         {
             server.Execute("update AuditAccounts..SclScrTurnovers set Credit = -200 where MonthId = 1");
-            var browser = LoggedIn().Get("/Add/SclScrTurnovers.aspx");
+            var browser = LoggedIn().Contents().Follow("SclScrTurnovers.aspx");
             Assert.Contains("Sausis 200,00 200,00 0,00 0,00 0,00 0,00 600,00 200,00 400,00", browser.PlainText);
 
             int id = System.Convert.ToInt32(server.GetDataCell("select Id from AuditAccounts..SclScrTurnovers where MonthId = 2"));
@@ -121,19 +129,27 @@ namespace Torbeto.Tests
         public void TheFieldSummaryTotalsItsLinesAccountsAndNamesTheAccountsLeftOut()
         {
             server.Execute("update AuditAccounts..BlnProfit set AdtPrgSmrGroup = 1 where Id = 7");
-            var text = LoggedIn().Get("/Add/FldAudit.aspx?AdtFieldId=2").PlainText;
+            var text = LoggedIn().Contents().Follow("FldAudit.aspx?AdtFieldId=2").PlainText;
             Assert.Contains("B.III - Pinigai ir pinigų ekvivalentai", text);
             Assert.Contains("271 Pinigai banke 730,00 730,00 0,00 0,00 0,00 %", text);
             Assert.Contains("Iš viso (D) 730,00 (D) 730,00 0,00 0,00 0,00 %", text);
 
-            text = LoggedIn().Get("/Add/FldAudit.aspx?AdtFieldId=1").PlainText;
+            text = LoggedIn().Contents().Follow("FldAudit.aspx?AdtFieldId=1").PlainText;
             Assert.Contains("Klaida: Į suvestinę nepatenka šios audito srities sąskaitos: 12.", text);
+        }
+
+        [Fact]
+        public void TheProfitBeforeTaxIsPrefilledFromTheImportedSalesAndCosts()
+        {
+            LoggedIn().Contents().Follow("SgnLvlEstablishments.aspx").Call("CommonService", "PrefillSgnLvlGroupsEstablishment", "{}");
+            Assert.Equal("1700.00", server.GetDataCell("select IntAmount from AuditAccounts..SgnLvlGroups where Id = 3").ToString());
+            Assert.Equal("600.00", server.GetDataCell("select IntAmount from AuditAccounts..SgnLvlGroups where Id = 4").ToString());
         }
 
         [Fact]
         public void TheIncomeAndExpenseAnalysisSharesEachMonthsCostsOutOfSales()
         {
-            var text = LoggedIn().Get("/Add/IncExpAnalysis.aspx").PlainText;
+            var text = LoggedIn().Contents().Follow("IncExpAnalysis.aspx").PlainText;
             Assert.Contains("II - Pardavimo savikaina 600 Parduotų prekių savikaina 600,00 67,00 % 500,00 63,00 %", text);
             Assert.Contains("Pardavimo rezultatas 300,00 33,33 % 300,00 37,50 %", text);
             Assert.Contains("Veiklos pelnas (nuostoliai) 300,00 33,33 % 300,00 37,50 %", text);
@@ -142,9 +158,7 @@ namespace Torbeto.Tests
         [Fact]
         public void TheTurnoversOfAnAccountChosenInTheTreeShowItsMonthsAndRefreshTheTotalsOnAChange()
         {
-            var browser = LoggedIn().Get("/Add/Turnovers.aspx?AdtFieldId=2&docCode=5.2.4");
-            string account = Regex.Match(browser.Html, "__doPostBack\\(&#39;([^&]+)&#39;,&#39;&#39;\\)\">271 - Pinigai banke<").Groups[1].Value;
-            browser.Post(new Dictionary<string, string> { { "__EVENTTARGET", account }, { "__EVENTARGUMENT", "" } });
+            var browser = WithAccount("Turnovers.aspx?AdtFieldId=2", "271 - Pinigai banke");
             Assert.Contains("accountId=4", browser.Url);
             Assert.Contains("271 - Pinigai banke Debetas Kreditas Likutis metų pradžioje 500,00 Sausis 300,00 100,00 Vasaris 50,00 20,00", browser.PlainText);
             Assert.Contains("Apyvartos 350,00 120,00 Likutis paskutinei metų dienai 730,00", browser.PlainText);
@@ -159,8 +173,8 @@ namespace Torbeto.Tests
         [Fact]
         public void AnalyticalDataLinesAreAddedSummedPerGroupAndDeleted()
         {
-            const string page = "/Add/AnalyticalData.aspx?AdtFieldId=1&docCode=5.1.5&accountId=2";
-            var browser = LoggedIn().Get(page);
+            var browser = WithAccount("AnalyticalData.aspx", "12 - Materialusis turtas");
+            string page = browser.Url;
             Assert.Contains("12 - Materialusis turtas Inventorizacijos duomenys", browser.PlainText);
             browser.Post(new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$rptAccAnlDataGroups$ctl00$btnAccAnlDataInsert", "Nauja eilutė" } });
             int id = System.Convert.ToInt32(server.GetDataCell("select Id from AuditAccounts..AccAnlData where AccountId = 2 and AccAnlDtGroupId = 1"));
@@ -172,7 +186,7 @@ namespace Torbeto.Tests
             Assert.Contains("Iš viso 100,00 80,00 20,00", text);
 
             string delete = Regex.Match(browser.Html, "name=\"([^\"]*\\$imgBtnDelete)\"").Groups[1].Value;
-            browser.Post(new Dictionary<string, string> { { delete + ".x", "1" }, { delete + ".y", "1" } });
+            browser.Click(delete);
             Assert.Equal(0, System.Convert.ToInt32(server.GetDataCell("select count(*) from AuditAccounts..AccAnlData")));
             Assert.DoesNotContain("100,00 80,00 20,00", browser.PlainText);
         }
@@ -181,10 +195,10 @@ namespace Torbeto.Tests
         public void TheSelectionCalculatorThatUnityInjectsSizesTheAccountsSelection()
         {
             server.Execute("update AuditAccounts..Accounts set IndChcPositions = 500 where Id = 2");
-            var text = LoggedIn().Get("/Add/SlcCalculations.aspx?AdtFieldId=1&docCode=5.1.6&accountId=2").PlainText;
+            var text = WithAccount("SlcCalculations.aspx", "12 - Materialusis turtas").PlainText;
             Assert.Contains("12 - Materialusis turtas Rizikos faktorius Nevertinama Toleruojama klaida 0,00 Visuma 900,00 Individualiai tikrinamos pozicijos 500,00 Patikrinta vienetų 0 Atrankos dydis -", text);
 
-            text = LoggedIn().Get("/Add/SlcCalculations.aspx?AdtFieldId=1&docCode=5.1.6&accountId=1").PlainText;
+            text = WithAccount("SlcCalculations.aspx", "1 - Ilgalaikis turtas").PlainText;
             Assert.DoesNotContain("Visuma", text);
         }
     }

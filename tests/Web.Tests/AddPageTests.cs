@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Net;
 using System.Text.RegularExpressions;
+using System.Web;
 using Optimum.Library;
 using Xunit;
 
@@ -22,11 +25,24 @@ namespace Torbeto.Tests
         static Browser LoggedIn() => new Browser().LogIn("AuditPages", "vadovas", "vadovas");
 
         [Fact]
+        public void EveryLinkOnTheContentsOpensItsWorkingPaper()
+        {
+            var browser = LoggedIn().Contents();
+            var links = Regex.Matches(browser.Html, "<a id=\"[^\"]*lnkForm[^\"]*\" href=\"([^\"]*)\"").Cast<Match>().Select(m => HttpUtility.HtmlDecode(m.Groups[1].Value)).ToList();
+            Assert.Equal(Convert.ToInt32(server.GetDataCell("select count(*) from AuditPages..Documents where IsExternal = 0")), links.Count);
+            foreach (var link in links)
+            {
+                browser.Get("/Add/" + link);
+                Assert.True(browser.Status == HttpStatusCode.OK && browser.Url.StartsWith("/Add/" + link.Split('?')[0]), link + " answered " + browser.Status + " at " + browser.Url);
+            }
+        }
+
+        [Fact]
         public void TheHoursWorkedSummaryAddsUpEachWorkersDay()
         {
             server.Execute("update AuditPages..AdtProcedures set ExcUserId = 'vadovas', ExcDate = '2026-03-02', ExcDuration = 1.5 where Id in (2, 3)\r\n" +
                 "update AuditPages..AdtProcedures set ExcUserId = 'vadovas', VrfUserId = 'vadovas', VrfDate = '2026-03-03', VrfDuration = 0.5 where Id = 5");
-            var browser = LoggedIn().Get("/Add/IntAdtPlnHoursWorkedSummaryDownload.aspx");
+            var browser = LoggedIn().Contents().Follow("IntAdtPlan.aspx").Follow("IntAdtPlnHoursWorkedSummaryDownload.aspx");
             Assert.Equal("Darbuotojas;Data;Bendras darbo laikas;Pareigos;\r\nVida Vadovė;2026-03-02;3,00;Vykdytojas;\r\nVida Vadovė;2026-03-03;0,50;Tikrintojas;", browser.Html.TrimEnd());
         }
 
@@ -35,7 +51,7 @@ namespace Torbeto.Tests
         {
             server.Execute("update AuditPages..Documents set RsrRmrAdtReport = N'Atsargų likutis nepatvirtintas' where Id = 33\r\n" +
                 "update AuditPages..AdtConclusions set Comment = N'Pasirinkta' where No = 2");
-            var text = LoggedIn().Get("/Add/DocRsrRmrSummary.aspx").PlainText;
+            var text = LoggedIn().Contents().Follow("DocRsrRmrSummary.aspx").PlainText;
             Assert.Contains("7.1 - Išlygos ir pastabos Auditoriaus išvadoje Išvados nėra Audito ataskaitoje Atsargų likutis nepatvirtintas", text);
             Assert.Contains("2 Sąlyginė nuomonė Pasirinkta", text);
             Assert.Contains("1 Besąlyginė nuomonė Išvados nėra", text);
@@ -46,7 +62,7 @@ namespace Torbeto.Tests
         {
             var browser = LoggedIn();
             browser.Call("Update", "UpdateValue", "{tableId:'Documents',columnId:'Comment',rowId:1,type:0,value:'Suderinta',formatExpression:'{0}',oldValue:'',docCode:'1.1',writeNegative:'false',documentId:null}");
-            var text = browser.Get("/Add/LogSummary.aspx").PlainText;
+            var text = browser.Contents().Follow("LogSummary.aspx").PlainText;
             Assert.Contains("1.1 - Vidinis audito planas Documents.Comment " + DateTime.Today.ToString("yyyy-MM-dd"), text);
             Assert.Contains("Vida Vadovė Suderinta", text);
             Assert.DoesNotContain("Pakeitimų nėra.", text);
@@ -62,12 +78,12 @@ namespace Torbeto.Tests
         {
             var browser = LoggedIn();
             browser.Call("CommentService", "addComment", "{tableId:'Documents',columnId:'Conclusion',rowId:2,comment:'Trūksta parašo',docCode:'1.2'}");
-            var text = browser.Get("/Add/CommentsSummary.aspx").PlainText;
+            var text = browser.Contents().Follow("CommentsSummary.aspx").PlainText;
             Assert.Contains("1.2 - Darbo laiko planas [Documents].[Conclusion] " + DateTime.Today.ToString("yyyy-MM-dd"), text);
             Assert.Contains("Vida Vadovė Trūksta parašo", text);
 
             string delete = Regex.Match(browser.Html, "<input type=\"image\" name=\"([^\"]*rDocuments[^\"]*)\"").Groups[1].Value;
-            browser.Post(new Dictionary<string, string> { { delete + ".x", "1" }, { delete + ".y", "1" } });
+            browser.Click(delete);
             Assert.Contains("Komentarų nėra.", browser.Html);
             Assert.Equal(0, Convert.ToInt32(server.GetDataCell("select count(*) from AuditPages..Comments where ColumnId = '[Conclusion]'")));
         }
@@ -76,7 +92,7 @@ namespace Torbeto.Tests
         public void TheWorkPlanAddsAndDeletesRowsAndNamesTheirUsersAndDocuments()
         {
             server.Execute("insert into AuditPages..WrkAdtPlan (No, WrkDescription, ExcUserId, DocumentId) values (1, N'Planuoti', 'vadovas', 2)");
-            var browser = LoggedIn().Get("/Add/WrkAdtPlan.aspx");
+            var browser = LoggedIn().Contents().Follow("WrkAdtPlan.aspx");
             Assert.Contains("1 Planuoti Vida Vadovė 1.2 - Darbo laiko planas Šalinti", browser.PlainText);
 
             browser.Post(new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$btnInsert", "Nauja eilutė" } });
@@ -91,7 +107,7 @@ namespace Torbeto.Tests
         public void TheResultsGeneralizationGroupsAFieldsProceduresByAssertion()
         {
             server.Execute("update AuditPages..AdtProcedures set Sum = 1250.5, Comment = N'Patikrinta' where Id = 2");
-            var browser = LoggedIn().Get("/Add/AdtRslGeneralizations.aspx?AdtFieldId=1");
+            var browser = LoggedIn().Contents().Follow("AdtRslGeneralizations.aspx");
             var text = browser.PlainText;
             Assert.Contains("1 Egzistavimas 5.1.1 - Ilgalaikis turtas - audito programa 1 250,50 Patikrinta Neužpildytas ADD Išvada", text);
             Assert.Contains("2 Įvertinimas ir paskirstymas 5.1.1 - Ilgalaikis turtas - audito programa Neužpildytas ADD Neužpildytas ADD Neužpildytas ADD", text);
@@ -102,7 +118,7 @@ namespace Torbeto.Tests
         public void TheCashAuditRecalculatesItsSumsWhenAQuantityIsSaved()
         {
             server.Execute("update AuditPages..CshAudit set IncAmount = 100 where Id = 1\r\nupdate AuditPages..CshNotes set Quantity = null");
-            var browser = LoggedIn().Get("/Add/CshAudit.aspx");
+            var browser = LoggedIn().Contents().Follow("CshAudit.aspx");
             var text = browser.PlainText;
             Assert.Contains("Kasos pajamos 100,00 Kupiūrų suma 0,00 Skirtumas 100,00", text);
 
@@ -119,13 +135,13 @@ namespace Torbeto.Tests
         {
             server.Execute("update AuditPages..AdtProcedures set ExcUserId = 'vadovas', ExcDate = '2026-03-02', ExcDuration = 2 where Id = 2\r\n" +
                 "update AuditPages..AdtProcedures set ExcDuration = 1.5 where Id = 3");
-            var browser = LoggedIn().Get("/Add/AdtPrograms.aspx?AdtFieldId=1&DocumentId=24");
+            var browser = LoggedIn().Contents().Follow("AdtPrograms.aspx");
             var text = browser.PlainText;
             Assert.Contains("1 Ilgalaikio turto procedūros 3,5 3,5 2026-03-02", text);
             Assert.DoesNotContain("Patikrinti ilgalaikio turto", text);
 
             string expand = Regex.Match(browser.Html, "name=\"([^\"]*\\$imageButton)\"").Groups[1].Value;
-            browser.Post(new Dictionary<string, string> { { expand + ".x", "1" }, { expand + ".y", "1" } });
+            browser.Click(expand);
             text = browser.PlainText;
             Assert.Contains("1.1 Patikrinti ilgalaikio turto", text);
             Assert.Contains("5.1.1 - Ilgalaikis turtas - audito programa Egzistavimas Vida Vadovė", text);
@@ -136,14 +152,14 @@ namespace Torbeto.Tests
         public void TheWorkingTimePlanShowsEveryFieldsGroupAndExpandsOne()
         {
             server.Execute("update AuditPages..AdtProcedures set VrfUserId = 'vadovas', VrfDuration = 0.5 where Id = 5");
-            var browser = LoggedIn().Get("/Add/WrkTmPlan.aspx");
+            var browser = LoggedIn().Contents().Follow("WrkTmPlan.aspx");
             var text = browser.PlainText;
             Assert.Contains("1 Ilgalaikio turto procedūros", text);
             Assert.Contains("2 Pinigų procedūros 1,5", text);
             Assert.DoesNotContain("Gauti banko patvirtinimus", text);
 
             var expanders = Regex.Matches(browser.Html, "name=\"([^\"]*\\$imageButton)\"");
-            browser.Post(new Dictionary<string, string> { { expanders[1].Groups[1].Value + ".x", "1" }, { expanders[1].Groups[1].Value + ".y", "1" } });
+            browser.Click(expanders[1].Groups[1].Value);
             text = browser.PlainText;
             Assert.Contains("2.1 Gauti banko patvirtinimus Pinigai", text);
             Assert.Contains("Vida Vadovė", text);
@@ -153,7 +169,7 @@ namespace Torbeto.Tests
         public void TheInternalAuditPlanTotalsTheProceduresAndFiltersByWhoDoesThem()
         {
             server.Execute("update AuditPages..AdtProcedures set ExcUserId = null, ExcDuration = null\r\nupdate AuditPages..AdtProcedures set ExcUserId = 'vadovas', ExcDuration = 4 where Id = 3");
-            var browser = LoggedIn().Get("/Add/IntAdtPlan.aspx");
+            var browser = LoggedIn().Contents().Follow("IntAdtPlan.aspx");
             var text = browser.PlainText;
             Assert.Contains("1 Ilgalaikio turto procedūros 3,5 4,0", text);
             Assert.Contains("2 Pinigų procedūros", text);
@@ -170,7 +186,7 @@ namespace Torbeto.Tests
         public void AWorkingPaperShowsItsDocumentsTitleCommentConclusionAndRemarks()
         {
             server.Execute("update AuditPages..Documents set Comment = N'Peržiūrėti', Conclusion = N'Tvarkinga', HasRsrRmr = 1, RsrRmrAdtConclusion = N'Be išlygų' where Id = 22");
-            var text = LoggedIn().Get("/Add/CnsData.aspx?CnsDtTypeId=1&docCode=4.9").PlainText;
+            var text = LoggedIn().Contents().Follow("CnsData.aspx").PlainText;
             Assert.Contains("4.9 Konsolidavimo duomenys", text);
             Assert.Contains("Komentaras Peržiūrėti Išvada Tvarkinga", text);
             Assert.Contains("Išlygos ir pastabos Auditoriaus išvadoje Be išlygų Audito ataskaitoje", text);
@@ -180,12 +196,12 @@ namespace Torbeto.Tests
         public void TheMemorandumListsEachDocumentsMarkedQuestions()
         {
             server.Execute("update AuditPages..Questionaries set Comment = N'Pasirašyta sausio 10 d.' where Id = 2");
-            var browser = LoggedIn().Get("/Add/Memorandum.aspx");
+            var browser = LoggedIn().Contents().Follow("Memorandum.aspx");
             var text = browser.PlainText;
             Assert.Contains("Audito sutarties klausimynas Nr. Klausimas Komentaras 1 Sutarties sąlygos Vidaus kontrolės klausimynas", text);
 
             string expand = Regex.Match(browser.Html, "name=\"([^\"]*rptIntCstData[^\"]*\\$imageButton)\"").Groups[1].Value;
-            browser.Post(new Dictionary<string, string> { { expand + ".x", "1" }, { expand + ".y", "1" } });
+            browser.Click(expand);
             text = browser.PlainText;
             Assert.Contains("1.1 Ar pasirašyta audito sutartis? Pasirašyta sausio 10 d.", text);
             Assert.DoesNotContain("Ar sutartyje nurodyta audito apimtis?", text);
@@ -195,11 +211,11 @@ namespace Torbeto.Tests
         public void TheCompanysFactualDataSumsEachLineAndRefreshesWhenOneChanges()
         {
             server.Execute("update AuditPages..Accounts set IntBalance = 500 where Id = 4\r\nupdate AuditPages..BlnProfit set ClnBlnBfrAdtSum = 450 where Id = 7");
-            var browser = LoggedIn().Get("/Add/PrgRprCmpFctData.aspx");
+            var browser = LoggedIn().Contents().Follow("PrgRprCmpFctData.aspx");
             Assert.Contains("B TRUMPALAIKIS TURTAS 450,00 500,00 0,00 500,00 50,00 Turtas 450,00 500,00 0,00 500,00 50,00", browser.PlainText);
 
             var expanders = Regex.Matches(browser.Html, "name=\"([^\"]*\\$imageButton)\"");
-            browser.Post(new Dictionary<string, string> { { expanders[1].Groups[1].Value + ".x", "1" }, { expanders[1].Groups[1].Value + ".y", "1" } });
+            browser.Click(expanders[1].Groups[1].Value);
             Assert.Contains("B.III Pinigai ir pinigų ekvivalentai 450,00 500,00 0,00 500,00 50,00 5.2.4 Turtas", browser.PlainText);
 
             int index = browser.CellIndex("\"TableId\":\"BlnProfit\",\"ColumnId\":\"ClnBlnBfrAdtSum\",\"RowId\":7,");

@@ -34,6 +34,20 @@ namespace Torbeto.Tests
             return this;
         }
 
+        /// <summary>Follows the page's first link whose address starts with this text, as a click on it does.</summary>
+        public Browser Follow(string address)
+        {
+            var m = Regex.Match(Html, "<a [^>]*href=\"((?:[^\"]*/)?" + Regex.Escape(HttpUtility.HtmlAttributeEncode(address)) + "[^\"]*)\"");
+            if (!m.Success) throw new InvalidOperationException("No link to " + address + " on " + Url);
+            return Get(new Uri(new Uri(Site + Url), HttpUtility.HtmlDecode(m.Groups[1].Value)).PathAndQuery);
+        }
+
+        /// <summary>The contents page with every group expanded by its "Išskleisti viską" button.</summary>
+        public Browser Contents() => Get("/Add/Content.aspx").Click("ctl00$ContentPlaceHolder1$expList$ibPlus");
+
+        /// <summary>Posts the form as a click on this image button does.</summary>
+        public Browser Click(string imageButton) => Post(new Dictionary<string, string> { { imageButton + ".x", "1" }, { imageButton + ".y", "1" } });
+
         /// <summary>Posts the page's form with its hidden fields, the given fields and the pressed button.</summary>
         public Browser Post(IDictionary<string, string> fields) => Post(fields, form => new FormUrlEncodedContent(form));
 

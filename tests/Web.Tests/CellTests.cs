@@ -69,11 +69,11 @@ namespace Torbeto.Tests
         [Fact]
         public void ConsolidationLinesAreAddedAndDeletedAndTheirCellsOpenForEditing()
         {
-            var browser = LoggedIn().Get("/Add/CnsData.aspx?CnsDtTypeId=2");
+            var browser = LoggedIn().Contents().Follow("CnsData.aspx?CnsDtTypeId=2");
             browser.Post(new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$newLine", "Nauja eilutė" } });
             int id = Convert.ToInt32(server.GetDataCell("select max(Id) from AuditCells..CnsDtLines where CnsDtTypeId = 2"));
             browser.Call("CommentService", "addComment", "{tableId:'CnsDtLines',columnId:'Note',rowId:" + id + ",comment:'Patikslinti',docCode:'4.9'}");
-            browser.Get("/Add/CnsData.aspx?CnsDtTypeId=2");
+            browser.Get(browser.Url);
 
             string key = browser.PageCellsKey;
             var cells = Regex.Matches(browser.Html, "<td[^>]*data-cell=\"(\\d+)\"[^>]*>");

@@ -149,6 +149,22 @@ namespace Torbeto.Tests
                 "3 Atsargos ir žaliavos Atsargų ir žaliavų", "MngAdtFieldsEdit");
 
         [Fact]
+        public void AnAuditFieldsPagesOpenFromTheContentsOnceAddedOrChanged()
+        {
+            var fields = Fields("txtNo", "4", "txtDescription", "Skolos", "txtGntDescription", "Skolų", "ddlDocGroupId", "5", "cbHasSmr", "on", "cbHasTrn", "on", "btnSubmit", "Įrašyti");
+            var browser = LoggedIn().Get("/DataManagement/MngAdtFieldsEdit.aspx").Post(fields);
+            int id = Convert.ToInt32(server.GetDataCell("select Id from AuditData..AdtFields where No = 4"));
+            fields["ctl00$ContentPlaceHolder1$cbHasAnlDt"] = "on";
+            browser.Get("/DataManagement/MngAdtFieldsEdit.aspx?id=" + id).Post(fields);
+            foreach (var page in new[] { "AdtPrograms", "AdtRslGeneralizations", "FldAudit", "Turnovers", "AnalyticalData" })
+            {
+                browser.Contents().Follow(page + ".aspx?AdtFieldId=" + id + "&");
+                Assert.True(browser.Status == HttpStatusCode.OK && browser.Url.StartsWith("/Add/" + page + ".aspx"), page + " answered " + browser.Status + " at " + browser.Url);
+            }
+            server.Execute("execute AuditData..spAdtFieldsDel " + id);
+        }
+
+        [Fact]
         public void InternalCustomerDataGroupsAreListedAddedChangedAndDeleted() =>
             AddChangeDelete("IntCstData", "Nenurodytas pavadinimas.",
                 Fields("ddlParentId", "", "txtNo", "3", "txtDescription", "", "btnSubmit", "Įrašyti"),

@@ -53,6 +53,6 @@ insert into Months (No, Description) values (1, 'Sausis'), (2, 'Vasaris'), (3, '
 insert into Roles (Id, Name, Sort) values (0, 'Nepriklausomas kontrolierius', 4), (1, 'Partneris', 0), (2, 'Vykdantysis auditorius', 1),
 	(3, 'Vyresnysis auditoriaus padėjėjas', 2), (4, 'Jaunesnysis auditoriaus padėjėjas', 3), (5, '(su byla nebedirba)', 5)
 insert into PrsEvnConfirmationOptions (Id, Name) values (1, 'Patvirtinta dokumentais'), (2, 'Patvirtinta apžiūra'), (3, 'Patvirtinta trečiųjų šalių'), (4, 'Nepatvirtinta')
-insert into BlnProfitCalcTree (Code, ParentCode) values ('II', 'XI'), ('III', 'XI'), ('IV', 'XI'), ('V', 'XI'), ('VI', 'XI'), ('VII', 'XI'),
-	('VIII', 'XI'), ('IX', 'XI'), ('X', 'XI'), ('XII', 'XIII')
+insert into BlnProfitCalcTree (Code, ParentCode) values ('I', 'III'), ('II', 'III'), ('III', 'XI'), ('IV', 'XI'), ('V', 'XI'), ('VI', 'XI'), ('VII', 'XI'),
+	('VIII', 'XI'), ('IX', 'XI'), ('X', 'XI'), ('XI', 'XIII'), ('XII', 'XIII')
 go

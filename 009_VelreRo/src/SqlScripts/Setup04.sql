@@ -320,7 +320,7 @@ create procedure spAdtFieldsIns @No int, @Description nvarchar (300), @GntDescri
 	@HasSlcClc bit, @DocGroupId int, @RslSummary bit
 as
 begin
-	declare @PrgId int, @RslId int, @SmrId int, @TrnId int, @AnlDtId int, @SlcClcId int
+	declare @PrgId int, @RslId int, @SmrId int, @TrnId int, @AnlDtId int, @SlcClcId int, @FieldId int
 
 	insert into Documents (DocGroupId, No, Description, CntDescription, IsExternal, WebFrmFlName, HasRsrRmr)
 	values (@DocGroupId, 1, @Description + ' - audito programa', 'Audito programa', 0, 'AdtPrograms.aspx', 0)
@@ -358,9 +358,14 @@ begin
 	insert into AdtFields (No, Description, GntDescription, AdtPrgDocumentId, AdtRslGnrDocumentId, AdtPrgSmrDocumentId, AcnTrnDocumentId,
 		AcnAnlDtDocumentId, AcnSlcClcDocumentId, RslSummary)
 	values (@No, @Description, @GntDescription, @PrgId, @RslId, @SmrId, @TrnId, @AnlDtId, @SlcClcId, isnull(@RslSummary, 0))
+	set @FieldId = scope_identity()
+
+	update Documents set WebFrmFlName = WebFrmFlName + '?AdtFieldId=' + convert(varchar (10), @FieldId)
+		+ case when Id = @PrgId then '&DocumentId=' + convert(varchar (10), @PrgId) else '' end
+	where Id in (@PrgId, @RslId, @SmrId, @TrnId, @AnlDtId, @SlcClcId)
 
 	insert into AdtFldAssertions (AdtFieldId, AssertionId)
-	select scope_identity(), Id
+	select @FieldId, Id
 	from Assertions
 end
 go
@@ -375,7 +380,7 @@ begin
 	if @HasSmr = 1 and (select AdtPrgSmrDocumentId from AdtFields where Id = @Id) is null
 	begin
 		insert into Documents (DocGroupId, No, Description, CntDescription, IsExternal, WebFrmFlName, HasRsrRmr)
-		values (@DocGroupId, 3, @Description + ' - programos santrauka', 'Programos santrauka', 0, 'FldAudit.aspx', 0)
+		values (@DocGroupId, 3, @Description + ' - programos santrauka', 'Programos santrauka', 0, 'FldAudit.aspx?AdtFieldId=' + convert(varchar (10), @Id), 0)
 		update AdtFields set AdtPrgSmrDocumentId = scope_identity() where Id = @Id
 	end
 	if @HasSmr = 0 and (select AdtPrgSmrDocumentId from AdtFields where Id = @Id) is not null
@@ -387,7 +392,7 @@ begin
 	if @HasTrn = 1 and (select AcnTrnDocumentId from AdtFields where Id = @Id) is null
 	begin
 		insert into Documents (DocGroupId, No, Description, CntDescription, IsExternal, WebFrmFlName, HasRsrRmr)
-		values (@DocGroupId, 4, @Description + ' - apyvartos', 'Sąskaitų apyvartos', 0, 'Turnovers.aspx', 0)
+		values (@DocGroupId, 4, @Description + ' - apyvartos', 'Sąskaitų apyvartos', 0, 'Turnovers.aspx?AdtFieldId=' + convert(varchar (10), @Id), 0)
 		update AdtFields set AcnTrnDocumentId = scope_identity() where Id = @Id
 	end
 	if @HasTrn = 0 and (select AcnTrnDocumentId from AdtFields where Id = @Id) is not null
@@ -399,7 +404,7 @@ begin
 	if @HasAnlDt = 1 and (select AcnAnlDtDocumentId from AdtFields where Id = @Id) is null
 	begin
 		insert into Documents (DocGroupId, No, Description, CntDescription, IsExternal, WebFrmFlName, HasRsrRmr)
-		values (@DocGroupId, 5, @Description + ' - analitiniai duomenys', 'Analitiniai duomenys', 0, 'AnalyticalData.aspx', 0)
+		values (@DocGroupId, 5, @Description + ' - analitiniai duomenys', 'Analitiniai duomenys', 0, 'AnalyticalData.aspx?AdtFieldId=' + convert(varchar (10), @Id), 0)
 		update AdtFields set AcnAnlDtDocumentId = scope_identity() where Id = @Id
 	end
 	if @HasAnlDt = 0 and (select AcnAnlDtDocumentId from AdtFields where Id = @Id) is not null
@@ -411,7 +416,7 @@ begin
 	if @HasSlcClc = 1 and (select AcnSlcClcDocumentId from AdtFields where Id = @Id) is null
 	begin
 		insert into Documents (DocGroupId, No, Description, CntDescription, IsExternal, WebFrmFlName, HasRsrRmr)
-		values (@DocGroupId, 6, @Description + ' - atrankos skaičiavimas', 'Atrankos skaičiavimas', 0, 'SlcCalculations.aspx', 0)
+		values (@DocGroupId, 6, @Description + ' - atrankos skaičiavimas', 'Atrankos skaičiavimas', 0, 'SlcCalculations.aspx?AdtFieldId=' + convert(varchar (10), @Id), 0)
 		update AdtFields set AcnSlcClcDocumentId = scope_identity() where Id = @Id
 	end
 	if @HasSlcClc = 0 and (select AcnSlcClcDocumentId from AdtFields where Id = @Id) is not null

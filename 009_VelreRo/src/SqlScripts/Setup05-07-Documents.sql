@@ -24,19 +24,22 @@ insert into Documents (Id, DocGroupId, No, Description, CntDescription, IsExtern
 	(21, 4, 8, 'Socialinio draudimo apyvartos', 'Socialinio draudimo apyvartos', 0, 'SclScrTurnovers.aspx', 0, null, null, null, null),
 	(22, 4, 9, 'Konsolidavimo duomenys', 'Konsolidavimo duomenys', 0, 'CnsData.aspx?CnsDtTypeId=1', 0, null, null, null, null),
 	(23, 4, 10, 'Įmonės faktiniai duomenys', 'Įmonės faktiniai duomenys', 0, 'PrgRprCmpFctData.aspx', 0, null, null, null, null),
-	(24, 6, 1, 'Ilgalaikis turtas - audito programa', 'Audito programa', 0, 'AdtPrograms.aspx', 1, null, null, null, null),
-	(25, 6, 2, 'Ilgalaikis turtas - rezultatų apibendrinimas', 'Rezultatų apibendrinimas', 0, 'AdtRslGeneralizations.aspx', 1, null, null, null, null),
-	(26, 6, 3, 'Ilgalaikis turtas - programos santrauka', 'Programos santrauka', 0, 'FldAudit.aspx', 0, null, null, null, null),
+	(24, 6, 1, 'Ilgalaikis turtas - audito programa', 'Audito programa', 0, 'AdtPrograms.aspx?AdtFieldId=1&DocumentId=24', 1, null, null, null, null),
+	(25, 6, 2, 'Ilgalaikis turtas - rezultatų apibendrinimas', 'Rezultatų apibendrinimas', 0, 'AdtRslGeneralizations.aspx?AdtFieldId=1', 1, null, null, null, null),
+	(26, 6, 3, 'Ilgalaikis turtas - programos santrauka', 'Programos santrauka', 0, 'FldAudit.aspx?AdtFieldId=1', 0, null, null, null, null),
 	(27, 6, 4, 'Ilgalaikis turtas - apyvartos', 'Sąskaitų apyvartos', 0, 'Turnovers.aspx?AdtFieldId=1', 0, null, null, null, null),
 	(28, 6, 5, 'Ilgalaikis turtas - analitiniai duomenys', 'Analitiniai duomenys', 0, 'AnalyticalData.aspx?AdtFieldId=1', 0, null, null, null, null),
 	(29, 6, 6, 'Ilgalaikis turtas - atrankos skaičiavimas', 'Atrankos skaičiavimas', 0, 'SlcCalculations.aspx?AdtFieldId=1', 0, null, null, null, null),
-	(30, 9, 1, 'Pinigai - audito programa', 'Audito programa', 0, 'AdtPrograms.aspx', 1, null, null, null, null),
-	(31, 9, 2, 'Pinigai - rezultatų apibendrinimas', 'Rezultatų apibendrinimas', 0, 'AdtRslGeneralizations.aspx', 1, null, null, null, null),
+	(30, 9, 1, 'Pinigai - audito programa', 'Audito programa', 0, 'AdtPrograms.aspx?AdtFieldId=2&DocumentId=30', 1, null, null, null, null),
+	(31, 9, 2, 'Pinigai - rezultatų apibendrinimas', 'Rezultatų apibendrinimas', 0, 'AdtRslGeneralizations.aspx?AdtFieldId=2', 1, null, null, null, null),
+	(40, 9, 3, 'Pinigai - programos santrauka', 'Programos santrauka', 0, 'FldAudit.aspx?AdtFieldId=2', 0, null, null, null, null),
 	(32, 9, 4, 'Pinigai - apyvartos', 'Sąskaitų apyvartos', 0, 'Turnovers.aspx?AdtFieldId=2', 0, null, null, null, null),
 	(33, 7, 1, 'Išlygos ir pastabos', 'Išlygos ir pastabos', 0, 'DocRsrRmrSummary.aspx', 0, null, null, null, null),
 	(34, 7, 2, 'Vadovybės patvirtinimo laiškas', 'Vadovybės patvirtinimo laiškas', 1, null, 0, null, null, null, null),
 	(35, 7, 3, 'Auditoriaus išvados projektas', 'Auditoriaus išvados projektas', 1, null, 0, null, null, null, null),
 	(36, 8, 1, 'Pakeitimų žurnalas', 'Pakeitimų žurnalas', 0, 'LogSummary.aspx', 0, null, null, null, null),
-	(37, 8, 2, 'Komentarų suvestinė', 'Komentarų suvestinė', 0, 'CommentsSummary.aspx', 0, null, null, null, null)
+	(37, 8, 2, 'Komentarų suvestinė', 'Komentarų suvestinė', 0, 'CommentsSummary.aspx', 0, null, null, null, null),
+	(38, 4, 11, 'Susijusių šalių sandoriai', 'Susijusių šalių sandoriai', 0, 'CnsData.aspx?CnsDtTypeId=2', 0, null, null, null, null),
+	(39, 4, 12, 'Poataskaitiniai įvykiai', 'Poataskaitiniai įvykiai', 0, 'CnsData.aspx?CnsDtTypeId=3', 0, null, null, null, null)
 set identity_insert Documents off
 go
