@@ -6,6 +6,8 @@ here="$(cd "$(dirname "$0")" && pwd)"
 "$here/../stubs/SqlServer/start.sh"
 dotnet build -v q -nologo "$here/Web.csproj" >/dev/null
 cp -r "$here/Images" "$here/Style" "$here/bin/site/"
+# The code names the images folder both as Images and as images.
+ln -sfn Images "$here/bin/site/images"
 run="${WEB_RUN:-/tmp/torbeto-web}"
 mkdir -p "$run" "$here/bin/site/scripts"
 # TorbetoPage looks for a page's script by its path in lower case, as on Windows: the site is served

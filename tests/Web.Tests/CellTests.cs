@@ -77,7 +77,7 @@ namespace Torbeto.Tests
 
             string key = browser.PageCellsKey;
             var cells = Regex.Matches(browser.Html, "<td[^>]*data-cell=\"(\\d+)\"[^>]*>");
-            Assert.Equal(4, cells.Count);
+            Assert.Equal(6, cells.Count); // the line's four and the document's comment and conclusion
             Assert.Contains("commentedCss", cells[3].Value);
             Assert.DoesNotContain("commentedCss", cells[2].Value);
             var attributes = browser.Call("CellService", "getCellAttributes", "{PageCellsKey:'" + key + "',index:" + cells[1].Groups[1].Value + "}");
@@ -86,13 +86,36 @@ namespace Torbeto.Tests
             string delete = Regex.Match(browser.Html, "__doPostBack\\(&#39;([^&]*grdCnsDtLines[^&]+)&#39;").Groups[1].Value;
             browser.Post(new Dictionary<string, string> { { "__EVENTTARGET", delete }, { "__EVENTARGUMENT", "" } });
             Assert.Equal(0, Convert.ToInt32(server.GetDataCell("select count(*) from AuditCells..CnsDtLines where CnsDtTypeId = 2")));
-            Assert.DoesNotContain("data-cell", browser.Html);
+            Assert.Equal(2, Regex.Matches(browser.Html, "data-cell=").Count);
         }
 
         [Fact]
-        public void TheSelectListHoldsTheUsers()
+        public void AListCellChoosesFromTheListItsDataNameNames()
         {
-            Assert.Contains("{\"Text\":\"Vida Vadovė\",\"Value\":\"vadovas\"}", LoggedIn().Call("SelectService", "getList", "{tableName:'Users'}"));
+            server.Execute("insert into AuditCells..WrkAdtPlan (No, WrkDescription) values (1, N'Planuoti')");
+            int id = Convert.ToInt32(server.GetDataCell("select max(Id) from AuditCells..WrkAdtPlan"));
+            var browser = LoggedIn().Contents().Follow("WrkAdtPlan.aspx");
+            int index = browser.CellIndex("\"TableId\":\"WrkAdtPlan\",\"ColumnId\":\"ExcUserId\",\"RowId\":" + id + ",");
+            string attributes = browser.Call("CellService", "getCellAttributes", "{PageCellsKey:'" + browser.PageCellsKey + "',index:" + index + "}");
+            Assert.Contains("\"FieldType\":4", attributes);
+            string list = Regex.Match(attributes, "\"DataName\":\"([^\"]*)\"").Groups[1].Value;
+            Assert.Contains("{\"Text\":\"Vida Vadovė\",\"Value\":\"vadovas\"}", browser.Call("SelectService", "getList", "{tableName:'" + list + "'}"));
+
+            browser.Call("Update", "UpdateValue", "{tableId:'WrkAdtPlan',columnId:'ExcUserId',rowId:" + id + ",type:4,value:'vadovas',formatExpression:'{0}',oldValue:'',docCode:'1.3',writeNegative:'false',documentId:3}");
+            Assert.Contains("1 Planuoti Vida Vadovė", browser.Get(browser.Url).PlainText);
+        }
+
+        [Fact]
+        public void ADocumentsCommentAndRemarksAreCellsOfItsWorkingPaper()
+        {
+            var browser = LoggedIn().Contents().Follow("AdtRslGeneralizations.aspx");
+            foreach (var column in new[] { "Comment", "RsrRmrAdtReport" })
+            {
+                browser.CellIndex("\"TableId\":\"Documents\",\"ColumnId\":\"" + column + "\",\"RowId\":25,");
+                browser.Call("Update", "UpdateValue", "{tableId:'Documents',columnId:'" + column + "',rowId:25,type:0,value:'Peržiūrėti " + column + "',formatExpression:'{0}',oldValue:'',docCode:'5.1.2',writeNegative:'false',documentId:25}");
+            }
+            Assert.Contains("Rezultatų apibendrinimas 0 Peržiūrėti Comment", browser.Contents().PlainText);
+            Assert.Contains("5.1.2 - Ilgalaikis turtas - rezultatų apibendrinimas Auditoriaus išvadoje Išvados nėra Audito ataskaitoje Peržiūrėti RsrRmrAdtReport", browser.Follow("DocRsrRmrSummary.aspx").PlainText);
         }
 
         [Fact]

@@ -1,4 +1,4 @@
-// The cells of a working paper: a click opens the editor, the value is saved through
+// The cells of a working paper: a click opens the editor (a list for a list cell), the value is saved through
 // Update.UpdateValue and the cells that depend on it are refreshed through CellService. A right
 // click opens the cells' context menu: a new comment, the comment list and the change log.
 Type.registerNamespace('ADDB');
@@ -63,8 +63,17 @@ ADDB.CellEngine.prototype = {
         var engine = this, index = parseInt(cell.getAttribute('data-cell'), 10);
         Torbeto.Service.CellService.getCellAttributes(this.pageKey(), index, function (a) {
             if (!a || !a.Editable) return;
+            var onSave = function (value) { engine.save(cell, index, a, value); };
+            // A list cell (FieldType Select) chooses from the list its DataName names.
+            if (a.FieldType === 4) {
+                var c = ADDB.Common.config();
+                Sys.Net.WebServiceProxy.invoke(c.selectServicePath, c.selectMethod, false, { tableName: a.DataName }, function (items) {
+                    ADDB.CellEditor.open(cell, a.Value, onSave, items || []);
+                }, ADDB.Common.showError);
+                return;
+            }
             var text = cell.innerText !== undefined ? cell.innerText : cell.textContent;
-            ADDB.CellEditor.open(cell, text, function (value) { engine.save(cell, index, a, value); });
+            ADDB.CellEditor.open(cell, text, onSave);
         }, ADDB.Common.showError);
     },
     save: function (cell, index, a, value) {
