@@ -6,8 +6,8 @@
         <FieldsTemplate>
             Nuo <lv:FDatePicker ID="dtFrom" runat="server" />
             Iki <lv:FDatePicker ID="dtTo" runat="server" />
-            Forma <lv:FDropDownList ID="ddlForms" runat="server" DataSourceID="dtForms" DataTextField="text" DataValueField="value" />
-            Vartotojas <lv:FDropDownList ID="ddlVrfUser" runat="server" DataSourceID="dtSrcUsers" DataTextField="text" DataValueField="value" />
+            Forma <lv:FDropDownList ID="ddlForms" runat="server" EmptyValue="-1" DataSourceID="dtForms" DataTextField="text" DataValueField="value" />
+            Vartotojas <lv:FDropDownList ID="ddlVrfUser" runat="server" EmptyValue="" DataSourceID="dtSrcUsers" DataTextField="text" DataValueField="value" />
         </FieldsTemplate>
     </uc:Filter>
     <asp:SqlDataSource ID="dtSrcCommentsSummary" runat="server" />

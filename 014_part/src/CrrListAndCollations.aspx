@@ -4,8 +4,8 @@
     <asp:SqlDataSource ID="dtSrcBlnProfits" runat="server" />
     <uc:Filter ID="filter" runat="server">
         <FieldsTemplate>
-            Sąskaita <lv:FDropDownList ID="ddlAccounts" runat="server" DataSourceID="dtSrcAccounts" DataTextField="text" DataValueField="value" />
-            Balanso ar pelno eilutė <lv:FDropDownList ID="ddlBlnProfits" runat="server" DataSourceID="dtSrcBlnProfits" DataTextField="text" DataValueField="value" />
+            Sąskaita <lv:FDropDownList ID="ddlAccounts" runat="server" EmptyValue="-1" DataSourceID="dtSrcAccounts" DataTextField="text" DataValueField="value" />
+            Balanso ar pelno eilutė <lv:FDropDownList ID="ddlBlnProfits" runat="server" EmptyValue="-1" DataSourceID="dtSrcBlnProfits" DataTextField="text" DataValueField="value" />
         </FieldsTemplate>
     </uc:Filter>
     <p><asp:HyperLink ID="hlImportFromCsv" runat="server" Text="Importuoti iš CSV" /> <asp:HyperLink ID="hlExportFromCsv" runat="server" Text="Eksportuoti į CSV" /></p>

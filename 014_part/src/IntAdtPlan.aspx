@@ -5,9 +5,9 @@
     <uc:Filter ID="filter" runat="server">
         <FieldsTemplate>
             <table>
-                <tr id="adtProcedureRow" runat="server"><td class="label">Procedūrų grupė</td><td class="input"><lv:FDropDownList ID="ddlAdtProcedures" runat="server" DataSourceID="dtSrcAdtProcedures" DataTextField="text" DataValueField="value" /></td></tr>
-                <tr id="excUseRow" runat="server"><td class="label">Atlieka</td><td class="input"><lv:FDropDownList ID="ddlExcUser" runat="server" DataSourceID="dtSrcUsers" DataTextField="text" DataValueField="value" /></td></tr>
-                <tr id="vrfUseRow" runat="server"><td class="label lastCell">Tikrina</td><td class="input lastCell"><lv:FDropDownList ID="ddlVrfUser" runat="server" DataSourceID="dtSrcUsers" DataTextField="text" DataValueField="value" /></td></tr>
+                <tr id="adtProcedureRow" runat="server"><td class="label">Procedūrų grupė</td><td class="input"><lv:FDropDownList ID="ddlAdtProcedures" runat="server" EmptyValue="" DataSourceID="dtSrcAdtProcedures" DataTextField="text" DataValueField="value" /></td></tr>
+                <tr id="excUseRow" runat="server"><td class="label">Atlieka</td><td class="input"><lv:FDropDownList ID="ddlExcUser" runat="server" EmptyValue="" DataSourceID="dtSrcUsers" DataTextField="text" DataValueField="value" /></td></tr>
+                <tr id="vrfUseRow" runat="server"><td class="label lastCell">Tikrina</td><td class="input lastCell"><lv:FDropDownList ID="ddlVrfUser" runat="server" EmptyValue="" DataSourceID="dtSrcUsers" DataTextField="text" DataValueField="value" /></td></tr>
             </table>
         </FieldsTemplate>
     </uc:Filter>

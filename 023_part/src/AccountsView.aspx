@@ -6,7 +6,7 @@
     <asp:SqlDataSource ID="dtSrcYes" runat="server" />
     <uc:Filter ID="filter" runat="server">
         <FieldsTemplate>
-            Tik sąskaitos be apyvartų <lv:FDropDownList ID="ddlYes" runat="server" DataSourceID="dtSrcYes" DataTextField="text" DataValueField="value" />
+            Tik sąskaitos be apyvartų <lv:FDropDownList ID="ddlYes" runat="server" EmptyValue="-1" DataSourceID="dtSrcYes" DataTextField="text" DataValueField="value" />
         </FieldsTemplate>
     </uc:Filter>
     <p>

@@ -5,7 +5,7 @@
     <asp:SqlDataSource ID="dtSrcAdtProceduresGroups" runat="server" />
     <uc:Filter ID="filter" runat="server">
         <FieldsTemplate>
-            Procedūrų grupė <lv:FDropDownList ID="ddlFilter" runat="server" DataSourceID="dtSrcAdtProceduresGroups" DataTextField="Text" DataValueField="Value" />
+            Procedūrų grupė <lv:FDropDownList ID="ddlFilter" runat="server" EmptyValue="" DataSourceID="dtSrcAdtProceduresGroups" DataTextField="Text" DataValueField="Value" />
         </FieldsTemplate>
     </uc:Filter>
     <asp:UpdatePanel ID="updGrdAdtProcedures" runat="server" UpdateMode="Conditional">

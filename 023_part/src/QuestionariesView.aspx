@@ -5,7 +5,7 @@
     <asp:SqlDataSource ID="dtSrcQuestionariesFilter" runat="server" />
     <uc:Filter ID="filter" runat="server">
         <FieldsTemplate>
-            Klausimynas <lv:FDropDownList ID="ddlFilter" runat="server" DataSourceID="dtSrcQuestionariesFilter" DataTextField="Text" DataValueField="Value" />
+            Klausimynas <lv:FDropDownList ID="ddlFilter" runat="server" EmptyValue="" DataSourceID="dtSrcQuestionariesFilter" DataTextField="Text" DataValueField="Value" />
         </FieldsTemplate>
     </uc:Filter>
     <asp:UpdatePanel ID="updQuestionaries" runat="server" UpdateMode="Conditional">

@@ -5,7 +5,7 @@
     <asp:SqlDataSource ID="dtSrcSgnDstEvlItemsFilter" runat="server" />
     <uc:Filter ID="filter" runat="server">
         <FieldsTemplate>
-            Vertinimas <lv:FDropDownList ID="ddlFilter" runat="server" DataSourceID="dtSrcSgnDstEvlItemsFilter" DataTextField="Text" DataValueField="Value" />
+            Vertinimas <lv:FDropDownList ID="ddlFilter" runat="server" EmptyValue="" DataSourceID="dtSrcSgnDstEvlItemsFilter" DataTextField="Text" DataValueField="Value" />
         </FieldsTemplate>
     </uc:Filter>
     <asp:UpdatePanel ID="updSgnDstEvlItems" runat="server" UpdateMode="Conditional">

@@ -21,24 +21,25 @@ function addRow(table, texts, className) {
 }
 
 // A questionnaire (Questionaries, CstBsnInfo, IntCstData, PsbDoAdtEstimations): the document's questions
-// from CommonService.GetQstQuestionsList, each answer saved as a cell of the question
+// from CommonService.GetQstQuestionsList, each answer and comment saved as a cell of the question
 // (Update.UpdateValue) when it is changed.
 function showQuestionnaire() {
     var documentId = parseInt(new URLSearchParams(location.search).get('DocumentId'), 10);
     callService('CommonService', 'GetQstQuestionsList', { documentId: documentId, parentIds: [], expandAll: true }, function (questions) {
         var table = document.getElementById('questions');
         questions.forEach(function (question) {
-            var row = addRow(table, [question.FllNo, question.Question, question.MtdReference, null], question.Group ? 'group' : null);
+            var row = addRow(table, [question.FllNo, question.Question, question.MtdReference, null, null], question.Group ? 'group' : null);
             if (question.Group) return;
-            var cell = row.cells[3];
-            var answer = document.createElement('input');
-            answer.value = question.Answer || '';
-            answer.addEventListener('change', function () {
-                callService('Update', 'UpdateValue', { tableId: 'Questionaries', columnId: 'Answer', rowId: question.Id, type: 0, value: answer.value,
-                    formatExpression: '{0}', oldValue: question.Answer || '', docCode: '', writeNegative: 'false', documentId: documentId });
-                question.Answer = answer.value;
+            ['Answer', 'Comment'].forEach(function (column, i) {
+                var input = document.createElement('input');
+                input.value = question[column] || '';
+                input.addEventListener('change', function () {
+                    callService('Update', 'UpdateValue', { tableId: 'Questionaries', columnId: column, rowId: question.Id, type: 0, value: input.value,
+                        formatExpression: '{0}', oldValue: question[column] || '', docCode: '', writeNegative: 'false', documentId: documentId });
+                    question[column] = input.value;
+                });
+                row.cells[3 + i].appendChild(input);
             });
-            cell.appendChild(answer);
         });
     });
 }

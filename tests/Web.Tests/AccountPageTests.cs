@@ -57,10 +57,15 @@ namespace Torbeto.Tests
             var browser = LoggedIn().Contents().Follow("CrrListAndCollations.aspx");
             Assert.Contains("271 Pinigai banke 500,00 350,00 120,00 730,00 0,00 0,00 730,00 0,00 730,00", browser.PlainText);
 
-            browser.Post(new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$filter$ctl02$ddlBlnProfits", "8" },
-                { "ctl00$ContentPlaceHolder1$filter$btnFilter", "Filtruoti" } });
-            Assert.Contains("Iš viso", browser.PlainText);
-            Assert.DoesNotContain("Pinigai banke 500,00", browser.PlainText);
+            // A blank choice (-1) is no filter: the accounts list stays blank, the line is Pinigai (B.III).
+            const string lists = "ctl00$ContentPlaceHolder1$filter$ctl02$";
+            var fields = new Dictionary<string, string> { { lists + "ddlAccounts", "-1" }, { lists + "ddlBlnProfits", "7" }, { "ctl00$ContentPlaceHolder1$filter$btnFilter", "Filtruoti" } };
+            Assert.Contains("271 Pinigai banke 500,00", browser.Post(fields).PlainText);
+            Assert.DoesNotContain("12 Materialusis turtas 900,00", browser.PlainText);
+
+            fields.Remove("ctl00$ContentPlaceHolder1$filter$btnFilter");
+            fields["ctl00$ContentPlaceHolder1$filter$btnFilterClear"] = "Išvalyti";
+            Assert.Equal(2, Regex.Matches(browser.Post(fields).Html, "<option selected=\"selected\" value=\"-1\">").Count);
         }
 
         [Fact]

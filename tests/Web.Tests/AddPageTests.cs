@@ -195,16 +195,17 @@ namespace Torbeto.Tests
         [Fact]
         public void TheMemorandumListsEachDocumentsMarkedQuestions()
         {
-            server.Execute("update AuditPages..Questionaries set Comment = N'Pasirašyta sausio 10 d.' where Id = 2");
+            server.Execute("update AuditPages..Questionaries set Comment = N'Statybos licencija' where Id = 8");
             var browser = LoggedIn().Contents().Follow("Memorandum.aspx");
             var text = browser.PlainText;
-            Assert.Contains("Audito sutarties klausimynas Nr. Klausimas Komentaras 1 Sutarties sąlygos Vidaus kontrolės klausimynas", text);
+            Assert.Contains("Kliento veiklos informacija Nr. Klausimas Komentaras 1 Pramonės šaka ir reguliavimas 2 Įmonės pobūdis Vidiniai kliento duomenys", text);
+            Assert.Contains("Galimi audito įvertinimai Nr. Klausimas Komentaras 1 Sutarties sąlygos 2 Nepriklausomumas", text);
 
             string expand = Regex.Match(browser.Html, "name=\"([^\"]*rptIntCstData[^\"]*\\$imageButton)\"").Groups[1].Value;
             browser.Click(expand);
             text = browser.PlainText;
-            Assert.Contains("1.1 Ar pasirašyta audito sutartis? Pasirašyta sausio 10 d.", text);
-            Assert.DoesNotContain("Ar sutartyje nurodyta audito apimtis?", text);
+            Assert.Contains("1.1 Ar įmonės veiklai taikomi specialūs reikalavimai? Statybos licencija", text);
+            Assert.DoesNotContain("Ar rinkoje vyksta reikšmingi pokyčiai?", text);
         }
 
         [Fact]

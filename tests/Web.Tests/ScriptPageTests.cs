@@ -110,11 +110,16 @@ namespace Torbeto.Tests
         }
 
         [Fact]
-        public void TheCustomersBusinessInformationIsAQuestionnaireOfItsDocument()
+        public void TheCustomersInformationIsAQuestionnaireWhoseAnswersAndCommentsAreCells()
         {
-            var browser = LoggedIn();
-            browser.Call("CommonService", "SaveQstQuestion", "{item:{Id:null,ParentId:null,DocumentId:5,No:1,Question:'Kokia įmonės veikla?',MtdReference:null,Group:false,Memorandum:true,RskAssertionId:null,FllNo:null}}");
-            Assert.Contains("\"DocumentId\":5,\"No\":1,\"Question\":\"Kokia įmonės veikla?\"", browser.Call("CommonService", "GetQstQuestionsList", "{documentId:5,parentIds:[],expandAll:true}"));
+            var browser = LoggedIn().Contents().Follow("CstBsnInfo.aspx");
+            string documentId = System.Text.RegularExpressions.Regex.Match(browser.Url, "DocumentId=(\\d+)").Groups[1].Value;
+            string list = "{documentId:" + documentId + ",parentIds:[],expandAll:true}";
+            Assert.Contains("\"DocumentId\":5,\"No\":1,\"Question\":\"Ar įmonės veiklai taikomi specialūs reikalavimai?\"", browser.Call("CommonService", "GetQstQuestionsList", list));
+
+            foreach (var column in new[] { "Answer", "Comment" })
+                browser.Call("Update", "UpdateValue", "{tableId:'Questionaries',columnId:'" + column + "',rowId:8,type:0,value:'" + column + " 8',formatExpression:'{0}',oldValue:'',docCode:'',writeNegative:'false',documentId:" + documentId + "}");
+            Assert.Contains("\"Answer\":\"Answer 8\",\"Comment\":\"Comment 8\"", browser.Call("CommonService", "GetQstQuestionsList", list));
         }
     }
 }

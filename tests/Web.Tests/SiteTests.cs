@@ -54,6 +54,15 @@ namespace Torbeto.Tests
         }
 
         [Fact]
+        public void AFailingPageShowsTheErrorPageWithItsMessageAndSource()
+        {
+            var browser = new Browser().LogIn("AuditSite", "vadovas", "vadovas").Get("/Add/AdtPrograms.aspx?AdtFieldId=x");
+            Assert.StartsWith("/Error.aspx", browser.Url);
+            Assert.Equal("Input string was not in a correct format.", browser.Text("lblErrorMsg"));
+            Assert.Equal("/Add/AdtPrograms.aspx?AdtFieldId=x", browser.Text("lblErrorSource"));
+        }
+
+        [Fact]
         public void ChangePasswordThenLogInWithTheNewOne()
         {
             var browser = new Browser().LogIn("AuditSite", "keitejas", "keitejas").Get("/Add/ChangePwd.aspx");
