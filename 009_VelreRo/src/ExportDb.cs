@@ -14,8 +14,8 @@ namespace VelreRo
 		{
 			this.SuspendLayout();
 			// Defaults to the backup folder plus the database name, e.g. "Sales" becomes "<backup
-			// folder>\Sales.bck".
-			fileName.Text = Main.Server.BackupFolder + "\\" + dbInfo.Name + ".bck";
+			// folder>\Sales.bck" (the system's own separator, which SaveFileBox takes as a full path).
+			fileName.Text = Path.Combine(Main.Server.BackupFolder, dbInfo.Name + ".bck");
 			this.Controls.Add(new Entry("Byla", fileName));
 			this.ResumeLayout();
 		}

@@ -36,8 +36,8 @@ public partial class Error : LantaVio.TorbetoPage
         }
         Uri uri;
         // Absolute addresses pass only with an http or https scheme and the same host as this
-        // request, compared case-insensitively.
-        if (Uri.TryCreate(url, UriKind.Absolute, out uri)) {
+        // request, compared case-insensitively. A rooted path is not one, though Mono reads it as a file's.
+        if (!url.StartsWith("/") && Uri.TryCreate(url, UriKind.Absolute, out uri)) {
             bool webScheme = uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps;
             return webScheme && string.Equals(uri.Host, Request.Url.Host, StringComparison.OrdinalIgnoreCase) ? url : null;
         }

@@ -98,17 +98,17 @@ namespace VelreRo.Tests
             server.Execute("execute AuditExport..spUserIns 'importas', 'Ignas', 'Importas', 3");
             server.Execute("if exists (select * from sys.databases where name = 'AuditImported') drop database AuditImported");
             server.Execute("if exists (select * from sys.server_principals where name = 'importas') drop login importas");
-            string file = BackupFile(server, "AuditExportCopy.bck");
+            string file = BackupFile(server, "AuditExport.bck");
             Delete(file);
-            Delete(BackupFile(server, "AuditExport.bck"));
-            File.WriteAllText(BackupFile(server, "AuditExport.bck"), "");
             using (var main = Shown())
             {
+                // The dialog offers the backup folder's file of the same name; OK validates it as leaving the box does.
                 Select(Grid(main, "databases"), "DbName", "AuditExport");
-                var exists = new Ui().On("ExportDb", Ui.Ok).Run(() => Ui.Press(main, "exportDb_Click"));
-                Assert.Equal("Nurodyta byla diske jau yra.", exists.Messages.Single());
-                var export = new Ui().On("ExportDb", f => { Ui.Type(f, "fileName", file); Ui.Ok(f); }).Run(() => Ui.Press(main, "exportDb_Click"));
+                var export = new Ui().On("ExportDb", f => { f.ValidateChildren(); Ui.Ok(f); }).Run(() => Ui.Press(main, "exportDb_Click"));
                 Assert.Equal("Byla \"AuditExport\" eksportuota sėkmingai.", export.Messages.Single());
+                Assert.True(new FileInfo(file).Length > 0);
+                var exists = new Ui().On("ExportDb", f => { f.ValidateChildren(); Ui.Ok(f); }).Run(() => Ui.Press(main, "exportDb_Click"));
+                Assert.Equal("Nurodyta byla diske jau yra.", exists.Messages.Single());
 
                 var wrongFile = new Ui().On("ImportDb", f => { Ui.Type(f, "fileName", file.Replace(".bck", ".txt")); Ui.Ok(f); }).Run(() => Ui.Press(main, "importDb_Click"));
                 Assert.Equal("Failo plėtinys turi būti „.bck“.", wrongFile.Messages.First());

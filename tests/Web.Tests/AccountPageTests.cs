@@ -133,13 +133,17 @@ namespace Torbeto.Tests
         [Fact]
         public void TheFieldSummaryTotalsItsLinesAccountsAndNamesTheAccountsLeftOut()
         {
-            server.Execute("update AuditAccounts..BlnProfit set AdtPrgSmrGroup = 1 where Id = 7");
             var text = LoggedIn().Contents().Follow("FldAudit.aspx?AdtFieldId=2").PlainText;
             Assert.Contains("B.III - Pinigai ir pinigų ekvivalentai", text);
             Assert.Contains("271 Pinigai banke 730,00 730,00 0,00 0,00 0,00 %", text);
             Assert.Contains("Iš viso (D) 730,00 (D) 730,00 0,00 0,00 0,00 %", text);
-
             text = LoggedIn().Contents().Follow("FldAudit.aspx?AdtFieldId=1").PlainText;
+            Assert.Contains("A.II - Materialusis turtas", text);
+            Assert.Contains("12 Materialusis turtas 900,00 900,00 0,00 0,00 0,00 %", text);
+
+            server.Execute("update AuditAccounts..BlnProfit set AdtPrgSmrGroup = 0 where Id = 3");
+            text = LoggedIn().Contents().Follow("FldAudit.aspx?AdtFieldId=1").PlainText;
+            server.Execute("update AuditAccounts..BlnProfit set AdtPrgSmrGroup = 1 where Id = 3");
             Assert.Contains("Klaida: Į suvestinę nepatenka šios audito srities sąskaitos: 12.", text);
         }
 

@@ -30,11 +30,16 @@ namespace Torbeto.Tests
             var browser = LoggedIn().Contents();
             var links = Regex.Matches(browser.Html, "<a id=\"[^\"]*lnkForm[^\"]*\" href=\"([^\"]*)\"").Cast<Match>().Select(m => HttpUtility.HtmlDecode(m.Groups[1].Value)).ToList();
             Assert.Equal(Convert.ToInt32(server.GetDataCell("select count(*) from AuditPages..Documents where IsExternal = 0")), links.Count);
+            var withRemarks = new List<string>();
             foreach (var link in links)
             {
                 browser.Get("/Add/" + link);
                 Assert.True(browser.Status == HttpStatusCode.OK && browser.Url.StartsWith("/Add/" + link.Split('?')[0]), link + " answered " + browser.Status + " at " + browser.Url);
+                if (browser.Html.Contains("id=\"ctl00_grdDocRsrRmr\"")) withRemarks.Add(Regex.Match(link, "docCode=([\\d.]+)").Groups[1].Value);
             }
+            // The remarks summary lists each document that shows the remarks grid, besides 7.1 (the summary) and 7.3 (external).
+            var listed = Regex.Matches(browser.Contents().Follow("DocRsrRmrSummary.aspx").PlainText, " (\\d+(?:\\.\\d+)+) - ").Cast<Match>().Select(m => m.Groups[1].Value);
+            Assert.Equal(withRemarks, listed.Except(new[] { "7.1", "7.3" }));
         }
 
         [Fact]

@@ -15,7 +15,7 @@ namespace Torbeto.Tests
         {
             var server = AuditFile.Connected();
             AuditFile.Create(server, "AuditCells");
-            server.Execute("execute AuditCells..spUserIns 'vadovas', 'Vida', 'Vadovė', 1\r\ninsert into AuditCells..CshAudit (Description) values (N'Kasa')");
+            server.Execute("execute AuditCells..spUserIns 'vadovas', 'Vida', 'Vadovė', 1\r\nexecute AuditCells..spUserIns 'audra', 'Audra', 'Tikra', 2\r\ninsert into AuditCells..CshAudit (Description) values (N'Kasa')");
             return server;
         }
 
@@ -103,6 +103,27 @@ namespace Torbeto.Tests
 
             browser.Call("Update", "UpdateValue", "{tableId:'WrkAdtPlan',columnId:'ExcUserId',rowId:" + id + ",type:4,value:'vadovas',formatExpression:'{0}',oldValue:'',docCode:'1.3',writeNegative:'false',documentId:3}");
             Assert.Contains("1 Planuoti Vida Vadovė", browser.Get(browser.Url).PlainText);
+        }
+
+        [Fact]
+        public void ACellsNextEditStartsFromAndComparesWithTheValueLastSaved()
+        {
+            server.Execute("insert into AuditCells..WrkAdtPlan (No, WrkDescription, ExcUserId) values (2, N'Tikrinti', 'vadovas')");
+            int id = Convert.ToInt32(server.GetDataCell("select max(Id) from AuditCells..WrkAdtPlan"));
+            using (var chromium = new Chromium())
+            {
+                chromium.LogIn("AuditCells", "vadovas", "vadovas").Go("/Add/Content.aspx").Click("input[name$='ibPlus']").Click("a[href*='WrkAdtPlan.aspx']");
+                string cell = "[data-cell='" + chromium.Run("var done = arguments[0], cells = document.querySelectorAll('[data-cell]'), i = 0; (function next() { var c = cells[i++]; " +
+                    "Torbeto.Service.CellService.getCellAttributes($get('pageName').value, +c.getAttribute('data-cell'), function (a) { " +
+                    "if (a.TableId == 'WrkAdtPlan' && a.ColumnId == 'ExcUserId' && a.RowId == " + id + ") done(c.getAttribute('data-cell')); else next(); }); })();", true) + "'] ";
+                foreach (var user in new[] { "audra", "vadovas" })
+                {
+                    chromium.Click(cell).Find(cell + "select");
+                    Assert.Equal(user == "audra" ? "vadovas" : "audra", chromium.Run("return document.querySelector(\"" + cell + "select\").value"));
+                    chromium.Click(cell + "option[value='" + user + "']").WaitFor("!document.querySelector(\"" + cell + "select\")");
+                    Assert.Equal(user, server.GetDataCell("select ExcUserId from AuditCells..WrkAdtPlan where Id = " + id));
+                }
+            }
         }
 
         [Fact]

@@ -160,6 +160,7 @@ namespace Torbeto.Tests
             {
                 browser.Contents().Follow(page + ".aspx?AdtFieldId=" + id + "&");
                 Assert.True(browser.Status == HttpStatusCode.OK && browser.Url.StartsWith("/Add/" + page + ".aspx"), page + " answered " + browser.Status + " at " + browser.Url);
+                Assert.Equal(page == "AdtRslGeneralizations", browser.Html.Contains("id=\"ctl00_grdDocRsrRmr\""));
             }
             server.Execute("execute AuditData..spAdtFieldsDel " + id);
         }
@@ -281,11 +282,16 @@ namespace Torbeto.Tests
             var fields = Fields("glbFontSize", "13px", "hdrFontSize", "15px", "btnSubmit", "Įrašyti");
             foreach (var part in new[] { "bg", "dt", "dtb", "fc", "cr", "crfc" })
                 foreach (var colour in new[] { "R", "G", "B" }) fields["ctl00$ContentPlaceHolder1$" + part + colour] = part == "dt" ? (colour == "R" ? "10" : colour == "G" ? "20" : "30") : "255";
-            var browser = LoggedIn().Get("/DataManagement/Themes.aspx").Post(fields);
-            Assert.Contains("Tam, kad įsigaliotų pakeitimai, atnaujinkite atidarytus langus.", browser.PlainText);
-            var style = browser.Get("/Style/Style.css").Html;
-            Assert.Contains("rgb(10, 20, 30)", style);
-            Assert.Contains("13px", style);
+            var browser = LoggedIn().Get("/Style/Style.css");
+            string found = browser.Html, file = System.IO.Path.Combine(Environment.GetEnvironmentVariable("WEB_RUN") ?? "/tmp/torbeto-web", "site/Style/Style.css");
+            try
+            {
+                Assert.Contains("Tam, kad įsigaliotų pakeitimai, atnaujinkite atidarytus langus.", browser.Get("/DataManagement/Themes.aspx").Post(fields).PlainText);
+                var style = browser.Get("/Style/Style.css").Html;
+                Assert.Contains("rgb(10, 20, 30)", style);
+                Assert.Contains("13px", style);
+            }
+            finally { System.IO.File.WriteAllText(file, found); } // the site's style as the test found it
         }
 
         [Fact]

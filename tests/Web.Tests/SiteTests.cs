@@ -60,6 +60,7 @@ namespace Torbeto.Tests
             Assert.StartsWith("/Error.aspx", browser.Url);
             Assert.Equal("Input string was not in a correct format.", browser.Text("lblErrorMsg"));
             Assert.Equal("/Add/AdtPrograms.aspx?AdtFieldId=x", browser.Text("lblErrorSource"));
+            Assert.Matches("<a id=\"hplBack\" href=\"/Add/AdtPrograms.aspx\\?AdtFieldId=x\">Grįžti</a>", browser.Html);
         }
 
         [Fact]

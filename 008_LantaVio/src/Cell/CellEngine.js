@@ -63,6 +63,8 @@ ADDB.CellEngine.prototype = {
         var engine = this, index = parseInt(cell.getAttribute('data-cell'), 10);
         Torbeto.Service.CellService.getCellAttributes(this.pageKey(), index, function (a) {
             if (!a || !a.Editable) return;
+            // The page's attributes hold the value drawn with the page; a cell saved since holds its last value.
+            if (cell.getAttribute('data-value') !== null) a.Value = cell.getAttribute('data-value');
             var onSave = function (value) { engine.save(cell, index, a, value); };
             // A list cell (FieldType Select) chooses from the list its DataName names.
             if (a.FieldType === 4) {
@@ -81,6 +83,7 @@ ADDB.CellEngine.prototype = {
         Torbeto.Service.Update.UpdateValue(a.TableId, a.ColumnId, a.RowId, a.FieldType, value, a.FormatExpression,
             a.Value == null ? '' : String(a.Value), this.query('docCode'), a.WriteNegative ? 'True' : 'False', parseInt(this.query('DocumentId'), 10) || null,
             function (text) {
+                cell.setAttribute('data-value', value);
                 ADDB.CellEditor.close(text);
                 engine.refresh(index);
             },

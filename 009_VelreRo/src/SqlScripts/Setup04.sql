@@ -327,7 +327,7 @@ begin
 	set @PrgId = scope_identity()
 
 	insert into Documents (DocGroupId, No, Description, CntDescription, IsExternal, WebFrmFlName, HasRsrRmr)
-	values (@DocGroupId, 2, @Description + ' - rezultatų apibendrinimas', 'Rezultatų apibendrinimas', 0, 'AdtRslGeneralizations.aspx', 0)
+	values (@DocGroupId, 2, @Description + ' - rezultatų apibendrinimas', 'Rezultatų apibendrinimas', 0, 'AdtRslGeneralizations.aspx', 1)
 	set @RslId = scope_identity()
 
 	if @HasSmr = 1

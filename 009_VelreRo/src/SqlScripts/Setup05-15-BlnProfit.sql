@@ -26,4 +26,6 @@ insert into BlnProfit (Id, ParentId, Code, No, Name, Type, CodeType, SortType, D
 	(23, 24, 'XII', 12, 'Pelno mokestis', 2, 1, 0, 1, 0, null),
 	(24, null, 'XIII', 13, 'GRYNASIS PELNAS (NUOSTOLIAI)', 2, 1, 1, 0, 1, null)
 set identity_insert BlnProfit off
+-- The programme summaries' groups: the lines the seeded audit fields' accounts fall under.
+update BlnProfit set AdtPrgSmrGroup = 1 where Id in (3, 7)
 go
