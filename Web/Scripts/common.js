@@ -31,27 +31,20 @@ function showQuestionnaire() {
             var row = addRow(table, [question.FllNo, question.Question, question.MtdReference, null, null], question.Group ? 'group' : null);
             if (question.Group) return;
             ['Answer', 'Comment'].forEach(function (column, i) {
-                var input = document.createElement('input');
-                input.value = question[column] || '';
-                input.addEventListener('change', function () {
-                    callService('Update', 'UpdateValue', { tableId: 'Questionaries', columnId: column, rowId: question.Id, type: 0, value: input.value,
-                        formatExpression: '{0}', oldValue: question[column] || '', docCode: '', writeNegative: 'false', documentId: documentId });
-                    question[column] = input.value;
-                });
-                row.cells[3 + i].appendChild(input);
+                addCellInput(row.cells[3 + i], 'Questionaries', column, question.Id, question[column], 0, null, documentId);
             });
         });
     });
 }
 
 // An input in the table's cell whose change saves the value as a cell of the row (Update.UpdateValue,
-// a text unless type says otherwise: 1 number, 3 percent); done runs after the save.
-function addCellInput(cell, tableId, columnId, rowId, value, type, done) {
+// a text unless type says otherwise: 1 number, 3 percent, logged under documentId if given); done runs after the save.
+function addCellInput(cell, tableId, columnId, rowId, value, type, done, documentId) {
     var input = document.createElement('input');
     input.value = value || '';
     input.addEventListener('change', function () {
         callService('Update', 'UpdateValue', { tableId: tableId, columnId: columnId, rowId: rowId, type: type || 0, value: input.value,
-            formatExpression: '{0}', oldValue: value || '', docCode: '', writeNegative: 'false', documentId: null }, done);
+            formatExpression: '{0}', oldValue: value || '', docCode: '', writeNegative: 'false', documentId: documentId || null }, done);
         value = input.value;
     });
     cell.appendChild(input);

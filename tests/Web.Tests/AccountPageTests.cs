@@ -93,7 +93,7 @@ namespace Torbeto.Tests
             Assert.Contains("Turtas 500,00 1 630,00 100,00 % 1 130,00 226,00 %", browser.PlainText);
 
             int index = browser.CellIndex("\"TableId\":\"BlnProfit\",\"ColumnId\":\"SumBfr1\",\"RowId\":7,");
-            browser.Call("Update", "UpdateValue", "{tableId:'BlnProfit',columnId:'SumBfr1',rowId:7,type:1,value:'600',formatExpression:'{0:#,##0.00}',oldValue:'500',docCode:'',writeNegative:'false',documentId:null}");
+            browser.UpdateValue("BlnProfit", "SumBfr1", 7, 1, "600", format: "{0:#,##0.00}", oldValue: "500");
             var values = browser.RelatedValues(index);
             Assert.Contains("\"Value\":\"130,00\"", values);
         }
@@ -110,7 +110,7 @@ namespace Torbeto.Tests
             Assert.Contains("B.III Pinigai ir pinigų ekvivalentai 450,00 500,00 -50,00", browser.PlainText);
 
             int index = browser.CellIndex("\"TableId\":\"BlnProfit\",\"ColumnId\":\"LstYrFnnDtSum\",\"RowId\":7,");
-            browser.Call("Update", "UpdateValue", "{tableId:'BlnProfit',columnId:'LstYrFnnDtSum',rowId:7,type:1,value:'500',formatExpression:'{0:#,##0.00}',oldValue:'450',docCode:'',writeNegative:'false',documentId:null}");
+            browser.UpdateValue("BlnProfit", "LstYrFnnDtSum", 7, 1, "500", format: "{0:#,##0.00}", oldValue: "450");
             var values = browser.RelatedValues(index);
             Assert.Contains("\"Value\":\"0,00\"", values);
             Assert.Contains("\"Value\":\"500,00\"", values);
@@ -125,7 +125,7 @@ namespace Torbeto.Tests
 
             int id = System.Convert.ToInt32(server.GetDataCell("select Id from AuditAccounts..SclScrTurnovers where MonthId = 2"));
             int index = browser.CellIndex("\"TableId\":\"SclScrTurnovers\",\"ColumnId\":\"Credit\",\"RowId\":" + id + ",");
-            browser.Call("Update", "UpdateValue", "{tableId:'SclScrTurnovers',columnId:'Credit',rowId:" + id + ",type:1,value:'50',formatExpression:'{0:#,##0.00}',oldValue:'',docCode:'',writeNegative:'true',documentId:null}");
+            browser.UpdateValue("SclScrTurnovers", "Credit", id, 1, "50", format: "{0:#,##0.00}", writeNegative: true);
             Assert.Equal("-50.00", server.GetDataCell("select Credit from AuditAccounts..SclScrTurnovers where Id = " + id).ToString());
             Assert.Contains("\"Value\":\"250,00\"", browser.RelatedValues(index));
         }
@@ -174,7 +174,7 @@ namespace Torbeto.Tests
 
             int id = System.Convert.ToInt32(server.GetDataCell("select Id from AuditAccounts..AccMonthTrnDC where AccountId = 4 and MonthId = 3"));
             int index = browser.CellIndex("\"TableId\":\"AccMonthTrnDC\",\"ColumnId\":\"Debit\",\"RowId\":" + id + ",");
-            browser.Call("Update", "UpdateValue", "{tableId:'AccMonthTrnDC',columnId:'Debit',rowId:" + id + ",type:1,value:'10',formatExpression:'{0:#,##0.00}',oldValue:'0',docCode:'5.2.4',writeNegative:'false',documentId:null}");
+            browser.UpdateValue("AccMonthTrnDC", "Debit", id, 1, "10", format: "{0:#,##0.00}", oldValue: "0", docCode: "5.2.4");
             Assert.Contains("\"Value\":\"360,00\"", browser.RelatedValues(index));
             server.Execute("update AuditAccounts..AccMonthTrnDC set Debit = 0 where Id = " + id);
         }
@@ -188,8 +188,8 @@ namespace Torbeto.Tests
             browser.Post(new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$rptAccAnlDataGroups$ctl00$btnAccAnlDataInsert", "Nauja eilutė" } });
             int id = System.Convert.ToInt32(server.GetDataCell("select Id from AuditAccounts..AccAnlData where AccountId = 2 and AccAnlDtGroupId = 1"));
 
-            browser.Call("Update", "UpdateValue", "{tableId:'AccAnlData',columnId:'SumRegistered',rowId:" + id + ",type:1,value:'100',formatExpression:'{0:#,##0.00}',oldValue:'',docCode:'5.1.5',writeNegative:'false',documentId:null}");
-            browser.Call("Update", "UpdateValue", "{tableId:'AccAnlData',columnId:'SumByDocs',rowId:" + id + ",type:1,value:'80',formatExpression:'{0:#,##0.00}',oldValue:'',docCode:'5.1.5',writeNegative:'false',documentId:null}");
+            browser.UpdateValue("AccAnlData", "SumRegistered", id, 1, "100", format: "{0:#,##0.00}", docCode: "5.1.5");
+            browser.UpdateValue("AccAnlData", "SumByDocs", id, 1, "80", format: "{0:#,##0.00}", docCode: "5.1.5");
             var text = browser.Get(page).PlainText;
             Assert.Contains("100,00 80,00 20,00", text);
             Assert.Contains("Iš viso 100,00 80,00 20,00", text);

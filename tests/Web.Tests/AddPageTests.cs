@@ -66,7 +66,7 @@ namespace Torbeto.Tests
         public void TheChangeLogSummaryListsTodaysChangesAndFiltersByDate()
         {
             var browser = LoggedIn();
-            browser.Call("Update", "UpdateValue", "{tableId:'Documents',columnId:'Comment',rowId:1,type:0,value:'Suderinta',formatExpression:'{0}',oldValue:'',docCode:'1.1',writeNegative:'false',documentId:null}");
+            browser.UpdateValue("Documents", "Comment", 1, 0, "Suderinta", docCode: "1.1");
             var text = browser.Contents().Follow("LogSummary.aspx").PlainText;
             Assert.Contains("1.1 - Vidinis audito planas Documents.Comment " + DateTime.Today.ToString("yyyy-MM-dd"), text);
             Assert.Contains("Vida Vadovė Suderinta", text);
@@ -129,7 +129,7 @@ namespace Torbeto.Tests
 
             int id = Convert.ToInt32(server.GetDataCell("select Id from AuditPages..CshNotes where Amount = 20"));
             int index = browser.CellIndex("\"TableId\":\"CshNotes\",\"ColumnId\":\"Quantity\",\"RowId\":" + id + ",");
-            browser.Call("Update", "UpdateValue", "{tableId:'CshNotes',columnId:'Quantity',rowId:" + id + ",type:1,value:'3',formatExpression:'{0}',oldValue:'',docCode:'4.7',writeNegative:'false',documentId:null}");
+            browser.UpdateValue("CshNotes", "Quantity", id, 1, "3", docCode: "4.7");
             var values = browser.RelatedValues(index);
             Assert.Contains("\"Value\":\"60,00\"", values);
             Assert.Contains("\"Value\":\"40,00\"", values);
@@ -225,7 +225,7 @@ namespace Torbeto.Tests
             Assert.Contains("B.III Pinigai ir pinigų ekvivalentai 450,00 500,00 0,00 500,00 50,00 5.2.4 Turtas", browser.PlainText);
 
             int index = browser.CellIndex("\"TableId\":\"BlnProfit\",\"ColumnId\":\"ClnBlnBfrAdtSum\",\"RowId\":7,");
-            browser.Call("Update", "UpdateValue", "{tableId:'BlnProfit',columnId:'ClnBlnBfrAdtSum',rowId:7,type:1,value:'480',formatExpression:'{0:N2}',oldValue:'450',docCode:'',writeNegative:'false',documentId:null}");
+            browser.UpdateValue("BlnProfit", "ClnBlnBfrAdtSum", 7, 1, "480", format: "{0:N2}", oldValue: "450");
             var values = browser.RelatedValues(index);
             Assert.Contains("\"Value\":\"480,00\"", values);
             Assert.Contains("\"Value\":\"20,00\"", values);

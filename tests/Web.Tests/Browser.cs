@@ -89,6 +89,11 @@ namespace Torbeto.Tests
         /// <summary>The page's text, entities decoded, tags and runs of white space each made one space.</summary>
         public string PlainText => Regex.Replace(HttpUtility.HtmlDecode(Regex.Replace(Html, "<[^>]+>", " ")), "\\s+", " ");
 
+        /// <summary>Saves a cell's value as the cells' script does, through Update.UpdateValue.</summary>
+        public string UpdateValue(string table, string column, int rowId, int type, string value, string format = "{0}", string oldValue = "", string docCode = "", bool writeNegative = false, object documentId = null) =>
+            Call("Update", "UpdateValue", "{tableId:'" + table + "',columnId:'" + column + "',rowId:" + rowId + ",type:" + type + ",value:'" + value + "',formatExpression:'" + format +
+                "',oldValue:'" + oldValue + "',docCode:'" + docCode + "',writeNegative:'" + (writeNegative ? "true" : "false") + "',documentId:" + (documentId ?? "null") + "}");
+
         /// <summary>The index of the page's first cell whose attributes (CellService.getCellAttributes) contain this text.</summary>
         public int CellIndex(string attributes)
         {

@@ -21,9 +21,8 @@ namespace Torbeto.Tests
 
         static Browser LoggedIn() => new Browser().LogIn("AuditCells", "vadovas", "vadovas");
 
-        static string Edit(Browser browser, string table, string column, int type, string value, string format, string writeNegative = "false") =>
-            browser.Call("Update", "UpdateValue", "{tableId:'" + table + "',columnId:'" + column + "',rowId:1,type:" + type + ",value:'" + value +
-                "',formatExpression:'" + format + "',oldValue:'',docCode:'1.1',writeNegative:'" + writeNegative + "',documentId:null}");
+        static string Edit(Browser browser, string table, string column, int type, string value, string format, bool writeNegative = false) =>
+            browser.UpdateValue(table, column, 1, type, value, format, docCode: "1.1", writeNegative: writeNegative);
 
         [Fact]
         public void EditingACellSavesTheValueAndLogsIt()
@@ -33,7 +32,7 @@ namespace Torbeto.Tests
             Assert.Equal("Patikrinta", server.GetDataCell("select Comment from AuditCells..Documents where Id = 1"));
             Assert.Equal(1, Convert.ToInt32(server.GetDataCell("select count(*) from AuditCells..Log where TableId = 'Documents' and ColumnId = 'Comment' and RowId = 1 and DocumentId = 1")));
 
-            Assert.Equal("{\"d\":\"150,50\"}", Edit(browser, "CshAudit", "IncAmount", 1, "150,5", "{0:0.00}", "true"));
+            Assert.Equal("{\"d\":\"150,50\"}", Edit(browser, "CshAudit", "IncAmount", 1, "150,5", "{0:0.00}", true));
             Assert.Equal(-150.5m, server.GetDataCell("select IncAmount from AuditCells..CshAudit where Id = 1"));
             Assert.Equal("{\"d\":\"\"}", Edit(browser, "CshAudit", "IncAmount", 1, "daug", "{0:0.00}"));
             Assert.Equal(DBNull.Value, server.GetDataCell("select IncAmount from AuditCells..CshAudit where Id = 1"));
@@ -101,7 +100,7 @@ namespace Torbeto.Tests
             string list = Regex.Match(attributes, "\"DataName\":\"([^\"]*)\"").Groups[1].Value;
             Assert.Contains("{\"Text\":\"Vida Vadovė\",\"Value\":\"vadovas\"}", browser.Call("SelectService", "getList", "{tableName:'" + list + "'}"));
 
-            browser.Call("Update", "UpdateValue", "{tableId:'WrkAdtPlan',columnId:'ExcUserId',rowId:" + id + ",type:4,value:'vadovas',formatExpression:'{0}',oldValue:'',docCode:'1.3',writeNegative:'false',documentId:3}");
+            browser.UpdateValue("WrkAdtPlan", "ExcUserId", id, 4, "vadovas", docCode: "1.3", documentId: 3);
             Assert.Contains("1 Planuoti Vida Vadovė", browser.Get(browser.Url).PlainText);
         }
 
@@ -133,7 +132,7 @@ namespace Torbeto.Tests
             foreach (var column in new[] { "Comment", "RsrRmrAdtReport" })
             {
                 browser.CellIndex("\"TableId\":\"Documents\",\"ColumnId\":\"" + column + "\",\"RowId\":25,");
-                browser.Call("Update", "UpdateValue", "{tableId:'Documents',columnId:'" + column + "',rowId:25,type:0,value:'Peržiūrėti " + column + "',formatExpression:'{0}',oldValue:'',docCode:'5.1.2',writeNegative:'false',documentId:25}");
+                browser.UpdateValue("Documents", column, 25, 0, "Peržiūrėti " + column, docCode: "5.1.2", documentId: 25);
             }
             Assert.Contains("Rezultatų apibendrinimas 0 Peržiūrėti Comment", browser.Contents().PlainText);
             Assert.Contains("5.1.2 - Ilgalaikis turtas - rezultatų apibendrinimas Auditoriaus išvadoje Išvados nėra Audito ataskaitoje Peržiūrėti RsrRmrAdtReport", browser.Follow("DocRsrRmrSummary.aspx").PlainText);

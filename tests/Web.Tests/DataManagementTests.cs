@@ -30,7 +30,7 @@ namespace Torbeto.Tests
             Assert.Contains("src=\"../scripts/AdtData.js\"", browser.Html);
 
             int index = browser.CellIndex("\"TableId\":\"Settings\",\"ColumnId\":\"AdtCmpName\",");
-            browser.Call("Update", "UpdateValue", "{tableId:'Settings',columnId:'AdtCmpName',rowId:1,type:0,value:'UAB Auditas',formatExpression:'{0}',oldValue:'',docCode:'',writeNegative:'false',documentId:null}");
+            browser.UpdateValue("Settings", "AdtCmpName", 1, 0, "UAB Auditas");
             Assert.Contains("\"Value\":\"UAB Auditas\"", browser.RelatedValues(index));
 
             string refused = browser.Call("CommonService", "DecryptAndSaveFileSettings", "{payload:'bm90IGEgbGljZW5jZQ=='}");
@@ -262,7 +262,7 @@ namespace Torbeto.Tests
         {
             var browser = LoggedIn().Get("/DataManagement/SetBlnProfit.aspx");
             Assert.Contains("Pardavimo sąnaudos IV - Veiklos sąnaudos", browser.PlainText);
-            browser.Call("Update", "UpdateValue", "{tableId:'Settings',columnId:'SlsExpBlnProfitId',rowId:1,type:4,value:'19',formatExpression:'{0}',oldValue:'18',docCode:'',writeNegative:'false',documentId:null}");
+            browser.UpdateValue("Settings", "SlsExpBlnProfitId", 1, 4, "19", oldValue: "18");
             Assert.Contains("Pardavimo sąnaudos V - Kitos veiklos rezultatai", browser.Get("/DataManagement/SetBlnProfit.aspx").PlainText);
         }
 

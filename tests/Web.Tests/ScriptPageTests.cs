@@ -26,7 +26,7 @@ namespace Torbeto.Tests
             Assert.Contains("\"Question\":\"Ar pasirašyta audito sutartis?\"", list);
             Assert.Contains("\"FllNo\":\"1.1\"", list);
 
-            browser.Call("Update", "UpdateValue", "{tableId:'Questionaries',columnId:'Answer',rowId:2,type:0,value:'Taip',formatExpression:'{0}',oldValue:'',docCode:'1.4',writeNegative:'false',documentId:4}");
+            browser.UpdateValue("Questionaries", "Answer", 2, 0, "Taip", docCode: "1.4", documentId: 4);
             string question = browser.Call("CommonService", "GetQstQuestion", "{id:2}");
             string edited = question.Substring(5, question.Length - 6).Replace("Ar pasirašyta audito sutartis?", "Ar pasirašyta ir galioja audito sutartis?");
             browser.Call("CommonService", "SaveQstQuestion", "{item:" + edited + "}");
@@ -44,7 +44,7 @@ namespace Torbeto.Tests
             string groups = browser.Call("CommonService", "GetSgnLvlGroupsEstablishmentList", "{parentIds:[],expandAll:true}");
             Assert.Contains("\"Description\":\"Turtas\",\"MinRate\":1.0000,\"MaxRate\":3.0000,\"RtIncrement\":0.2500,\"IntAmount\":-500.00", groups);
 
-            browser.Call("Update", "UpdateValue", "{tableId:'SgnLvlGroups',columnId:'IntSgnLvlRate',rowId:1,type:3,value:'2',formatExpression:'{0}',oldValue:'',docCode:'',writeNegative:'false',documentId:null}");
+            browser.UpdateValue("SgnLvlGroups", "IntSgnLvlRate", 1, 3, "2");
             groups = browser.Call("CommonService", "GetSgnLvlGroupsEstablishmentList", "{parentIds:[],expandAll:true}");
             Assert.Contains("\"IntAmount\":-500.00,\"IntSgnLvlRateText\":\"200,00 %\",\"IntSgnLvlAmount\":-1000.000000", groups);
         }
@@ -62,7 +62,7 @@ namespace Torbeto.Tests
         public void TheRiskEvaluationsAreListedWithTheConclusionsWrittenToThem()
         {
             var browser = LoggedIn();
-            browser.Call("Update", "UpdateValue", "{tableId:'SgnDstEvaluations',columnId:'InbConclusion',rowId:3,type:0,value:'Rizika vidutinė',formatExpression:'{0}',oldValue:'',docCode:'',writeNegative:'false',documentId:null}");
+            browser.UpdateValue("SgnDstEvaluations", "InbConclusion", 3, 0, "Rizika vidutinė");
             string evaluations = browser.Call("CommonService", "GetSgnDstEvaluationsList", "{parentIds:[],expandAll:true}");
             Assert.Contains("\"Name\":\"Bendras rizikos vertinimas\"", evaluations);
             Assert.Contains("\"Name\":\"Kontrolės aplinka\",\"HdrDescription\":null,", evaluations);
@@ -96,7 +96,7 @@ namespace Torbeto.Tests
         public void ARiskEvaluationQuestionsCommentIsWrittenAndListed()
         {
             var browser = LoggedIn();
-            browser.Call("Update", "UpdateValue", "{tableId:'SgnDstEvlItems',columnId:'Comment',rowId:1,type:0,value:'Etikos kodeksas patvirtintas',formatExpression:'{0}',oldValue:'',docCode:'',writeNegative:'false',documentId:null}");
+            browser.UpdateValue("SgnDstEvlItems", "Comment", 1, 0, "Etikos kodeksas patvirtintas");
             Assert.Contains("\"Description\":\"Ar vadovybė demonstruoja sąžiningumą ir etines vertybes?\",\"Comment\":\"Etikos kodeksas patvirtintas\"",
                 browser.Call("CommonService", "GetSgnDstEvaluationsQuestions", "{parentIds:[],expandAll:true,sgnDstEvaluationId:null}"));
         }
@@ -118,7 +118,7 @@ namespace Torbeto.Tests
             Assert.Contains("\"DocumentId\":5,\"No\":1,\"Question\":\"Ar įmonės veiklai taikomi specialūs reikalavimai?\"", browser.Call("CommonService", "GetQstQuestionsList", list));
 
             foreach (var column in new[] { "Answer", "Comment" })
-                browser.Call("Update", "UpdateValue", "{tableId:'Questionaries',columnId:'" + column + "',rowId:8,type:0,value:'" + column + " 8',formatExpression:'{0}',oldValue:'',docCode:'',writeNegative:'false',documentId:" + documentId + "}");
+                browser.UpdateValue("Questionaries", column, 8, 0, column + " 8", documentId: documentId);
             Assert.Contains("\"Answer\":\"Answer 8\",\"Comment\":\"Comment 8\"", browser.Call("CommonService", "GetQstQuestionsList", list));
         }
     }

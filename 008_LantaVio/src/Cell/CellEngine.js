@@ -64,7 +64,8 @@ ADDB.CellEngine.prototype = {
         Torbeto.Service.CellService.getCellAttributes(this.pageKey(), index, function (a) {
             if (!a || !a.Editable) return;
             // The page's attributes hold the value drawn with the page; a cell saved since holds its last value.
-            if (cell.getAttribute('data-value') !== null) a.Value = cell.getAttribute('data-value');
+            var saved = cell.getAttribute('data-value');
+            if (saved !== null) a.Value = saved;
             var onSave = function (value) { engine.save(cell, index, a, value); };
             // A list cell (FieldType Select) chooses from the list its DataName names.
             if (a.FieldType === 4) {
