@@ -112,15 +112,26 @@ namespace Torbeto.Tests
             using (var chromium = new Chromium())
             {
                 chromium.LogIn("AuditCells", "vadovas", "vadovas").Go("/Add/Content.aspx").Click("input[name$='ibPlus']").Click("a[href*='WrkAdtPlan.aspx']");
-                string cell = "[data-cell='" + chromium.Run("var done = arguments[0], cells = document.querySelectorAll('[data-cell]'), i = 0; (function next() { var c = cells[i++]; " +
+                Func<string, string> cellOf = column => "[data-cell='" + chromium.Run("var done = arguments[0], cells = document.querySelectorAll('[data-cell]'), i = 0; (function next() { var c = cells[i++]; " +
                     "Torbeto.Service.CellService.getCellAttributes($get('pageName').value, +c.getAttribute('data-cell'), function (a) { " +
-                    "if (a.TableId == 'WrkAdtPlan' && a.ColumnId == 'ExcUserId' && a.RowId == " + id + ") done(c.getAttribute('data-cell')); else next(); }); })();", true) + "'] ";
+                    "if (a.TableId == 'WrkAdtPlan' && a.ColumnId == '" + column + "' && a.RowId == " + id + ") done(c.getAttribute('data-cell')); else next(); }); })();", true) + "'] ";
+                string cell = cellOf("ExcUserId");
                 foreach (var user in new[] { "audra", "vadovas" })
                 {
                     chromium.Click(cell).Find(cell + "select");
                     Assert.Equal(user == "audra" ? "vadovas" : "audra", chromium.Run("return document.querySelector(\"" + cell + "select\").value"));
                     chromium.Click(cell + "option[value='" + user + "']").WaitFor("!document.querySelector(\"" + cell + "select\")");
                     Assert.Equal(user, server.GetDataCell("select ExcUserId from AuditCells..WrkAdtPlan where Id = " + id));
+                }
+                // A number cell: a non-number typed twice leaves it empty, as the database is; a number typed next is saved.
+                string number = cellOf("No");
+                foreach (var typed in new[] { "abc", "abc", "7" })
+                {
+                    chromium.Click(number).Find(number + "input");
+                    chromium.Run("document.querySelector(\"" + number + "input\").value = ''");
+                    chromium.Type(number + "input", typed + "\uE007").WaitFor("!document.querySelector(\"" + number + "input\")");
+                    Assert.Equal(typed == "7" ? "7" : "", server.GetDataCell("select coalesce(cast(No as varchar(10)), '') from AuditCells..WrkAdtPlan where Id = " + id));
+                    Assert.Equal(typed == "7" ? "7" : "", chromium.Run("return document.querySelector(\"" + number.Trim() + "\").textContent.trim()"));
                 }
             }
         }

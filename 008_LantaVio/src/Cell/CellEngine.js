@@ -84,7 +84,8 @@ ADDB.CellEngine.prototype = {
         Torbeto.Service.Update.UpdateValue(a.TableId, a.ColumnId, a.RowId, a.FieldType, value, a.FormatExpression,
             a.Value == null ? '' : String(a.Value), this.query('docCode'), a.WriteNegative ? 'True' : 'False', parseInt(this.query('DocumentId'), 10) || null,
             function (text) {
-                cell.setAttribute('data-value', value);
+                // The cell keeps what the save kept: nothing when the server stored NULL and answered "".
+                cell.setAttribute('data-value', text === '' ? '' : value);
                 ADDB.CellEditor.close(text);
                 engine.refresh(index);
             },
