@@ -124,14 +124,15 @@ namespace Torbeto.Tests
                     Assert.Equal(user, server.GetDataCell("select ExcUserId from AuditCells..WrkAdtPlan where Id = " + id));
                 }
                 // A number cell: a non-number typed twice leaves it empty, as the database is; a number typed next is saved.
-                string number = cellOf("No");
+                string number = cellOf("No"), input = "document.querySelector(\"" + number + "input\")";
                 foreach (var typed in new[] { "abc", "abc", "7" })
                 {
                     chromium.Click(number).Find(number + "input");
-                    chromium.Run("document.querySelector(\"" + number + "input\").value = ''");
-                    chromium.Type(number + "input", typed + "\uE007").WaitFor("!document.querySelector(\"" + number + "input\")");
-                    Assert.Equal(typed == "7" ? "7" : "", server.GetDataCell("select coalesce(cast(No as varchar(10)), '') from AuditCells..WrkAdtPlan where Id = " + id));
-                    Assert.Equal(typed == "7" ? "7" : "", chromium.Run("return document.querySelector(\"" + number.Trim() + "\").textContent.trim()"));
+                    chromium.Run(input + ".value = ''");
+                    chromium.Type(number + "input", typed + "\uE007").WaitFor("!" + input);
+                    string kept = typed == "7" ? "7" : "";
+                    Assert.Equal(kept, server.GetDataCell("select coalesce(cast(No as varchar(10)), '') from AuditCells..WrkAdtPlan where Id = " + id));
+                    Assert.Equal(kept, chromium.Run("return document.querySelector(\"" + number.Trim() + "\").textContent.trim()"));
                 }
             }
         }
