@@ -11,7 +11,7 @@ namespace Torbeto.Domain.BlnProfit
 
         public bool IsRemainderDebit
         {
-            get { return Debit > -Credit; }
+            get { return Debit >= Credit; }
         }
 
         public decimal Remainder
