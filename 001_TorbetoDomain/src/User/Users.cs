@@ -42,7 +42,7 @@ namespace Torbeto.Domain.User
                                                                           {
                                                                               Description =
                                                                                   "Vykdantysis auditorius",
-                                                                              Type = RoleType.Parter,
+                                                                              Type = RoleType.ExecutiveAuditor,
                                                                               Order = 1
                                                                           }
                                                                       },
