@@ -90,8 +90,8 @@ namespace LantaVio
             databaseName = session["DBName"].ToString();
             userName = session["UserId"].ToString();
             userPassword = session["Password"].ToString();
-            connectionString = Torbeto.Domain.DomainHelpers.Args("Data Source={0};Initial Catalog={1};User ID={2};Password={3};Pooling=False;Connection Timeout=10;",
-                                serverName, databaseName, userName, userPassword);
+            connectionString = new SqlConnectionStringBuilder { DataSource = serverName, InitialCatalog = databaseName, UserID = userName,
+                                Password = userPassword, Pooling = false, ConnectTimeout = 10 }.ConnectionString;
 
             instanceName = null;
             serviceName = null;
@@ -185,7 +185,7 @@ namespace LantaVio
         public static List<string> GetSqlBatch(string resourceName)
         {
             string wholeSql;
-            using (Stream stream = Assembly.GetEntryAssembly().GetManifestResourceStream(resourceName))
+            using (Stream stream = (Assembly.GetEntryAssembly() ?? typeof(DbServer).Assembly).GetManifestResourceStream(resourceName))
             using (StreamReader sr = new StreamReader(stream))
             {
                 wholeSql = sr.ReadToEnd();
@@ -306,9 +306,7 @@ namespace LantaVio
             {
                 command.Connection = connection;
                 command.CommandTimeout = 600;
-                // The command runs once here and again inside Fill, so any side effect of it
-                // happens twice.
-                command.ExecuteNonQuery();
+                // The command runs once, inside Fill.
                 SqlDataAdapter dataAdapter = new SqlDataAdapter(command);
                 dataAdapter.Fill(dataSet);
             }
