@@ -3,6 +3,7 @@ using Torbeto.Domain.Documents;
 using Torbeto.Domain.SgnDstValuation;
 using System;
 using System.Collections.Generic;
+using System.Data.Entity;
 using System.Linq;
 
 namespace Torbeto.Repository.MsSql.Repositories
@@ -75,9 +76,9 @@ namespace Torbeto.Repository.MsSql.Repositories
         /// </summary>
         public List<SgnDstEvaluationQuestionView> GetSgnDstEvaluationsQuestions(int[] parentIds, bool expandAll, int? sgnDstEvaluationId)
         {
-            var dms = TorbetoContext.SgnDstEvaluations.ToList<IParent>();
+            var dms = TorbetoContext.SgnDstEvaluations.AsNoTracking().ToList<IParent>();
 
-            var items = TorbetoContext.SgnDstEvlItems;
+            var items = TorbetoContext.SgnDstEvlItems.AsNoTracking().ToList();
 
             HashSet<int> groupIds = new HashSet<int>();
             foreach (var d in items)
@@ -91,7 +92,7 @@ namespace Torbeto.Repository.MsSql.Repositories
 
             foreach (var d in dms)
             {
-                // The ids are negated on the loaded entities themselves, not on copies. They must
+                // The ids are negated on loaded entities the context does not track. They must
                 // be negated before the union and the dictionary so that ids stay unique.
                 d.Id = d.Id == null ? null : -d.Id;
                 d.ParentId = d.ParentId == null ? null : -d.ParentId;
