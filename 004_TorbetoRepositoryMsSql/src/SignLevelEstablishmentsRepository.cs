@@ -40,7 +40,7 @@ namespace Torbeto.Repository.MsSql
         }
 
         /// <summary>
-        /// The divisor counts rows whose rate is set, while the sum takes every non-null amount, so
+        /// The divisor counts rows whose rate is set, while the sum takes every non-null amount of those rows, so
         /// a rated row with no amount still lowers the average. A null table returns null. A table
         /// with no rated rows returns 0, not null.
         /// </summary>
@@ -57,7 +57,7 @@ namespace Torbeto.Repository.MsSql
                 var dataRowsCount = dataRows.Count(s => s[rateColumn].ToDecimal() != null);
                 if (dataRowsCount > 0)
                 {
-                    var sum = dataRows.Where(s => s[amountColumn].ToDecimal() != null)
+                    var sum = dataRows.Where(s => s[rateColumn].ToDecimal() != null && s[amountColumn].ToDecimal() != null)
                         .Sum(s => s[amountColumn].ToDecimal().Value);
 
                     // The average is rounded to cents, with halves going away from zero. For
@@ -269,7 +269,7 @@ namespace Torbeto.Repository.MsSql
 				),
 				Turnovers (Id, RmnAftCrrAdtTime) as
 				(
-					select T1.Id, isnull(T1.IntBalance, 0) + T2.SumDebit + T2.SumCredit + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0) + isnull(T3.CrcAmount, 0) + isnull(T4.CrcAmount, 0)  -- Likutis audituojamų metų paskutinei dienai po kliento korekcijų audito metu 
+					select T1.Id, isnull(T1.IntBalance, 0) + isnull(T2.SumDebit, 0) + isnull(T2.SumCredit, 0) + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0) + isnull(T3.CrcAmount, 0) + isnull(T4.CrcAmount, 0)  -- Likutis audituojamų metų paskutinei dienai po kliento korekcijų audito metu 
 					from Accounts T1 
 						left join YearTurnover T2 on T2.AccountId = T1.Id
 						left join ThisAccountCorrections T3 on T3.AccountId = T1.Id
