@@ -9,6 +9,7 @@ using Torbeto.Domain.SgnDstValuation;
 using Torbeto.Domain.SgnLvlGroup;
 using Torbeto.Domain.User;
 using System.Data.Entity;
+using System.Data.SqlClient;
 using System.Web;
 using Account = Torbeto.Domain.Accounts.Account;
 using Torbeto.Domain;
@@ -45,7 +46,15 @@ namespace Torbeto.Repository.MsSql
                 // Pooling is off because every user connects with their own credentials, and
                 // pooled connections keyed by these strings would not be shared anyway. The 10
                 // second timeout makes an unreachable database fail quickly.
-                return DomainHelpers.Args("Data Source={0};Initial Catalog={1};User ID={2};Password={3};Pooling=False;Connection Timeout=10;", dataSource, catalog, userId, password);
+                return new SqlConnectionStringBuilder
+                {
+                    DataSource = dataSource,
+                    InitialCatalog = catalog,
+                    UserID = userId,
+                    Password = password,
+                    Pooling = false,
+                    ConnectTimeout = 10
+                }.ConnectionString;
             }
         }
         private TorbetoContext() : base(SessionConnection)
