@@ -116,6 +116,8 @@ namespace Torbeto.Service
             }
 
             ca.IsFieldUpdated = true;
+            try
+            {
 
             //CallFunction stored procedure can return more than one value, so it is runned here, before relatedfields loop
             if (!String.IsNullOrEmpty(ca.CallFunction))
@@ -136,8 +138,12 @@ namespace Torbeto.Service
             }
 
 
-            ca.IsFieldUpdated = false;
-            ca.IsFirstCall = false;
+            }
+            finally
+            {
+                ca.IsFieldUpdated = false;
+                ca.IsFirstCall = false;
+            }
 
             return valuesList;
         }
