@@ -1741,19 +1741,18 @@ namespace Torbeto.Service.Common
                         var total = totalHeaderHash[pl_item.TypeId];
 
                         // The totals start as null. They are seeded with 0 so the first addition
-                        // does not give null, but a null value on a line still makes that total
-                        // null.
+                        // does not give null, and a null value on a line is added as 0.
                         total.RmnAftClnCrrAdtTime = total.RmnAftClnCrrAdtTime ?? 0;
                         total.RmnAftCrrAdtTime = total.RmnAftCrrAdtTime ?? 0;
                         total.CrrDfr = total.CrrDfr ?? 0;
                         total.ClnBlnBfrAdtSum = total.ClnBlnBfrAdtSum ?? 0;
                         total.Dfr = total.Dfr ?? 0;
 
-                        total.RmnAftClnCrrAdtTime = total.RmnAftClnCrrAdtTime + pl_item.RmnAftClnCrrAdtTime;
-                        total.RmnAftCrrAdtTime = total.RmnAftCrrAdtTime + pl_item.RmnAftCrrAdtTime;
-                        total.CrrDfr = total.CrrDfr + pl_item.CrrDfr;
-                        total.ClnBlnBfrAdtSum = total.ClnBlnBfrAdtSum + pl_item.ClnBlnBfrAdtSum;
-                        total.Dfr = total.Dfr + pl_item.Dfr;
+                        total.RmnAftClnCrrAdtTime = total.RmnAftClnCrrAdtTime + (pl_item.RmnAftClnCrrAdtTime ?? 0);
+                        total.RmnAftCrrAdtTime = total.RmnAftCrrAdtTime + (pl_item.RmnAftCrrAdtTime ?? 0);
+                        total.CrrDfr = total.CrrDfr + (pl_item.CrrDfr ?? 0);
+                        total.ClnBlnBfrAdtSum = total.ClnBlnBfrAdtSum + (pl_item.ClnBlnBfrAdtSum ?? 0);
+                        total.Dfr = total.Dfr + (pl_item.Dfr ?? 0);
                     }
 
                     // On a change of type, the finished total of the previous type is emitted,
