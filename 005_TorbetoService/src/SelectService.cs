@@ -45,7 +45,8 @@ namespace Torbeto.Service
             catch {
 
 
-                if (HttpContext.Current != null) HttpContext.Current.Response.Redirect(FormsAuthentication.LoginUrl + String.Format("?ReturnUrl=%2f{0}%2fDefault.aspx", HttpContext.Current.Request.ApplicationPath.Substring(1)));
+                if (HttpContext.Current != null && !HttpContext.Current.Request.IsAuthenticated) HttpContext.Current.Response.Redirect(FormsAuthentication.LoginUrl + String.Format("?ReturnUrl=%2f{0}%2fDefault.aspx", HttpContext.Current.Request.ApplicationPath.Substring(1)));
+                throw;
             }
 
 
