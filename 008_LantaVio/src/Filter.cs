@@ -25,13 +25,12 @@ public abstract class Filter : System.Web.UI.UserControl
     }
 
     /// <summary>
-    /// Passes the dictionary field itself, not FilterControls. If nothing has read FilterControls
-    /// yet, handlers get an empty dictionary.
+    /// Passes FilterControls, which fills the dictionary on first use.
     /// </summary>
     protected void btnFilter_Click(object sender, EventArgs e)
     {
         if (onFilterClick != null)
-            onFilterClick(filterControls);
+            onFilterClick(FilterControls);
     }
 
     #endregion
