@@ -173,10 +173,10 @@ namespace LantaVio
             {
                 this.Page.ClientScript.RegisterClientScriptInclude("commonScript", comUrl.Replace("~/", ServicesPrefix()));
             }
-            if (File.Exists(svPath.ToLower()) && NeedServiceLink())
+            if (File.Exists(svPath.ToLower()) && NeedServiceLink() && ScriptManager != null)
             {
-                // ScriptManager is null when NeedControls() returned false. In that case this line
-                // throws if the page service file exists and NeedServiceLink() is true.
+                // ScriptManager is null when NeedControls() returned false. In that case the page
+                // service link is not added.
                 ServiceReference sr = new ServiceReference(svUrl);
                 sr.InlineScript = true;
                 ScriptManager.Services.Add(sr);
@@ -454,10 +454,10 @@ namespace LantaVio
             get
             {
                 string dirPath = Path.Combine(Request.PhysicalApplicationPath, "PersistedViewState");
-                // The key is the session ID plus the file name of the request path. For example
-                // session "abc" on "/x/Orders.aspx" gives "abc-Orders.vs" under
-                // PersistedViewState. Only the string is used, as a session key.
-                string vsFileName = Session.SessionID + "-" + Path.GetFileNameWithoutExtension(Request.Path).Replace("/", "-") + ".vs";
+                // The key is the session ID plus the request path without its extension, with
+                // slashes turned into dashes. For example session "abc" on "/x/Orders.aspx" gives
+                // "abc--x-Orders.vs" under PersistedViewState. Only the string is used, as a session key.
+                string vsFileName = Session.SessionID + "-" + Path.ChangeExtension(Request.Path, null).Replace("/", "-") + ".vs";
                 return Path.Combine(dirPath, vsFileName);
             }
         }
