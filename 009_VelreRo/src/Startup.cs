@@ -60,10 +60,12 @@ namespace VelreRo
                     throw new Exception("Nurodytas parametras " + BackupArgumentKey + ", tačiau nenurodytas parameteras " + UserPasswordArgumentKey + ".");
 
 
-                // Setup only passes validation and then returns. DoSetupCustomAction is not called
-                // from here.
+                // Setup passes validation, runs DoSetupCustomAction and then returns.
                 if (isSetup)
+                {
+                    DoSetupCustomAction();
                     return;
+                }
 
                 if (openWebSite)
                 {

@@ -232,8 +232,12 @@ namespace VelreRo.Tests
             using (var main = Shown()) Ui.Press(main, "openBackupFolder_Click");
             Assembly.Load("VelreRo").GetType("VelreRo.Startup").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new[] { "-o", "14.0" } });
             for (int i = 0; i < 50 && File.ReadAllLines(log).Length < 2; i++) System.Threading.Thread.Sleep(100);
-            // The two programs start on their own, so their lines may come in either order.
-            Assert.Equal(new[] { "Explorer.exe " + server.BackupFolder, "iexplore.exe http://localhost/TORBETO14.0" }, File.ReadAllLines(log).OrderBy(line => line));
+            // Setup (-s) waits for cacls, which lets ASP.NET write the site's style file.
+            Assembly.Load("VelreRo").GetType("VelreRo.Startup").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new[] { "-s" } });
+            // The first two programs start on their own, so their lines may come in either order.
+            Assert.Equal(new[] { "Explorer.exe " + server.BackupFolder, "iexplore.exe http://localhost/TORBETO14.0" }, File.ReadAllLines(log).Take(2).OrderBy(line => line));
+            // (Mono passes the Windows path with its backslashes taken as escapes.)
+            Assert.Matches(@"^cacls\.exe C:.*TORBETO14_0.*style\.css /E /P aspnet:C$", File.ReadAllLines(log).Last());
         }
 
         [Fact]
