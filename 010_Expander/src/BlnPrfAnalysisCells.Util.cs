@@ -233,7 +233,7 @@ public class BlnPrfAnalysisCells : IFieldRefresh
 			  
 				select T1.[Type], T2.Description,
 					SumPrognosis * T1.Mult SumPrognosis, 
-					case SumCurrent when 0 then 0 else SumPrognosis / SumCurrent end SumPrgPercent,
+					case SumPrognosis when 0 then 0 else 1 end SumPrgPercent,
 					Sum1 * T1.Mult SumBfr1, case Sum1 when 0 then 0 else 1 end SumBfr1Percent,
 					Sum2 * T1.Mult SumBfr2, case Sum2 when 0 then 0 else 1 end SumBfr2Percent,
 					Sum3 * T1.Mult SumBfr3, case Sum3 when 0 then 0 else 1 end SumBfr3Percent,
