@@ -340,7 +340,7 @@ public class CrrListAndCollationsCells : IFieldRefresh
 					sum(case when T1.YrSumDfr < 0 then T1.YrSumDfr else 0 end) YrSumDfrC,
 					sum(case when T1.RmnLstDay > 0 then T1.RmnLstDay else 0 end) RmnLstDayD,
 					sum(case when T1.RmnLstDay < 0 then T1.RmnLstDay else 0 end) RmnLstDayC,
-					sum(T1.ClnCorrectionsD) ClnCorrectionsD, sum(T1.ClnCorrectionsC) ClnCorrectionsC,
+					sum(T1.ClnCorrectionsD) ClnCorrectionsD, -sum(T1.ClnCorrectionsC) ClnCorrectionsC,
 					sum(case when T1.ClnCorrectionsDfr > 0 then T1.ClnCorrectionsDfr else 0 end) ClnCorrectionsDfrD,
 					sum(case when T1.ClnCorrectionsDfr < 0 then T1.ClnCorrectionsDfr else 0 end) ClnCorrectionsDfrC,
 					sum(case when T1.AnlDtNtAdtSum > 0 then T1.AnlDtNtAdtSum else 0 end) AnlDtNtAdtSumD,
