@@ -87,13 +87,13 @@ public class CstBsnInfoCells : IFieldRefresh
                 with Q1 (Id, ParentId, No, [Group], Description, [Level], Sort, [Join])
 				as
 				(
-					select Id, ParentId, No, [Group], Description, 1, convert(varchar(255), No) Sort, convert(varchar(255), convert(varchar(255), Id) + '.')
+					select Id, ParentId, No, [Group], Description, 1, convert(varchar(max), right('0000000000' + convert(varchar(10), No), 10)) Sort, convert(varchar(255), convert(varchar(255), Id) + '.')
 					from CstBsnInfo
 					where ParentId is null
 
 					union all
 
-					select T1.Id, T1.ParentId, T1.No, T1.[Group], T1.Description, [Level] + 1,  convert(varchar(255), convert(int, Sort) * 100 + T1.No), 
+					select T1.Id, T1.ParentId, T1.No, T1.[Group], T1.Description, [Level] + 1,  convert(varchar(max), T2.Sort + right('0000000000' + convert(varchar(10), T1.No), 10)), 
 						convert(varchar(255), T2.[Join] + convert(varchar(255), T1.Id) + '.')
 					from CstBsnInfo T1
 						join Q1 T2 on T1.ParentId = T2.Id 
