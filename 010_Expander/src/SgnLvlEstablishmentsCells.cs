@@ -352,7 +352,7 @@ public class SgnLvlEstablishmentsCells : IFieldRefresh
 				),
 				Turnovers (Id, RmnAftCrrAdtTime) as
 				(
-					select T1.Id, isnull(T1.IntBalance, 0) + T2.SumDebit + T2.SumCredit + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0) + isnull(T3.CrcAmount, 0) + isnull(T4.CrcAmount, 0)  -- Likutis audituojamų metų paskutinei dienai po kliento korekcijų audito metu 
+					select T1.Id, isnull(T1.IntBalance, 0) + isnull(T2.SumDebit, 0) + isnull(T2.SumCredit, 0) + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0) + isnull(T3.CrcAmount, 0) + isnull(T4.CrcAmount, 0)  -- Likutis audituojamų metų paskutinei dienai po kliento korekcijų audito metu 
 					from Accounts T1 
 						left join YearTurnover T2 on T2.AccountId = T1.Id
 						left join ThisAccountCorrections T3 on T3.AccountId = T1.Id
