@@ -149,7 +149,7 @@ public class TurnoversCells: IFieldRefresh
         return String.Format(@"
                     with YearTurnover (SumDebit, SumCredit) as
 					(
-						select sum(isnull(Debit, 0)), sum(isnull(Credit, 0))
+						select isnull(sum(isnull(Debit, 0)), 0), isnull(sum(isnull(Credit, 0)), 0)
 						from accMonthTrnDC
 						where AccountId = {0}
 					),
