@@ -20,6 +20,7 @@ public partial class Add_SclScrTurnovers : AddPage
         }
         catch
         {
+            throw;
         }
     }
     protected DataTable RecalculateFields()
@@ -136,7 +137,7 @@ public partial class Add_SclScrTurnovers : AddPage
 			(
 
 				select null, 0,'Likutis', null, null, null, null, null, null, isnull(-T1.IntBalance, 0), isnull(T2.SclScrIntBalance, 0),
-					isnull(T1.IntBalance, 0) - isnull(T2.SclScrIntBalance, 0), null
+					isnull(-T1.IntBalance, 0) - isnull(T2.SclScrIntBalance, 0), null
 				from Accounts T1
 					join Settings T2 on T1.Id = T2.SclScrPblAccountId
 				where T1.Id = (select SclScrPblAccountId from Settings)
