@@ -153,8 +153,8 @@ public partial class AdtPrograms : AddPage, IExpandablePage
     {
         return String.Format(@"
                     select -1 as Id, -1 as ParentId, '-1' as RecursiveNumber,1 as [Group],'' as Description, sum(TrgDuration) as TotalTrgDuration,
-                        max(TrgDate) as TotalTrgDate, min(Executed) as TotalExecuted, sum(ExcDuration) as TotalExcDuration, max(ExcDate) as TotalExcDate,
-                        min(Verified) as TotalVerified, sum(VrfDuration) as TotalVrfDuration, max(VrfDate) as TotalVrfDate
+                        max(TrgDate) as TotalTrgDate, min(case when [Group] = 0 then Executed end) as TotalExecuted, sum(ExcDuration) as TotalExcDuration, max(ExcDate) as TotalExcDate,
+                        min(case when [Group] = 0 then Verified end) as TotalVerified, sum(VrfDuration) as TotalVrfDuration, max(VrfDate) as TotalVrfDate
                     from AdtProcedures
                     where AdtFieldId = {0}
                 ", AdtField);
@@ -228,6 +228,7 @@ public partial class AdtPrograms : AddPage, IExpandablePage
 		                    select sum(T2.TrgDuration)
 		                    from SubAdtProcedures(T1.Id) T, AdtProcedures T2
 		                    where T.Id = T2.Id
+			                    and T2.AdtFieldId = {0}
 	                    ) as SumTrgDuration,
 	                    (
 		                    select max(T2.TrgDate)
@@ -246,6 +247,7 @@ public partial class AdtPrograms : AddPage, IExpandablePage
 		                    select sum(T2.ExcDuration)
 		                    from SubAdtProcedures(T1.Id) T, AdtProcedures T2
 		                    where T.Id = T2.Id
+			                    and T2.AdtFieldId = {0}
 	                    ) as SumExcDuration,
 	                    (
 		                    select max(T2.ExcDate)
@@ -264,6 +266,7 @@ public partial class AdtPrograms : AddPage, IExpandablePage
 		                    select sum(T2.VrfDuration)
 		                    from SubAdtProcedures(T1.Id) T, AdtProcedures T2
 		                    where T.Id = T2.Id
+			                    and T2.AdtFieldId = {0}
 	                    ) as SumVrfDuration,
 	                    (
 		                    select max(T2.VrfDate)
