@@ -633,6 +633,16 @@ public partial class Add_CrrListAndCollationsImport : AddPage
         return source.Skip(currentBlock * rowsBlockSize).Take(rowsBlockSize);
     }
 
+    private static AccountItem FindAccountByDbNo(Hashtable accounts, string dbNo)
+    {
+        foreach (DictionaryEntry entry in accounts)
+        {
+            if (string.Equals(((string)entry.Key).TrimEnd(), dbNo.TrimEnd(), StringComparison.OrdinalIgnoreCase))
+                return (AccountItem)entry.Value;
+        }
+        return null;
+    }
+
     private void AnalyzeTORBETOAccounts()
     {
         Hashtable accounts = new Hashtable();
@@ -709,9 +719,9 @@ public partial class Add_CrrListAndCollationsImport : AddPage
 
                 foreach (var account in result)
                 {
-                    // The lookup is by the number returned from the database, which is one of the
-                    // queried keys.
-                    AccountItem accountItem = (AccountItem)accounts[account.DbNo];
+                    // The lookup is by the number returned from the database, which matches one of
+                    // the queried keys, possibly differing in letter case or trailing blanks.
+                    AccountItem accountItem = (AccountItem)accounts[account.DbNo] ?? FindAccountByDbNo(accounts, account.DbNo);
                     accountItem.AccountId = account.AccountId;
                     accountItem.AccName = account.AccName;
 
