@@ -355,6 +355,8 @@ public partial class IncExpAnalysis : AddPage
                                select new
                                {
                                    AccoutId = s["AccountId"].ToInt().Value,
+                                   No = s["No"].ToString(),
+                                   Name = s["Name"].ToString(),
                                    Debit = s["Debit"].ToBool().Value,
                                    TrnComment = s["TrnComment"].ToString(),
                                    RmnAfterClient = s["RmnAftClient"].ToDecimal(),
@@ -364,10 +366,8 @@ public partial class IncExpAnalysis : AddPage
             foreach (var accountMonthTotals in monthTotalsByAccount)
             {
 
-                // The slot is the row's rank in MonthId order, not MonthId itself. It equals
-                // MonthId - 1 only when every earlier month has a row for this account. A
-                // thirteenth row would overrun the 12-slot array.
-                int monthIndex = 0;
+                // The slot is MonthId - 1, so a month without a row for this account stays at
+                // zero. A MonthId outside 1..12 would overrun the 12-slot array.
                 foreach (var monthTotal in from s in accountMonthTotals orderby s.MonthId select s)
                 {
                     // This is called once per month row, but AddNewAccount ignores repeats, so an
@@ -377,21 +377,19 @@ public partial class IncExpAnalysis : AddPage
 
                     var total = monthTotal.Row["Total"].ToDecimal();
 
-                    // A null total leaves the slot at zero, but the index still advances, so the
-                    // later months stay aligned with their rank.
+                    // A null total leaves the slot at zero.
                     if (total != null)
                     {
-                        _OtherActivities.AddAccountValue(monthTotal.AccoutId, monthIndex, total.Value);
+                        _OtherActivities.AddAccountValue(monthTotal.AccoutId, monthTotal.MonthId - 1, total.Value);
                     }
 
-                    monthIndex++;
                 }
             }
             foreach (var remaining in dtRemainings)
             {
-                // Every AccountId in the balance rows must already exist from the month rows.
-                // Otherwise the dictionary lookup inside SetAccountDetails throws
-                // KeyNotFoundException.
+                // An account with balance rows but no month rows is added here, so the dictionary
+                // lookup inside SetAccountDetails finds it.
+                _OtherActivities.AddNewAccount(remaining.AccoutId, remaining.No, remaining.Name);
                 _OtherActivities.SetAccountDetails(remaining.AccoutId, remaining.Debit, remaining.TrnComment);
                 if (remaining.RmnAfterClient != null)
                     _OtherActivities.AddAccountRmnAftClient(remaining.AccoutId, remaining.RmnAfterClient.Value);
@@ -418,6 +416,8 @@ public partial class IncExpAnalysis : AddPage
                            select new
                            {
                                AccoutId = s["AccountId"].ToInt().Value,
+                               No = s["No"].ToString(),
+                               Name = s["Name"].ToString(),
                                Debit = s["Debit"].ToBool().Value,
                                TrnComment = s["TrnComment"].ToString(),
                                RmnAfterClient = s["RmnAftClient"].ToDecimal(),
@@ -430,9 +430,8 @@ public partial class IncExpAnalysis : AddPage
             foreach (var accountMonthTotals in monthTotalsByAccount)
             {
 
-                // The slot is the row's rank in MonthId order, as in the other-activities block.
-                // It equals MonthId - 1 only when every earlier month of the account has a row.
-                int monthIndex = 0;
+                // The slot is MonthId - 1, as in the other-activities block, so a month without a
+                // row for the account stays at zero.
                 foreach (var monthTotal in from s in accountMonthTotals orderby s.MonthId select s)
                 {
                     _FIActivities.AddNewAccount(monthTotal.AccoutId, monthTotal.Row["No"].ToString(), monthTotal.Row["Name"].ToString());
@@ -441,16 +440,16 @@ public partial class IncExpAnalysis : AddPage
 
                     if (total != null)
                     {
-                        _FIActivities.AddAccountValue(monthTotal.AccoutId, monthIndex, total.Value);
+                        _FIActivities.AddAccountValue(monthTotal.AccoutId, monthTotal.MonthId - 1, total.Value);
                     }
 
-                    monthIndex++;
                 }
             }
             foreach (var remaining in dtRemainings)
             {
-                // The same precondition applies here: a balance row for an account with no month
-                // rows makes the dictionary lookup throw.
+                // As above, an account with a balance row but no month rows is added first, so
+                // the dictionary lookup finds it.
+                _FIActivities.AddNewAccount(remaining.AccoutId, remaining.No, remaining.Name);
                 _FIActivities.SetAccountDetails(remaining.AccoutId, remaining.Debit, remaining.TrnComment);
                 if (remaining.RmnAfterClient != null)
                     _FIActivities.AddAccountRmnAftClient(remaining.AccoutId, remaining.RmnAfterClient.Value);
@@ -488,9 +487,10 @@ public partial class IncExpAnalysis : AddPage
 			
 			#endregion
         
-            // EBIT and the normal-activity result are computed here, before any ApplySign call, so
-            // they combine the raw database signs. Moving ApplySign above these lines would flip
-            // the other and financial inputs but leave the sales row as it is.
+            // The other-activity totals are flipped before EBIT, so they share the sign of the
+            // sales row. The financial totals stay raw here, and the normal-activity result
+            // subtracts them.
+            _OtherActivities.ApplySign();
             _EBIT.Set(saleIncomeActivities, _OtherActivities);
             _EBIT.Calculate();
             _NrmActPrfLss.Set(_EBIT, _FIActivities);
@@ -521,9 +521,8 @@ public partial class IncExpAnalysis : AddPage
             // positive base for all percentages.
             salesTotal.ApplySign();
 
-            // Sign flipping runs after EBIT and the normal-activity result have captured their
-            // totals, so only the displayed detail rows and group totals change sign.
-            _OtherActivities.ApplySign();
+            // The financial totals are flipped after the normal-activity result has captured them,
+            // so only the displayed detail rows and group totals change sign.
             _FIActivities.ApplySign();
 
             // Percentages are taken after ApplySign, so each share is a ratio of already-flipped
@@ -746,8 +745,8 @@ public partial class IncExpAnalysis : AddPage
 				    ),
 				    Turnovers (AccountId, RmnAftClient, RmnAftCorections) as
 				    (
-					    select T1.Id, isnull(T1.IntBalance, 0) + T2.SumDebit + T2.SumCredit + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0),
-						    isnull(T1.IntBalance, 0) + T2.SumDebit + T2.SumCredit + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0) + isnull(T3.CrcAmount, 0) + isnull(T4.CrcAmount, 0)
+					    select T1.Id, isnull(T1.IntBalance, 0) + isnull(T2.SumDebit, 0) + isnull(T2.SumCredit, 0) + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0),
+						    isnull(T1.IntBalance, 0) + isnull(T2.SumDebit, 0) + isnull(T2.SumCredit, 0) + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0) + isnull(T3.CrcAmount, 0) + isnull(T4.CrcAmount, 0)
 					    from Accounts T1 
 						    left join YearTurnover T2 on T1.Id = T2.AccountId
 						    left join ThisAccountCorrections T3  on T1.Id = T3.AccountId
@@ -790,8 +789,8 @@ public partial class IncExpAnalysis : AddPage
 					Turnovers(Id, RmnAftClnCrrAdtTime, RmnAftCrrAdtTime) as
 					(
 						select T1.Id, 
-							isnull(T1.IntBalance, 0) + T2.SumDebit + T2.SumCredit + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0),
-							isnull(T1.IntBalance, 0) + T2.SumDebit + T2.SumCredit + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0) + isnull(T3.CrcAmount, 0) + isnull(T4.CrcAmount, 0)
+							isnull(T1.IntBalance, 0) + isnull(T2.SumDebit, 0) + isnull(T2.SumCredit, 0) + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0),
+							isnull(T1.IntBalance, 0) + isnull(T2.SumDebit, 0) + isnull(T2.SumCredit, 0) + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0) + isnull(T3.CrcAmount, 0) + isnull(T4.CrcAmount, 0)
 						from Accounts T1 
 							left join YearTurnover T2 on T1.Id = T2.AccountId
 							left join ThisAccountCorrections T3  on T1.Id = T3.AccountId
@@ -974,8 +973,8 @@ public partial class IncExpAnalysis : AddPage
 				),
 				Turnovers (Id, RmnAftClient, RmnAftCorections) as
 				(
-					select T1.Id, isnull(T1.IntBalance, 0) + T2.SumDebit + T2.SumCredit + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0),
-						isnull(T1.IntBalance, 0) + T2.SumDebit + T2.SumCredit + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0) + isnull(T3.CrcAmount, 0) + isnull(T4.CrcAmount, 0)
+					select T1.Id, isnull(T1.IntBalance, 0) + isnull(T2.SumDebit, 0) + isnull(T2.SumCredit, 0) + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0),
+						isnull(T1.IntBalance, 0) + isnull(T2.SumDebit, 0) + isnull(T2.SumCredit, 0) + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0) + isnull(T3.CrcAmount, 0) + isnull(T4.CrcAmount, 0)
 					from Accounts T1 
 						left join YearTurnover T2 on T1.Id = T2.AccountId
 						left join ThisAccountCorrections T3  on T1.Id = T3.AccountId
@@ -1077,8 +1076,8 @@ public partial class IncExpAnalysis : AddPage
 					Turnovers(Id, RmnAftClnCrrAdtTime, RmnAftCrrAdtTime) as
 					(
 						select T1.Id, 
-							isnull(T1.IntBalance, 0) + T2.SumDebit + T2.SumCredit + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0),
-							isnull(T1.IntBalance, 0) + T2.SumDebit + T2.SumCredit + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0) + isnull(T3.CrcAmount, 0) + isnull(T4.CrcAmount, 0)
+							isnull(T1.IntBalance, 0) + isnull(T2.SumDebit, 0) + isnull(T2.SumCredit, 0) + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0),
+							isnull(T1.IntBalance, 0) + isnull(T2.SumDebit, 0) + isnull(T2.SumCredit, 0) + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0) + isnull(T3.CrcAmount, 0) + isnull(T4.CrcAmount, 0)
 						from Accounts T1 
 							left join YearTurnover T2 on T1.Id = T2.AccountId
 							left join ThisAccountCorrections T3  on T1.Id = T3.AccountId
@@ -1198,8 +1197,8 @@ public partial class IncExpAnalysis : AddPage
 				Turnovers(Id, RmnAftClnCrrAdtTime, RmnAftCrrAdtTime) as
 				(
 					select T1.Id, 
-						isnull(T1.IntBalance, 0) + T2.SumDebit + T2.SumCredit + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0),
-						isnull(T1.IntBalance, 0) + T2.SumDebit + T2.SumCredit + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0) + isnull(T3.CrcAmount, 0) + isnull(T4.CrcAmount, 0)
+						isnull(T1.IntBalance, 0) + isnull(T2.SumDebit, 0) + isnull(T2.SumCredit, 0) + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0),
+						isnull(T1.IntBalance, 0) + isnull(T2.SumDebit, 0) + isnull(T2.SumCredit, 0) + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0) + isnull(T3.CrcAmount, 0) + isnull(T4.CrcAmount, 0)
 					from Accounts T1 
 						left join YearTurnover T2 on T1.Id = T2.AccountId
 						left join ThisAccountCorrections T3  on T1.Id = T3.AccountId
@@ -1323,8 +1322,8 @@ public partial class IncExpAnalysis : AddPage
 				Turnovers(Id, RmnAftClnCrrAdtTime, RmnAftCrrAdtTime) as
 				(
 					select T1.Id, 
-						isnull(T1.IntBalance, 0) + T2.SumDebit + T2.SumCredit + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0),
-						isnull(T1.IntBalance, 0) + T2.SumDebit + T2.SumCredit + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0) + isnull(T3.CrcAmount, 0) + isnull(T4.CrcAmount, 0)
+						isnull(T1.IntBalance, 0) + isnull(T2.SumDebit, 0) + isnull(T2.SumCredit, 0) + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0),
+						isnull(T1.IntBalance, 0) + isnull(T2.SumDebit, 0) + isnull(T2.SumCredit, 0) + isnull(T1.ClnCorrectionD, 0) + isnull(T1.ClnCorrectionC, 0) + isnull(T3.CrcAmount, 0) + isnull(T4.CrcAmount, 0)
 					from Accounts T1 
 						left join YearTurnover T2 on T1.Id = T2.AccountId
 						left join ThisAccountCorrections T3  on T1.Id = T3.AccountId
