@@ -54,11 +54,11 @@ public partial class WrkAdtPlan : AddPage
 
     private string SQLInsert()
     {
-        // The next number is one above the current maximum; on an empty table max(No) is null, so
-        // the first row gets a null No.
+        // The next number is one above the current maximum; on an empty table max(No) is null and is
+        // taken as 0, so the first row gets 1.
         return @"
 				insert into WrkAdtPlan (No, WrkDescription) 
-				select max(No) + 1, null from WrkAdtPlan
+				select isnull(max(No), 0) + 1, null from WrkAdtPlan
             ";
     }
 

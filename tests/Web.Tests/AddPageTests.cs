@@ -106,6 +106,12 @@ namespace Torbeto.Tests
             string delete = Regex.Match(browser.Html, "__doPostBack\\(&#39;([^&]*grdWrkAdtPlan[^&]+)&#39;").Groups[1].Value;
             browser.Post(new Dictionary<string, string> { { "__EVENTTARGET", delete }, { "__EVENTARGUMENT", "" } });
             Assert.Equal("2", server.GetDataCell("select convert(varchar (10), No) from AuditPages..WrkAdtPlan"));
+
+            // With the last row deleted, a new row is numbered 1.
+            delete = Regex.Match(browser.Html, "__doPostBack\\(&#39;([^&]*grdWrkAdtPlan[^&]+)&#39;").Groups[1].Value;
+            browser.Post(new Dictionary<string, string> { { "__EVENTTARGET", delete }, { "__EVENTARGUMENT", "" } })
+                .Post(new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$btnInsert", "Nauja eilutė" } });
+            Assert.Equal("1", server.GetDataCell("select convert(varchar (10), No) from AuditPages..WrkAdtPlan"));
         }
 
         [Fact]
