@@ -111,10 +111,11 @@ public partial class AccountsView : DtMngPage, IExpandablePage
                 Id = row["Id"].ToInt(),
                 ParentId = row["ParentId"].ToInt()
             });
-            // Ids that appear as a parent among the unused accounts; these are kept so no account
+            // Ids that appear as a parent of any account; these are kept so no account
             // still having children is deleted.
             var parentAccounts = new HashSet<int>(
-                rows.Where(w => w.ParentId != null).Select(w => w.ParentId.Value).ToList());
+                DbServer.Main.GetDataTable("select distinct ParentId from Accounts where ParentId is not null")
+                    .Select().Select(w => w["ParentId"].ToInt().Value).ToList());
             // Root accounts are never deleted here, and only unused leaves go; a parent emptied by
             // this pass stays until the next run.
             var emptyAccounts = rows.Where(z => !parentAccounts.Contains(z.Id.Value) && z.ParentId != null);
@@ -170,7 +171,7 @@ end catch
 
     private string TurnoverCommentsCleanup()
     {
-        // Besides the comments, this also zeroes monthly debit/credit and currency amounts in all
+        // Clears only the comments; monthly debit/credit and currency amounts are kept in all
         // rows.
         return string.Format(@"
 begin try
@@ -181,8 +182,8 @@ begin try
 				     AnlDtRsnNtAdtComment = null,
 				     SlcClcComment = null
 				   
-    update AccMonthTrnDC set Debit = 0, Credit = 0
-    update AccAnlData set CrcAmount = 0
+    --update AccMonthTrnDC set Debit = 0, Credit = 0
+    --update AccAnlData set CrcAmount = 0
 end try
 begin catch
     declare @ErrorMessage nvarchar(max), @ErrorSeverity int, @ErrorState int;

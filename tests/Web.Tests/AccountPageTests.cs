@@ -52,6 +52,17 @@ namespace Torbeto.Tests
         }
 
         [Fact]
+        public void TheTurnoverCommentsCleanupClearsTheCommentsAndKeepsTheTurnovers()
+        {
+            server.Execute("update AuditAccounts..Accounts set TrnComment = 'Patikrinta' where No = '271'");
+            var browser = LoggedIn().Get("/DataManagement/AccountsView.aspx");
+            string button = Regex.Match(browser.Html, "name=\"([^\"]+)\" value=\"Panaikinti apyvartų komentarus\"").Groups[1].Value;
+            Assert.Contains("Sąskaitų apyvartu komentarai panaikinti.", browser.Post(new Dictionary<string, string> { { button, "Panaikinti apyvartų komentarus" } }).PlainText);
+            Assert.Equal(System.DBNull.Value, server.GetDataCell("select TrnComment from AuditAccounts..Accounts where No = '271'"));
+            Assert.Contains("271 Pinigai banke 500,00 350,00 120,00 730,00", LoggedIn().Contents().Follow("CrrListAndCollations.aspx").PlainText);
+        }
+
+        [Fact]
         public void TheAccountsListShowsEachAccountsBalancesAndFiltersByBalanceLine()
         {
             var browser = LoggedIn().Contents().Follow("CrrListAndCollations.aspx");
