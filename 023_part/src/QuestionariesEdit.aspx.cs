@@ -39,7 +39,8 @@ public partial class DataManagement_QuestionariesEdit : DtMngPage
         if (Session["QuestionariesFilterSelectedValue"] != null && (string)Session["QuestionariesFilterSelectedValue"] != "null")
         {
             dtSrcQuestionaries.SetSql(SQLParent(Session["QuestionariesFilterSelectedValue"].ToString()));
-            ddlQuestionariesDocuments.SelectedValue = Session["QuestionariesFilterSelectedValue"].ToString();
+            if (!IsPostBack)
+                ddlQuestionariesDocuments.SelectedValue = Session["QuestionariesFilterSelectedValue"].ToString();
         }
         else dtSrcQuestionaries.SetSql(SQLParent("null"));
 

@@ -235,6 +235,10 @@ namespace Torbeto.Tests
                 "select Id from AuditData..Questionaries where Question like 'Ar sutartas%'",
                 Fields("ddlQuestionariesDocuments", "4", "ddlParentId", "", "txtNo", "2", "txtDescription", "Ar sutartas atlygis raštu?", "txtMtdReference", "TAS 210", "btnSubmit", "Įrašyti"),
                 "2 Ar sutartas atlygis raštu? TAS 210", null, browser);
+
+            // The questionnaire chosen on the form, not the list's filter (4), takes the new question.
+            browser.Get("/DataManagement/QuestionariesEdit.aspx").Post(Fields("ddlQuestionariesDocuments", "5", "ddlParentId", "", "txtNo", "9", "txtDescription", "Ar yra filialų?", "txtMtdReference", "", "btnSubmit", "Įrašyti"));
+            Assert.Equal("5", server.GetDataCell("select DocumentId from AuditData..Questionaries where Question = 'Ar yra filialų?'").ToString());
         }
 
         [Fact]
