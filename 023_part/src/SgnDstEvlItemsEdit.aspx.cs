@@ -23,7 +23,7 @@ public partial class DataManagement_SgnDstEvlItemsEdit : DtMngPage
         if (Session["SgnDstEvlItemsFilterSelectedValue"] != null && (string)Session["SgnDstEvlItemsFilterSelectedValue"] != "null")
         {            
              dtSrcSgnDstEvlItems.SetSql(SQLParent(Session["SgnDstEvlItemsFilterSelectedValue"].ToString()));            
-             ddlSgnDstEvaluation.SelectedValue = Session["SgnDstEvlItemsFilterSelectedValue"].ToString();            
+             if (!IsPostBack) ddlSgnDstEvaluation.SelectedValue = Session["SgnDstEvlItemsFilterSelectedValue"].ToString();            
         }
         else            
             dtSrcSgnDstEvlItems.SetSql(SQLParent("null"));
