@@ -53,8 +53,9 @@ public partial class Login : TorbetoPage
 		{
 			HttpCookie dbNameCookie = new HttpCookie("DBName", txtDBName.Text);
 			HttpCookie userIdCookie = new HttpCookie("UserId", txtUserId.Text);
-			HttpCookie passWordCookie = new HttpCookie("Password", txtPassword.Text);
+			HttpCookie passWordCookie = new HttpCookie("Password", "");
 			dbNameCookie.Expires = userIdCookie.Expires = DateTime.MaxValue;
+			passWordCookie.Expires = DateTime.Now.AddDays(-1);
 			passWordCookie.HttpOnly = true;
 			passWordCookie.Secure = Request.IsSecureConnection;
 			Response.Cookies.Add(dbNameCookie);
