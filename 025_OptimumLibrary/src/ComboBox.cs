@@ -390,9 +390,10 @@ namespace Optimum.Library
 
             private void SetValue()
             {
-                // Compares the raw table cell with Equals against the grid cell value. Both come
-                // from the same DataTable, so the types match.
-                DataRow row = comboBox.DataTable.AsEnumerable().Where(x => x[comboBox.firstVisibleColumn].Equals(grid.CurrentRow.Cells[0].Value)).FirstOrDefault();
+                // Takes the table row bound to the current grid row. The grid is bound to the
+                // same DataTable, so the row carries the key in column 0.
+                var view = grid.CurrentRow.DataBoundItem as DataRowView;
+                DataRow row = view != null ? view.Row : null;
                 if (row == null)
                     return;
 
