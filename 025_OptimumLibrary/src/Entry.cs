@@ -159,6 +159,11 @@ namespace Optimum.Library {
 			Entry entry;
 			Size preferredSize;
 
+			/// <summary>
+			/// Width of the caption text with its leader room, not widened by the withdraw.
+			/// </summary>
+			public int TextWidth { get { return preferredSize.Width; } }
+
 			public bool Compact { set {
 				Margin = Padding.Empty;
 				if(value) return;
@@ -353,8 +358,8 @@ namespace Optimum.Library {
 		/// </summary>
 		public int PreferredWithdraw {
 			get {
-				if(checkBox == null) return label.PreferredSize.Width;
-				return checkBox.PreferredSize.Width+checkBox.Margin.Right+label.Margin.Left+label.PreferredSize.Width;
+				if(checkBox == null) return label.TextWidth;
+				return checkBox.PreferredSize.Width+checkBox.Margin.Right+label.Margin.Left+label.TextWidth;
 			}
 		}
 
