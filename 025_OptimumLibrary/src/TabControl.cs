@@ -38,13 +38,13 @@ namespace Optimum.Library
         }
 
         /// <summary>
-        /// The getter always reports 0 even after a value is set.
+        /// The getter reports the last value set.
         /// </summary>
         public int HGrowth
         {
             get
             {
-                return 0;
+                return hGrowth;
             }
             set
             {
@@ -65,13 +65,13 @@ namespace Optimum.Library
         }
 
         /// <summary>
-        /// The getter always reports 0, as with HGrowth.
+        /// The getter reports the last value set, as with HGrowth.
         /// </summary>
         public int VGrowth
         {
             get
             {
-                return 0;
+                return vGrowth;
             }
             set
             {
