@@ -178,7 +178,7 @@ public partial class SlcCalculations : AddPage, Expander.IExpandablePage
 
 					;with YearTurnover (SumDebit, SumCredit) as
 					(
-						select sum(isnull(Debit, 0)), sum(isnull(Credit, 0))
+						select isnull(sum(isnull(Debit, 0)), 0), isnull(sum(isnull(Credit, 0)), 0)
 						from accMonthTrnDC
 						where AccountId = {0}
 					),

@@ -146,6 +146,7 @@ namespace Torbeto.Tests
         {
             var text = LoggedIn().Contents().Follow("FldAudit.aspx?AdtFieldId=2").PlainText;
             Assert.Contains("B.III - Pinigai ir pinigų ekvivalentai", text);
+            Assert.Contains("272 Kasa 0,00 0,00 0,00 0,00 0,00 %", text);
             Assert.Contains("271 Pinigai banke 730,00 730,00 0,00 0,00 0,00 %", text);
             Assert.Contains("Iš viso (D) 730,00 (D) 730,00 0,00 0,00 0,00 %", text);
             text = LoggedIn().Contents().Follow("FldAudit.aspx?AdtFieldId=1").PlainText;
