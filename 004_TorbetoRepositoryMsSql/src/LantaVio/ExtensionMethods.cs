@@ -261,14 +261,15 @@ namespace LantaVio
                     // string.
                     if (session != null && session["DBName"] != null && session["UserId"] != null && session["Password"] != null)
                     {
-                        // The configured string is used as a format pattern, with {0} server, {1}
-                        // database, {2} user and {3} password.
+                        // The configured string is used as a format pattern for {0} server; the database,
+                        // user and password are set through the builder, which quotes them.
                         string connectionString = System.Configuration.ConfigurationManager.ConnectionStrings["PrmConnecionString"].ConnectionString;
                         server = @".\" + Torbeto.Repository.MsSql.GlobalSettings.DbSeverInstance;
                         dbName = session["DBName"];
                         userId = session["UserId"];
                         psw = session["Password"];
-                        ds.ConnectionString = Torbeto.Domain.DomainHelpers.Args(connectionString, server, dbName, userId, psw);
+                        ds.ConnectionString = new System.Data.SqlClient.SqlConnectionStringBuilder(Torbeto.Domain.DomainHelpers.Args(connectionString, server, "", "", ""))
+                            { InitialCatalog = dbName.ToString(), UserID = userId.ToString(), Password = psw.ToString() }.ConnectionString;
                     }
                     else
                     {
