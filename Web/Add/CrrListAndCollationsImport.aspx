@@ -1,4 +1,4 @@
-<%@ Page Language="C#" MasterPageFile="~/Master/MasterPage.master" AutoEventWireup="true" CodeFile="CrrListAndCollations.2.aspx.cs" Inherits="Add_CrrListAndCollationsImport" %>
+<%@ Page Language="C#" MasterPageFile="~/Master/MasterPage.master" AutoEventWireup="true" CodeFile="CrrListAndCollationsImport.aspx.cs" Inherits="Add_CrrListAndCollationsImport" %>
 <asp:Content ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
     <uc:Message ID="errorMessage" runat="server" Type="Error" />
     <p>
