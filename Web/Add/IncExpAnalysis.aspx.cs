@@ -213,7 +213,7 @@ public partial class IncExpAnalysis : AddPage
         public decimal RmnAftCorrections;
         public decimal? RmnAftCorrectionsPercent;
 
-        Activities otherActivities;
+        Activities financeActivities;
         EBIT ebit;
         public MonthResult[] Results = new MonthResult[12];
 
@@ -225,24 +225,20 @@ public partial class IncExpAnalysis : AddPage
             }
         }
 
-        /// <summary>
-        /// The parameter names do not match their roles: the first argument is the EBIT source and
-        /// the second is the financial-activities group that gets subtracted.
-        /// </summary>
-        public void Set(EBIT activitiesProfit, Activities financeActivityResult)
+        public void Set(EBIT ebit, Activities financeActivities)
         {
-            otherActivities = financeActivityResult;
-            ebit = activitiesProfit;
+            this.financeActivities = financeActivities;
+            this.ebit = ebit;
         }
 
         public void Calculate()
         {
             for (int i = 0; i < 12; i++)
             {
-                Results[i].Total = ebit.Results[i].Total - otherActivities.Results[i].Total;
+                Results[i].Total = ebit.Results[i].Total - financeActivities.Results[i].Total;
             }
-            RmnAftClient = ebit.RmnAftClient - otherActivities.RmnAftClient;
-            RmnAftCorrections = ebit.RmnAftCorrections - otherActivities.RmnAftCorrections;
+            RmnAftClient = ebit.RmnAftClient - financeActivities.RmnAftClient;
+            RmnAftCorrections = ebit.RmnAftCorrections - financeActivities.RmnAftCorrections;
         }
 
         public void CalculatePercent(Account total)
