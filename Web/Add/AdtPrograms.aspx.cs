@@ -147,7 +147,8 @@ public partial class AdtPrograms : AddPage, IExpandablePage
 
     /// <summary>
     /// Totals cover every procedure of the field, whatever the expanded state. Durations are
-    /// summed, dates take the latest value, and flags take the minimum.
+    /// summed, dates take the latest value, and flags take the minimum over the procedures, groups
+    /// left out.
     /// </summary>
     private string SQLFooter()
     {
