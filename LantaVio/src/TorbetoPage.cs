@@ -466,9 +466,10 @@ namespace LantaVio
         {
             get
             {
-                // Cell state sits in a separate session entry, keyed by the view-state key plus
-                // "_cells".
-                return ViewStateKey + "_cells";
+                // Cell state sits in a separate session entry, keyed by the request path without
+                // its extension, slashes turned into dashes, plus "_cells". The key is written into
+                // the page, so it holds neither the session ID nor the server's folders.
+                return Path.ChangeExtension(Request.Path, null).Replace("/", "-") + "_cells";
             }
         }
 

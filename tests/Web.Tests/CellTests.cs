@@ -75,6 +75,7 @@ namespace Torbeto.Tests
             browser.Get(browser.Url);
 
             string key = browser.PageCellsKey;
+            Assert.Equal("-Add-CnsData_cells", key); // the page's own path, without the session ID or the server's folders
             var cells = Regex.Matches(browser.Html, "<td[^>]*data-cell=\"(\\d+)\"[^>]*>");
             Assert.Equal(6, cells.Count); // the line's four and the document's comment and conclusion
             Assert.Contains("commentedCss", cells[3].Value);
