@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.SqlClient;
 using System.Linq;
 using System.Web;
 using System.Web.UI;
@@ -33,14 +34,16 @@ public partial class DataManagement_QuestionariesEdit : DtMngPage
         // Inicializuojam duomenų šaltinius
         dtSrcQuestionariesFilter.SetSql(SQLDocument());
 
-        // The questionnaire chosen in the list filter is kept in session. It limits the parent
-        // list to that questionnaire and is preselected here. Without it, "null" is passed, the
-        // anchor condition DocumentId = null matches no row, and only the blank entry is offered.
-        if (Session["QuestionariesFilterSelectedValue"] != null && (string)Session["QuestionariesFilterSelectedValue"] != "null")
+        // The questionnaire chosen in the list filter is kept in session; an edited record's own
+        // questionnaire takes its place. It limits the parent list to that questionnaire and is
+        // preselected here. Without it, "null" is passed, the anchor condition DocumentId = null
+        // matches no row, and only the blank entry is offered.
+        string documentId = Request.QueryString["id"] != null ? RecordDocumentId(Request.QueryString["id"]) : Session["QuestionariesFilterSelectedValue"] as string;
+        if (documentId != null && documentId != "null")
         {
-            dtSrcQuestionaries.SetSql(SQLParent(Session["QuestionariesFilterSelectedValue"].ToString()));
+            dtSrcQuestionaries.SetSql(SQLParent(documentId));
             if (!IsPostBack)
-                ddlQuestionariesDocuments.SelectedValue = Session["QuestionariesFilterSelectedValue"].ToString();
+                ddlQuestionariesDocuments.SelectedValue = documentId;
         }
         else dtSrcQuestionaries.SetSql(SQLParent("null"));
 
@@ -206,6 +209,27 @@ public partial class DataManagement_QuestionariesEdit : DtMngPage
                     from Questionaries
                     where Id = {0}
                 ", id == "" ? "null" : Quote(id));
+    }
+
+
+    /// <summary>
+    /// The questionnaire of a record: the DocumentId of its top-level ancestor, or null.
+    /// </summary>
+    private static string RecordDocumentId(string id)
+    {
+        SqlCommand command = new SqlCommand(@"
+                    with Ancestors(ParentId, DocumentId)
+                    as
+                    (
+                        select ParentId, DocumentId from Questionaries where Id = @Id
+                        union all
+                        select T1.ParentId, T1.DocumentId from Questionaries as T1 inner join Ancestors as T2 on T1.Id = T2.ParentId
+                    )
+                    select convert(varchar(max), DocumentId) from Ancestors where ParentId is null
+                ");
+        command.Parameters.AddWithValue("@Id", Convert.ToInt32(id));
+        DataTable dt = DbServer.Main.GetDataTable(command);
+        return dt.Rows.Count > 0 && dt.Rows[0][0] != DBNull.Value ? (string)dt.Rows[0][0] : null;
     }
 
 

@@ -239,6 +239,12 @@ namespace Torbeto.Tests
             // The questionnaire chosen on the form, not the list's filter (4), takes the new question.
             browser.Get("/DataManagement/QuestionariesEdit.aspx").Post(Fields("ddlQuestionariesDocuments", "5", "ddlParentId", "", "txtNo", "9", "txtDescription", "Ar yra filialų?", "txtMtdReference", "", "btnSubmit", "Įrašyti"));
             Assert.Equal("5", server.GetDataCell("select DocumentId from AuditData..Questionaries where Question = 'Ar yra filialų?'").ToString());
+
+            // A question listed under questionnaire 4 opens with its own group after the list (another tab) filters by 5.
+            browser.Get("/DataManagement/QuestionariesView.aspx").Click(Regex.Match(browser.Html, "name=\"([^\"]*\\$ibPlus)\"").Groups[1].Value);
+            string edit = Regex.Match(browser.Html, "QuestionariesEdit\\.aspx\\?id=2\\b").Value;
+            browser.Post(Fields("filter$ctl02$ddlFilter", "5", "filter$btnFilter", "Filtruoti")).Get("/DataManagement/" + edit);
+            Assert.Matches("selected=\"selected\" value=\"1\"", browser.Html);
         }
 
         [Fact]
