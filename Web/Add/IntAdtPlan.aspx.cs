@@ -70,10 +70,10 @@ public partial class IntAdtPlan : AddPage, IExpandablePage
                 // A fresh visit clears the expanded nodes kept in session, so SqlMain returns no
                 // child rows until nodes are expanded again.
                 ExpandedNodes.RemoveAll();
-                dtSrcIntAdtPlan.SetSql(SqlMain());
                 IntAdtPlanFilter.AdtProcedure = (filterControls["ddlAdtProcedures"].IsEmpty) ? "null" : filterControls["ddlAdtProcedures"].Value;
                 IntAdtPlanFilter.ExcUser = (filterControls["ddlExcUser"].IsEmpty) ? "null" : filterControls["ddlExcUser"].Value;
                 IntAdtPlanFilter.VrfUser = (filterControls["ddlVrfUser"].IsEmpty) ? "null" : filterControls["ddlVrfUser"].Value;
+                dtSrcIntAdtPlan.SetSql(SqlMain());
             }
             catch
             {

@@ -191,6 +191,8 @@ namespace Torbeto.Tests
             text = browser.PlainText;
             Assert.Contains("1 Ilgalaikio turto procedūros", text);
             Assert.DoesNotContain("2 Pinigų procedūros", text);
+            // A new visit starts unfiltered, as its filter shows.
+            Assert.Contains("2 Pinigų procedūros", browser.Contents().Follow("IntAdtPlan.aspx").PlainText);
         }
 
         [Fact]
