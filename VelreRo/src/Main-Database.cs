@@ -1152,10 +1152,10 @@ namespace VelreRo
 									set @Value = @CValue
 								-- datetime
 								else if @Csystem_type_id = 61
-									set @Value = 'convert(datetime, ''' + @CValue + ''')'
+									set @Value = 'convert(datetime, @CValue)'
 								-- nvarchar
 								else if @Csystem_type_id = 231
-									set @Value = '''' + @CValue + ''''
+									set @Value = '@CValue'
 								else
 									raiserror ('Nenumatytas duomenų tipas.', 16, 1)
 
@@ -1163,7 +1163,7 @@ namespace VelreRo
 									+ ' set ' + @CColumnId + ' = ' + @Value
 									+ ' where Id = ' + convert(varchar (10), @CRowId)
 
-								execute (@SQL)
+								execute sp_executesql @SQL, N'@CValue nvarchar(4000)', @CValue
 
 								fetch C
 								into @CTableId, @CColumnId, @CRowId, @CValue, @Csystem_type_id
